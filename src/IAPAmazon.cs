@@ -1,0 +1,7 @@
+using UnityEngine;
+
+#if UNITY_ANDROID
+public class IAPAmazon : IAPItem
+{
+}
+#endif

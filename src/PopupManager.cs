@@ -1,0 +1,186 @@
+/// <summary>
+/// popup &amp; notification manager. Contain many methods that relate to
+/// showing pop up box and sending notification/controling it
+/// </summary>
+using UnityEngine;
+using System;
+
+public class PopupManager
+{
+    public static void ShowAlertView(string title, string message, string okText, Action okCallback = null)
+    {
+#if UNITY_ANDROID
+        AndroidJavaClass ajc = new AndroidJavaClass("com.fennefen.androidnative.Bridge");
+
+        object[] obj = new object[5];
+        obj[0] = title;
+        obj[1] = message;
+        obj[2] = okText;
+
+        if (okCallback != null)
+        {
+            var methodInfo = okCallback.Target as MonoBehaviour;
+            obj[3] = methodInfo.gameObject.name;
+            obj[4] = okCallback.Method.Name;
+        }
+        else
+        {
+            obj[3] = string.Empty;
+            obj[4] = string.Empty;
+        }
+
+		AndroidJavaClass UnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+		AndroidJavaObject currentActivity = UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+		
+		currentActivity.Call("runOnUiThread",  new AndroidJavaRunnable(() => {
+			ajc.CallStatic("ShowAlertView", obj);
+		}));
+#endif
+	}
+	
+		
+    public static void ShowYesNoPopup(string title, string message, string okText, string cancelText, Action okCallback = null, Action cancelCallback = null)
+    {
+#if UNITY_ANDROID
+        AndroidJavaClass ajc = new AndroidJavaClass("com.fennefen.androidnative.Bridge");
+
+        object[] obj = new object[7];
+        obj[0] = title;
+        obj[1] = message;
+        obj[2] = okText;
+        obj[3] = cancelText;
+
+        if (okCallback != null)
+        {
+            var methodInfo = okCallback.Target as MonoBehaviour;
+            obj[4] = methodInfo.gameObject.name;
+            obj[5] = okCallback.Method.Name;
+
+            if (cancelCallback != null)
+                obj[6] = cancelCallback.Method.Name;
+            else
+                obj[6] = string.Empty;
+        }
+        else
+        {
+            obj[4] = string.Empty;
+            obj[5] = string.Empty;
+            obj[6] = string.Empty;
+        }
+
+        AndroidJavaClass UnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        AndroidJavaObject currentActivity = UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+		
+        currentActivity.Call("runOnUiThread",  new AndroidJavaRunnable(() => {
+            ajc.CallStatic("ShowYesNoPopup", obj);
+        }));
+#endif
+    }
+
+    public static void DismissLastPopup()
+    {
+#if UNITY_ANDROID
+        //Android Only
+        AndroidJavaClass ajc = new AndroidJavaClass("com.fennefen.androidnative.Bridge");
+        ajc.CallStatic("DismissLastPopup");
+#endif
+    }
+
+    public static void SendNotification(string title, string message, DateTime time)
+    {
+#if UNITY_ANDROID
+        string icon = "icon24";
+        if (Screen.dpi > 200)
+        {
+            icon = "icon36";
+        }
+        if (Screen.dpi > 300)
+        {
+            icon = "icon48";
+        }
+        if (Screen.dpi > 450)
+        {
+            icon = "icon72";
+        }
+        if (Screen.dpi > 600)
+        {
+            icon = "icon96";
+        }
+
+        AndroidJavaClass ajc = new AndroidJavaClass("com.fennefen.androidnative.Bridge");
+        object[] text = new object[4];
+        text[0] = title;
+        text[1] = message;
+        text[2] = (long)time.Subtract(System.DateTime.Now).TotalMilliseconds;
+        text[3] = icon;
+
+        ajc.CallStatic("SendNotification", text);
+#endif
+    }
+
+    public static void CancelAllLocalNotifications()
+    {
+#if UNITY_ANDROID
+        AndroidJavaClass ajc = new AndroidJavaClass("com.fennefen.androidnative.Bridge");
+        ajc.CallStatic("CancelAllLocalNotifications");
+#endif
+    }
+
+
+	
+	public static void ClearLocalNotifications() {
+		#if UNITY_ANDROID
+		AndroidJavaClass ajc = new AndroidJavaClass("com.fennefen.androidnative.Bridge");
+		ajc.CallStatic("ClearLocalNotifications");
+		#endif
+	}
+
+    public static void ShowToast(string message)
+    {
+#if UNITY_ANDROID
+        AndroidJavaClass ajc = new AndroidJavaClass("com.fennefen.androidnative.Bridge");
+        object[] arr = new object[1];
+        arr[0] = message;
+		
+        AndroidJavaClass UnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        AndroidJavaObject currentActivity = UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+		
+        currentActivity.Call("runOnUiThread",  new AndroidJavaRunnable(() => {
+            ajc.CallStatic("ShowToast", arr);
+        }));
+#endif
+    }
+
+    public static void TestSendMessage(string objName, string methodName, string paramText)
+    {
+#if UNITY_ANDROID
+        object[] obj = new object[3];
+        obj[0] = objName;
+        obj[1] = methodName;
+        obj[2] = paramText;
+
+        AndroidJavaClass ajc = new AndroidJavaClass("com.fennefen.androidnative.Bridge");
+        ajc.CallStatic("TestUnityMessage", obj);
+#endif
+    }
+
+    public static bool IsRotationLocked()
+    {
+#if UNITY_ANDROID
+        AndroidJavaClass ajc = new AndroidJavaClass("com.fennefen.androidnative.Bridge");
+        bool isLocked = ajc.CallStatic<bool>("IsRotationLocked");
+		
+        return isLocked;
+#else
+        return true;
+#endif
+    }
+    
+    public static void SendMessageToHandler()
+    {
+#if UNITY_ANDROID
+        AndroidJavaClass ajc = new AndroidJavaClass("com.fennefen.androidnative.Bridge");
+        ajc.CallStatic("SendMessageToHandler");
+#endif
+    }
+}
