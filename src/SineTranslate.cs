@@ -30,6 +30,7 @@ public class SineTranslate : MonoBehaviour
 				if(!isSetup)
 				{
 						startPos = transform.position;
+						isSetup = true;
 				}
 
 				float t = Time.time - startTime;
