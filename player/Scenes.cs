@@ -20,6 +20,10 @@ namespace Player
 		{
 			TextMesh mesh = g.GetComponent<TextMesh>();
 			if (mesh != null && (g.renderer == null || g.renderer.enabled)) return mesh.text;
+			BitmapText bitmap = g.GetComponent<BitmapText>();
+			if (bitmap != null && bitmap.enabled) return bitmap.text;
+			UIText ui = g.GetComponent<UIText>();
+			if (ui != null && ui.enabled) return ui.text;
 			GUIText gui = g.GetComponent<GUIText>();
 			if (gui != null && gui.enabled) return gui.text;
 			return null;

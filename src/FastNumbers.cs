@@ -127,9 +127,8 @@ public class FastNumbers : MonoBehaviour {
                         val = 1;
                     break;
                 }
-                // Every quad gets the same indices 0-3, so only the first quad's vertices are ever
-                // drawn.
-                newTris[i*6 + n] = val;
+                // Each quad's indices are offset by its 4 vertices.
+                newTris[i*6 + n] = val + 4*i;
             }
         }
 

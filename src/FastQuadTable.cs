@@ -27,12 +27,12 @@ public class FastQuadTable : MonoBehaviour {
     private Color[] colors;
 
 	void Start () {
+        screenScale = GetComponent<ScreenScale>();
         if(loadOnAwake) {
             // Load writes into the arrays made here, so SetupMesh has to run first.
             SetupMesh();
             Load();
         }
-        screenScale = GetComponent<ScreenScale>();
 	}
 	
 	void Update () {

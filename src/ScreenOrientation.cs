@@ -16,6 +16,7 @@ public class ScreenOrientation : MonoBehaviour {
 	// Use this for initialization
 	void Awake () {
 		width = Screen.width;
+		UI.SetupCamera();
 		if(Screen.orientation == UnityEngine.ScreenOrientation.Portrait || Screen.orientation == UnityEngine.ScreenOrientation.PortraitUpsideDown)
 		{
 			isPortrait = true;

@@ -307,13 +307,11 @@ public class UI
 			result.y += uiElement.bounds.extents.y;
 			break;
 		
-		// These signs are the reverse of the TOP/BOTTOM cases: MIDDLE_LEFT moves the centre left,
-		// which places the element's right edge on the point.
 		case Anchor.MIDDLE_LEFT:
-			result.x -= uiElement.bounds.extents.x;
+			result.x += uiElement.bounds.extents.x;
 			break;
 		case Anchor.MIDDLE_RIGHT:
-			result.x += uiElement.bounds.extents.x;
+			result.x -= uiElement.bounds.extents.x;
 			break;
 		}
 

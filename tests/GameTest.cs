@@ -17,6 +17,7 @@ public abstract class GameTest : IDisposable
 
 	protected GameTest()
 	{
+		Host.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 		Session = new Session(DataPath);
 	}
 

@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's immediate-mode GUI (GUI, GUILayout and their styles): each OnGUI pass
 // records the controls it draws (kind, screen rectangle, text) in GUI.Controls. Button and Toggle return
 // true on the frame the host clicks that control (Host.ClickGui); text fields return what the host typed.
-// GUILayout places its controls with a plain top-to-bottom, left-to-right layout.
+// GUILayout places its controls with a plain top-to-bottom, left-to-right layout; rectangles
+// drawn inside an area or a scroll view are relative to it, and a scroll view moves its content.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -65,6 +66,8 @@ namespace UnityEngine
 
 		internal static Control Record(string kind, Rect r, string text)
 		{
+			Vector2 o = GUILayout.Origin;
+			r = new Rect(r.x + o.x, r.y + o.y, r.width, r.height);
 			Vector3 a = matrix.MultiplyPoint3x4(new Vector3(r.x, r.y, 0)), b = matrix.MultiplyPoint3x4(new Vector3(r.xMax, r.yMax, 0));
 			Control c = new Control { kind = kind, text = text ?? "", rect = new Rect(a.x, a.y, b.x - a.x, b.y - a.y), enabled = enabled };
 			drawing.Add(c);
@@ -111,11 +114,13 @@ namespace UnityEngine
 
 	public static class GUILayout
 	{
+		// A layout group: its origin on the screen, its size, and where the next control goes.
 		sealed class Group
 		{
-			public Rect area;
+			public Vector2 origin;
+			public float width, height, x, y, lineHeight;
 			public bool horizontal;
-			public float x, y, lineHeight;
+			public Vector2 extent = new Vector2(-1, -1);
 		}
 
 		static readonly Stack<Group> groups = new Stack<Group>();
@@ -123,48 +128,81 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			groups.Clear();
-			groups.Push(new Group { area = new Rect(0, 0, Screen.width, Screen.height) });
+			groups.Push(new Group { width = Screen.width, height = Screen.height });
 		}
 
 		static Group Current { get { if (groups.Count == 0) Reset(); return groups.Peek(); } }
 
+		/// <summary>Where GUI rectangles start: the top left of the innermost area or scroll view.</summary>
+		internal static Vector2 Origin { get { return Current.origin; } }
+
+		static Vector2 Size(string text, GUILayoutOption[] options, bool horizontal, float rest)
+		{
+			Vector2 size = new Vector2(horizontal ? 10 + 8 * (text ?? "").Length : rest, 22);
+			foreach (GUILayoutOption o in options ?? new GUILayoutOption[0])
+				if (o.isWidth) size.x = o.value; else size.y = o.value;
+			return size;
+		}
+
+		static void Advance(Group g, Vector2 size)
+		{
+			if (g.horizontal) { g.x += size.x + 4; g.lineHeight = Math.Max(g.lineHeight, size.y); }
+			else g.y += size.y + 4;
+		}
+
 		static Rect Next(string text, GUILayoutOption[] options)
 		{
 			Group g = Current;
-			float w = g.horizontal ? 10 + 8 * (text ?? "").Length : g.area.width;
-			float h = 22;
-			foreach (GUILayoutOption o in options ?? new GUILayoutOption[0])
-				if (o.isWidth) w = o.value; else h = o.value;
-			Rect r = new Rect(g.area.x + g.x, g.area.y + g.y, w, h);
-			if (g.horizontal) { g.x += w + 4; g.lineHeight = Math.Max(g.lineHeight, h); }
-			else g.y += h + 4;
+			Vector2 size = Size(text, options, g.horizontal, g.width - g.x);
+			Rect r = new Rect(g.x, g.y, size.x, size.y);
+			Advance(g, size);
 			return r;
 		}
 
-		static void Begin(Rect area, bool horizontal) { groups.Push(new Group { area = area, horizontal = horizontal }); }
+		static void Begin(bool horizontal, Vector2 scroll, GUILayoutOption[] options)
+		{
+			Group g = Current;
+			Vector2 size = Size("", options, false, g.width - g.x);
+			bool sized = options != null && options.Length > 0;
+			groups.Push(new Group
+			{
+				origin = g.origin + new Vector2(g.x, g.y) - scroll,
+				width = size.x,
+				height = sized ? size.y : g.height - g.y,
+				horizontal = horizontal,
+				extent = sized ? size : new Vector2(-1, -1)
+			});
+		}
 
 		static void End()
 		{
 			if (groups.Count <= 1) return;
 			Group done = groups.Pop();
-			Group g = Current;
-			float w = done.horizontal ? done.x : done.area.width, h = done.horizontal ? done.lineHeight : done.y;
-			if (g.horizontal) { g.x += w + 4; g.lineHeight = Math.Max(g.lineHeight, h); }
-			else g.y += h + 4;
+			Vector2 size = done.extent.x >= 0 ? done.extent : done.horizontal ? new Vector2(done.x, done.lineHeight) : new Vector2(done.width, done.y);
+			Advance(Current, size);
 		}
-
-		static Rect Rest() { Group g = Current; return new Rect(g.area.x + g.x, g.area.y + g.y, g.area.width - g.x, g.area.height - g.y); }
 
 		public static GUILayoutOption Width(float width) { return new GUILayoutOption(true, width); }
 		public static GUILayoutOption Height(float height) { return new GUILayoutOption(false, height); }
 
-		public static void BeginArea(Rect screenRect) { groups.Push(new Group { area = screenRect }); }
+		public static void BeginArea(Rect screenRect)
+		{
+			groups.Push(new Group { origin = Current.origin + new Vector2(screenRect.x, screenRect.y), width = screenRect.width, height = screenRect.height });
+		}
+
 		public static void EndArea() { if (groups.Count > 1) groups.Pop(); }
-		public static void BeginVertical(params GUILayoutOption[] options) { Begin(Rest(), false); }
+		public static void BeginVertical(params GUILayoutOption[] options) { Begin(false, Vector2.zero, options); }
 		public static void EndVertical() { End(); }
-		public static void BeginHorizontal(params GUILayoutOption[] options) { Begin(Rest(), true); }
+		public static void BeginHorizontal(params GUILayoutOption[] options) { Begin(true, Vector2.zero, options); }
 		public static void EndHorizontal() { End(); }
-		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { Begin(Rest(), false); return scrollPosition; }
+
+		/// <summary>The content moves up by the scroll position's y; the view keeps its place.</summary>
+		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options)
+		{
+			Begin(false, new Vector2(0, scrollPosition.y), options);
+			return scrollPosition;
+		}
+
 		public static void EndScrollView() { End(); }
 		public static void Space(float pixels) { Group g = Current; if (g.horizontal) g.x += pixels; else g.y += pixels; }
 

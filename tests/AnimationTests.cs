@@ -1,0 +1,61 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>AnimationManager playing layered animations from the packed image atlas.</summary>
+public class AnimationTests : GameTest
+{
+	AnimationManager Character(TextAsset clip, bool looping)
+	{
+		AnimationManager anim = null;
+		StartScene(() =>
+		{
+			TestData.MainCamera();
+			GameObject atlas = new GameObject("Atlas", typeof(PackedImage));
+			atlas.tag = "PackedImage";
+			atlas.GetComponent<PackedImage>().table = TestData.PackedImageTable(64, 64, ("body", 0, 0, 32, 32));
+			anim = new GameObject("Character").AddComponent<AnimationManager>();
+			anim.packedImage = atlas;
+			anim.meshSeed = TestData.Quad("seed", 0);
+			anim.textAsset = clip;
+			anim.isLooping = looping;
+		});
+		return anim;
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void FramesAdvanceAtThirtyASecondThenLoopOrStop(bool looping)
+	{
+		AnimationManager anim = Character(TestData.Animation(10, 2), looping);
+		Run("wait 0.2");
+		Assert.InRange(anim.currentFrame, 6, 8);
+		Assert.Equal(2, anim.transform.childCount);
+		Assert.Equal("Layer 1: body", anim.transform.GetChild(1).name);
+		Assert.Equal(new Vector2(0, 1), anim.transform.GetChild(0).GetComponent<MeshFilter>().sharedMesh.uv[0]);
+
+		Run("wait 0.2");
+		Assert.Equal(looping, anim.isPlaying);
+		Assert.Equal(looping, anim.transform.GetChild(0).gameObject.activeSelf);
+		Assert.True(anim.hasLooped);
+		if (looping) Assert.InRange(anim.currentFrame, 0, 5);
+		else Assert.Equal(9, anim.currentFrame);
+	}
+
+	[Fact]
+	public void SwitchAnimationLoadsACharacterFileAndJoltRestartsIt()
+	{
+		AnimationManager anim = Character(TestData.Animation(10, 1), true);
+		Run("wait 0.2");
+		Assert.True(anim.currentFrame > 3);
+		anim.Jolt();
+		Assert.InRange(anim.currentFrame, 0, 2);
+
+		anim.textAsset = null;
+		anim.SwitchAnimation("Character_1b");
+		Run("wait 0.1");
+		Assert.Equal(1, anim.anim.GetFrames());
+		Assert.Equal(1, anim.transform.childCount);
+		Assert.True(anim.isPlaying);
+	}
+}
