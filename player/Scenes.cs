@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 
 namespace Player
@@ -8,11 +9,44 @@ namespace Player
 	/// </summary>
 	public static class Scenes
 	{
+		/// <summary>Every sound the game's files play through the FX sound manager.</summary>
+		public static readonly string[] FxSounds = { "pu_chili", "pu_choco_layour", "pu_cookie", "pu_ingredient_drop", "pu_snowflake" };
+		/// <summary>Every sound the game's files play through the UI sound manager, button defaults included.</summary>
+		public static readonly string[] UiSounds = { "pu_collection", "ui_button_action", "ui_button_down", "ui_button_release", "ui_dialogue_open" };
+
 		public static void Register()
 		{
 			// These two scenes hold none of the project's scripts.
 			Host.RegisterScene("IntroAnimation", () => { });
 			Host.RegisterScene("LandingScene", () => { });
+			Host.RegisterScene("FakeSoundUI", () =>
+			{
+				Managers();
+				new GameObject("FakeSoundUI", typeof(FakeSoundUI));
+			});
+		}
+
+		/// <summary>The persistent managers the game's first scene holds: GameManager and the managers under it.</summary>
+		public static GameObject Managers()
+		{
+			GameObject root = new GameObject("GameManager", typeof(GameManager));
+			SoundManager(root, typeof(FXSoundManager), FxSounds);
+			SoundManager(root, typeof(UISoundManager), UiSounds);
+			return root;
+		}
+
+		static void SoundManager(GameObject root, Type type, string[] sounds)
+		{
+			GameObject g = new GameObject(type.Name);
+			g.transform.parent = root.transform;
+			SoundManager manager = (SoundManager)g.AddComponent(type);
+			foreach (string sound in sounds)
+				manager.m_audioClips.Add(new SoundItem { soundName = sound, soundFile = new AudioClip { name = sound } });
+			for (int i = 0; i < 4; i++)
+			{
+				GameObject channel = new GameObject("channel" + i, typeof(AudioSource), typeof(SoundChannel));
+				channel.transform.parent = g.transform;
+			}
 		}
 
 		/// <summary>The text an object shows, or null.</summary>

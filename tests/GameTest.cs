@@ -19,6 +19,8 @@ public abstract class GameTest : IDisposable
 	{
 		Host.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 		Session = new Session(DataPath);
+		// The profile is static: each test starts from its own (empty) folder's.
+		PlayerProfile.Load();
 	}
 
 	/// <summary>Starts a scene of the player's table.</summary>

@@ -243,7 +243,8 @@ namespace UnityEngine
 
 		public bool isPlaying
 		{
-			get { return !paused && clip != null && Time.time >= startedAt && (loop ? startedAt > float.NegativeInfinity : Time.time < startedAt + clip.length); }
+			// A play scheduled with PlayDelayed counts from the call.
+			get { return !paused && clip != null && (loop ? startedAt > float.NegativeInfinity : Time.time < startedAt + clip.length); }
 		}
 
 		public void Play() { PlayDelayed(0f); }

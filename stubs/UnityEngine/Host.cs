@@ -272,7 +272,7 @@ namespace UnityEngine
 			{
 				string level = pendingLevel;
 				pendingLevel = null;
-				LoadScene(level);
+				Load(level, true);
 			}
 		}
 
@@ -393,8 +393,11 @@ namespace UnityEngine
 
 		internal static void RequestLevel(string name) { pendingLevel = name; }
 
-		/// <summary>Loads a scene now: destroys what is not kept, builds the scene, sends OnLevelWasLoaded.</summary>
-		public static void LoadScene(string name)
+		/// <summary>Starts the game with this scene, as the player launching it: no OnLevelWasLoaded.</summary>
+		public static void LoadScene(string name) { Load(name, false); }
+
+		/// <summary>Destroys what is not kept, builds the scene and, for a level loaded later, sends OnLevelWasLoaded.</summary>
+		static void Load(string name, bool sendLoaded)
 		{
 			int index = scenes.FindIndex(s => s.Key == name);
 			if (index < 0)
@@ -403,12 +406,14 @@ namespace UnityEngine
 				return;
 			}
 			foreach (GameObject root in Roots().Where(r => !r.persistent).ToList()) DestroyNow(root);
+			GUI.Controls = new List<GUI.Control>();
 			Application.loadedLevel = index;
 			Application.loadedLevelName = name;
 			ScenesLoaded.Add(name);
 			Build(scenes[index].Value);
-			foreach (MonoBehaviour b in Live())
-				if (Runs(b) && !Call(b, "OnLevelWasLoaded", index)) Call(b, "OnLevelWasLoaded");
+			if (sendLoaded)
+				foreach (MonoBehaviour b in Live())
+					if (Runs(b) && !Call(b, "OnLevelWasLoaded", index)) Call(b, "OnLevelWasLoaded");
 		}
 
 		// ---- Instantiate ----
