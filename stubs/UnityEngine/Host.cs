@@ -473,7 +473,16 @@ namespace UnityEngine
 		{
 			for (Type t = from.GetType(); t != null && t != typeof(Component) && t != typeof(object); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (Serialized(f)) f.SetValue(to, CopyValue(f.GetValue(from), map));
+					if (Serialized(f) && Copied(f.FieldType)) f.SetValue(to, CopyValue(f.GetValue(from), map));
+		}
+
+		/// <summary>What the engine serializes: plain values, assets and objects, arrays and lists of them, [Serializable] classes of the game's own.</summary>
+		static bool Copied(Type t)
+		{
+			if (t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+			if (t.IsArray) return Copied(t.GetElementType());
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Copied(t.GetGenericArguments()[0]);
+			return t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(t);
 		}
 
 		static object CopyValue(object v, Dictionary<object, object> map)
@@ -489,19 +498,15 @@ namespace UnityEngine
 				return copy;
 			}
 			IList list = v as IList;
-			if (list != null && v.GetType().IsGenericType)
+			if (list != null)
 			{
 				IList copy = (IList)Activator.CreateInstance(v.GetType());
 				foreach (object item in list) copy.Add(CopyValue(item, map));
 				return copy;
 			}
-			if (v.GetType().IsSerializable)
-			{
-				object copy = Activator.CreateInstance(v.GetType(), true);
-				CopyFields(v, copy, map);
-				return copy;
-			}
-			return v;
+			object instance = Activator.CreateInstance(v.GetType(), true);
+			CopyFields(v, instance, map);
+			return instance;
 		}
 
 		// ---- input and records ----
