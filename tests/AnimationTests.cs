@@ -10,13 +10,7 @@ public class AnimationTests : GameTest
 		StartScene(() =>
 		{
 			TestData.MainCamera();
-			GameObject atlas = new GameObject("Atlas", typeof(PackedImage));
-			atlas.tag = "PackedImage";
-			atlas.GetComponent<PackedImage>().table = TestData.PackedImageTable(64, 64, ("body", 0, 0, 32, 32));
-			anim = new GameObject("Character").AddComponent<AnimationManager>();
-			anim.packedImage = atlas;
-			anim.meshSeed = TestData.Quad("seed", 0);
-			anim.textAsset = clip;
+			anim = TestData.Animated(new GameObject("Character"), clip);
 			anim.isLooping = looping;
 		});
 		return anim;

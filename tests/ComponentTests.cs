@@ -57,14 +57,8 @@ public class ComponentTests : GameTest
 		StartScene(() =>
 		{
 			TestData.MainCamera();
-			GameObject atlas = new GameObject("Atlas", typeof(PackedImage));
-			atlas.tag = "PackedImage";
-			atlas.GetComponent<PackedImage>().table = TestData.PackedImageTable(64, 64, ("body", 0, 0, 32, 32));
 			GameObject snoopy = new GameObject("Snoopy");
-			anim = snoopy.AddComponent<AnimationManager>();
-			anim.packedImage = atlas;
-			anim.meshSeed = TestData.Quad("seed", 0);
-			anim.textAsset = TestData.Animation(10, 1);
+			anim = TestData.Animated(snoopy, TestData.Animation(10, 1));
 			anim.enabled = false;
 			snoopy.AddComponent<SnoopyAnimFix>();
 		});
@@ -83,9 +77,6 @@ public class ComponentTests : GameTest
 		StartScene(() =>
 		{
 			TestData.MainCamera();
-			GameObject atlas = new GameObject("Atlas", typeof(PackedImage));
-			atlas.tag = "PackedImage";
-			atlas.GetComponent<PackedImage>().table = TestData.PackedImageTable(64, 64, ("glow", 0, 0, 32, 32));
 			GameObject candy = TestData.Quad("candy", 0.1f);
 			Mesh mesh = candy.GetComponent<MeshFilter>().sharedMesh;
 			mesh.vertices = mesh.vertices.Select(v => v + new Vector3(0.05f, 0.02f, 0)).ToArray();   // the picture off the pivot
@@ -95,10 +86,7 @@ public class ComponentTests : GameTest
 			glow = new GameObject("glow").transform;
 			glow.parent = candy.transform;
 			glow.localPosition = new Vector3(0.3f, 0.3f, 0);
-			AnimationManager anim = glow.gameObject.AddComponent<AnimationManager>();
-			anim.packedImage = atlas;
-			anim.meshSeed = TestData.Quad("seed", 0);
-			anim.textAsset = TestData.Animation(1, 1);
+			TestData.Animated(glow.gameObject, TestData.Animation(1, 1));
 			glow.gameObject.AddComponent<LinkedObject>().m_scale = 0.5f;
 		});
 		AssertNear(new Vector3(0.5f, -0.26f, 0.8f), glow.position);

@@ -34,6 +34,19 @@ public static class TestData
 		return new TextAsset(m.ToArray());
 	}
 
+	/// <summary>An AnimationManager on the object playing the clip, its one layer image from an atlas of its own.</summary>
+	public static AnimationManager Animated(GameObject g, TextAsset clip)
+	{
+		GameObject atlas = new GameObject("Atlas", typeof(PackedImage));
+		atlas.tag = "PackedImage";
+		atlas.GetComponent<PackedImage>().table = PackedImageTable(64, 64, ("body", 0, 0, 32, 32));
+		AnimationManager anim = g.AddComponent<AnimationManager>();
+		anim.packedImage = atlas;
+		anim.meshSeed = Quad("seed", 0);
+		anim.textAsset = clip;
+		return anim;
+	}
+
 	/// <summary>The main camera of a UI scene, orthographic and looking along +z, with the scene's ScreenOrientation.</summary>
 	public static Camera MainCamera()
 	{
