@@ -14,6 +14,7 @@ namespace Player
 		/// <summary>Every sound the game's files play through the UI sound manager, button defaults included.</summary>
 		public static readonly string[] UiSounds = { "pu_collection", "ui_button_action", "ui_button_down", "ui_button_release", "ui_dialogue_open" };
 
+		/// <summary>Registers the builders in the game's build order: the game treats level index 0 as its first scene, map, which goes first once it can be built.</summary>
 		public static void Register()
 		{
 			// These two scenes hold none of the project's scripts.
