@@ -20,6 +20,7 @@ namespace Player
 			// These two scenes hold none of the project's scripts.
 			Host.RegisterScene("IntroAnimation", () => { });
 			Host.RegisterScene("LandingScene", () => { });
+			Host.RegisterScene("MemoryCleaningScene", () => new GameObject("MemoryCleaner", typeof(MemoryCleaner)));
 			Host.RegisterScene("FakeSoundUI", () =>
 			{
 				Managers();
