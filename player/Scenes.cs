@@ -20,12 +20,117 @@ namespace Player
 			// These two scenes hold none of the project's scripts.
 			Host.RegisterScene("IntroAnimation", () => { });
 			Host.RegisterScene("LandingScene", () => { });
+			// The older map overlay (MapUI) exits to this scene; no project script is known to live in it.
+			Host.RegisterScene("MainMenu", () => { });
 			Host.RegisterScene("MemoryCleaningScene", () => new GameObject("MemoryCleaner", typeof(MemoryCleaner)));
 			Host.RegisterScene("FakeSoundUI", () =>
 			{
 				Managers();
 				new GameObject("FakeSoundUI", typeof(FakeSoundUI));
 			});
+			Host.RegisterScene("FakeMapUI", FakeMapUI);
+			Host.RegisterPrefab("MapMeshSeed", () => Quad("MapMeshSeed", 0.5f));
+			for (int i = MapStreaming.streamStart; i < MapNodes; i++)
+			{
+				int index = i;
+				Host.RegisterPrefab("Streamed_" + index, () => StreamedMap(index));
+			}
+		}
+
+		/// <summary>The older map's nodes: one a map section of 15 levels, as many as the game's sections.</summary>
+		public const int MapNodes = 35;
+
+		/// <summary>
+		/// The older map's test screen: MapManager with its nodes (the first MapStreaming.streamStart
+		/// with their art, the rest empty until streamed in), snoopy and woodstock, and FakeMapUI.
+		/// </summary>
+		static void FakeMapUI()
+		{
+			GameObject camera = new GameObject("Main Camera", typeof(Camera), typeof(ScreenOrientation));
+			camera.tag = "MainCamera";
+			camera.transform.position = new Vector3(0, 0, -10);
+			GameObject atlas = MapAtlas();
+			atlas.tag = "PackedImage";
+
+			GameObject root = new GameObject("MapManager", typeof(MapManager), typeof(MapStreaming));
+			MapManager map = root.GetComponent<MapManager>();
+			map.m_streaming = root.GetComponent<MapStreaming>();
+			for (int i = 0; i < MapNodes; i++)
+			{
+				MapItem node = i < MapStreaming.streamStart ? MapSection("Map_" + i, i, atlas) : new GameObject("Map_" + i, typeof(MapItem)).GetComponent<MapItem>();
+				node.transform.parent = root.transform;
+				// One screen height (1.8 units in portrait) apart; the next node lies above.
+				node.transform.localPosition = new Vector3(0, 1.8f * i, 0);
+			}
+			map.m_snoopy = Animated("snoopy", root.transform, "Snoopy_Idle", atlas);
+			map.m_snoopy.transform.localPosition = new Vector3(0, -0.4f, -0.1f);
+			// FakeMapUI switches snoopy's clips by name, which AnimationManager reads only without a text asset.
+			map.m_snoopy.textAsset = null;
+			map.m_snoopy.resourceFile = Resources.Load("Snoopy_Idle");
+			map.m_woodstock = Animated("woodstock", root.transform, "Woodstock_Idle", atlas);
+
+			FakeMapUI ui = new GameObject("FakeMapUI", typeof(FakeMapUI)).GetComponent<FakeMapUI>();
+			ui.m_idleAnim = Resources.Load("Snoopy_Idle");
+			ui.m_firstAnim = Resources.Load("Snoopy_Search1");
+			ui.m_secondAnim = Resources.Load("Snoopy_Search2");
+		}
+
+		/// <summary>The prefab MapStreaming loads for node i: a MapItem root whose children are the section's art.</summary>
+		static GameObject StreamedMap(int index)
+		{
+			return MapSection("Streamed_" + index, index, MapAtlas()).gameObject;
+		}
+
+		/// <summary>
+		/// A map section: its background and its character, which plays its tapped clip
+		/// ("Character_&lt;n&gt;b") when its hit area is clicked.
+		/// </summary>
+		static MapItem MapSection(string name, int index, GameObject atlas)
+		{
+			MapItem item = new GameObject(name, typeof(MapItem)).GetComponent<MapItem>();
+			string clip = "Character_" + (index + 1);
+			item.m_background = Animated("background", item.transform, "MapBackground", atlas);
+			item.m_character = Animated("character", item.transform, clip, atlas);
+			item.m_sidekickPos = new Vector3(0.1f, 0, 0);
+			item.m_sidekickScale = 0.5f;
+
+			// Child 0, before the animation's layer quads, which are drawn with bounds far too big to hit-test.
+			Quad("hitArea", 0.2f).transform.parent = item.m_character.transform;
+			ClickableAnimation clickable = item.m_character.gameObject.AddComponent<ClickableAnimation>();
+			clickable.m_clickableLayer = 0;
+			AnimClips clips = item.m_character.gameObject.AddComponent<AnimClips>();
+			clips.textAssets = new[] { (TextAsset)Resources.Load(clip), (TextAsset)Resources.Load(clip + "b") };
+			clips.animClips = new UnityEngine.Object[0];
+			return item;
+		}
+
+		static AnimationManager Animated(string name, Transform parent, string clip, GameObject atlas)
+		{
+			GameObject g = new GameObject(name);
+			g.transform.parent = parent;
+			AnimationManager anim = g.AddComponent<AnimationManager>();
+			anim.textAsset = (TextAsset)Resources.Load(clip);
+			anim.packedImage = atlas;
+			anim.meshSeed = Resources.Load("MapMeshSeed");
+			return anim;
+		}
+
+		/// <summary>The map's image atlas: a placeholder table of one blank image.</summary>
+		static GameObject MapAtlas()
+		{
+			GameObject atlas = new GameObject("MapAtlas", typeof(PackedImage));
+			atlas.GetComponent<PackedImage>().table = (TextAsset)Resources.Load("MapAtlas");
+			return atlas;
+		}
+
+		/// <summary>A blank square mesh object of the given half size.</summary>
+		static GameObject Quad(string name, float halfSize)
+		{
+			GameObject g = new GameObject(name, typeof(MeshFilter), typeof(Renderer));
+			Mesh mesh = new Mesh { vertices = new[] { new Vector3(-halfSize, halfSize, 0), new Vector3(halfSize, halfSize, 0), new Vector3(-halfSize, -halfSize, 0), new Vector3(halfSize, -halfSize, 0) } };
+			mesh.triangles = new[] { 0, 1, 2, 3, 2, 1 };
+			g.GetComponent<MeshFilter>().sharedMesh = mesh;
+			return g;
 		}
 
 		/// <summary>The persistent managers the game's first scene holds: GameManager and the managers under it.</summary>

@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's assets and built-in components: Mesh, MeshFilter, Renderer, Material,
 // textures, TextAsset, TextMesh, GUIText, ParticleSystem, AudioClip, AudioSource, Camera and Resources.
 // They hold their data as set; nothing is drawn and no sound is made. AudioSource plays are recorded in
-// Host.Sounds; Resources reads the game's src/Resources folder copied beside the build.
+// Host.Sounds; Resources reads the game's src/Resources folder copied beside the build and builds the
+// prefabs the host registers.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -305,11 +306,13 @@ namespace UnityEngine
 
 		internal static void Reset() { loaded.Clear(); }
 
-		/// <summary>Reads the file whose path below the resources folder, without its extension, is the name.</summary>
+		/// <summary>Builds the prefab registered under the name (Host.RegisterPrefab), else reads the file whose path below the resources folder, without its extension, is the name.</summary>
 		public static Object Load(string path)
 		{
 			Object asset;
 			if (loaded.TryGetValue(path, out asset) && asset) return asset;
+			asset = Host.BuildPrefab(path);
+			if (asset != null) return loaded[path] = asset;
 			string full = Path.Combine(Host.ResourcesPath, path.Replace('/', Path.DirectorySeparatorChar));
 			string dir = Path.GetDirectoryName(full);
 			string file = Directory.Exists(dir)

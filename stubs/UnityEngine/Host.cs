@@ -1,5 +1,5 @@
-// The engine stand-in's frame loop and the host's handle on it (not a Unity API): the scene table,
-// the MonoBehaviour lifecycle sent by reflection (Awake, OnEnable, Start, Update, LateUpdate, OnGUI,
+// The engine stand-in's frame loop and the host's handle on it (not a Unity API): the scene and prefab
+// tables, the MonoBehaviour lifecycle sent by reflection (Awake, OnEnable, Start, Update, LateUpdate, OnGUI,
 // OnDisable, OnDestroy, OnApplicationPause, OnLevelWasLoaded), Invoke by name, coroutines, destruction at
 // the end of the frame, level loading, input set by the host, and what the run records (log, URLs
 // opened, scenes loaded, sounds played). The player and the tests drive the game through this class.
@@ -46,8 +46,10 @@ namespace UnityEngine
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<KeyValuePair<Object, double>> destroyQueue = new List<KeyValuePair<Object, double>>();
 		static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<string, Func<GameObject>> prefabs = new Dictionary<string, Func<GameObject>>();
 		static List<MonoBehaviour> deferred;
 		static string pendingLevel;
+		static bool buildingPrefab;
 
 		public static readonly List<string> Log = new List<string>();
 		public static readonly List<string> Urls = new List<string>();
@@ -67,6 +69,19 @@ namespace UnityEngine
 		{
 			scenes.RemoveAll(s => s.Key == name);
 			scenes.Add(new KeyValuePair<string, Action>(name, build));
+		}
+
+		/// <summary>Adds a prefab Resources.Load returns by this name; its builder creates the prefab's objects, kept out of the scene.</summary>
+		public static void RegisterPrefab(string name, Func<GameObject> build) { prefabs[name] = build; }
+
+		/// <summary>The registered prefab of this name, built as an asset: not in the scene, nothing awoken. Null when none.</summary>
+		internal static GameObject BuildPrefab(string name)
+		{
+			Func<GameObject> build;
+			if (!prefabs.TryGetValue(name, out build)) return null;
+			buildingPrefab = true;
+			try { return build(); }
+			finally { buildingPrefab = false; }
 		}
 
 		/// <summary>Drops every object and record and starts the clock again; the scene table stays.</summary>
@@ -105,7 +120,7 @@ namespace UnityEngine
 
 		// ---- objects ----
 
-		internal static void Register(GameObject g) { objects.Add(g); }
+		internal static void Register(GameObject g) { if (!buildingPrefab) objects.Add(g); }
 
 		/// <summary>Every live GameObject, in creation order.</summary>
 		public static IEnumerable<GameObject> Objects() { return objects.Where(g => !g.destroyed).ToList(); }
@@ -147,7 +162,7 @@ namespace UnityEngine
 		internal static void Added(Component c)
 		{
 			MonoBehaviour b = c as MonoBehaviour;
-			if (b == null) return;
+			if (b == null || buildingPrefab) return;
 			if (deferred != null) deferred.Add(b);
 			else if (c.gameObject.activeInHierarchy) Awaken(b);
 		}
