@@ -26,6 +26,17 @@ namespace Player
 				Managers();
 				new GameObject("FakeSoundUI", typeof(FakeSoundUI));
 			});
+			Host.RegisterScene("TestServer", () => new GameObject("TestServer", typeof(TestServer)));
+			Host.RegisterScene("SocialTestUI", () =>
+			{
+				Managers();
+				new GameObject("SocialTestUI", typeof(SocialTestUI));
+			});
+			Host.RegisterScene("FakeLevelFriendsUI", () =>
+			{
+				Managers();
+				new GameObject("FakeLevelFriendsUI", typeof(FakeLevelFriendsUI));
+			});
 		}
 
 		/// <summary>The persistent managers the game's first scene holds: GameManager and the managers under it.</summary>
@@ -34,6 +45,7 @@ namespace Player
 			GameObject root = new GameObject("GameManager", typeof(GameManager));
 			SoundManager(root, typeof(FXSoundManager), FxSounds);
 			SoundManager(root, typeof(UISoundManager), UiSounds);
+			Social(root);
 			return root;
 		}
 
@@ -49,6 +61,14 @@ namespace Player
 				GameObject channel = new GameObject("channel" + i, typeof(AudioSource), typeof(SoundChannel));
 				channel.transform.parent = g.transform;
 			}
+		}
+
+		/// <summary>The social layer under GameManager: SocialManager with the FaceAtlas and the faces' material.</summary>
+		static void Social(GameObject root)
+		{
+			GameObject g = new GameObject("SocialManager", typeof(SocialManager), typeof(FaceAtlas));
+			g.transform.parent = root.transform;
+			g.GetComponent<FaceAtlas>().m_material = new Material((Shader)null) { name = "m_material" };
 		}
 
 		/// <summary>The text an object shows, or null.</summary>

@@ -386,6 +386,13 @@ public static class PlayerProfile
 		return stars[index];
 	}
 	
+	/// <summary>Best score on a level, by zero-based index; 0 for an index past the last level.</summary>
+	public static int GetScore(int index){
+		if(index < 0 || index >= scores.Length)
+			return 0;
+		return scores[index];
+	}
+	
 	/// <summary>
 	/// Records a result on a level (zero-based index): the best stars (0 to 3) and the best score are
 	/// kept, so a poorer result never lowers them. save writes them to PlayerPrefs at once.
@@ -483,6 +490,12 @@ public static class PlayerProfile
 	public static void SetNextFacebookPrompt(){
 		facebookPrompt = 0;
 		SetDate("nextFacebookPrompt", DateTime.Now.AddDays(FACEBOOK_PROMPT_DAYS));
+	}
+	
+	/// <summary>The player has logged in to the social network: the login prompt need not show again. Saves it.</summary>
+	public static void SetLoggedIntoFacebook(){
+		facebookLoggedIn = 1;
+		PlayerPrefs.SetInt("hasEverLoggedIntoFacebook", facebookLoggedIn);
 	}
 	
 	/// <summary>Sets the sound effects volume (0 to 1; 0 is off) and saves it.</summary>

@@ -265,15 +265,20 @@ namespace UnityEngine
 
 		static void EndOfFrame()
 		{
-			List<KeyValuePair<Object, double>> due = destroyQueue.Where(p => p.Value <= Time.now + 1e-6).ToList();
-			destroyQueue.RemoveAll(p => p.Value <= Time.now + 1e-6);
-			foreach (KeyValuePair<Object, double> p in due) if (p.Key) DestroyNow(p.Key);
+			DestroyDue();
 			if (pendingLevel != null)
 			{
 				string level = pendingLevel;
 				pendingLevel = null;
 				Load(level, true);
 			}
+		}
+
+		static void DestroyDue()
+		{
+			List<KeyValuePair<Object, double>> due = destroyQueue.Where(p => p.Value <= Time.now + 1e-6).ToList();
+			destroyQueue.RemoveAll(p => p.Value <= Time.now + 1e-6);
+			foreach (KeyValuePair<Object, double> p in due) if (p.Key) DestroyNow(p.Key);
 		}
 
 		// ---- invoke and coroutines ----
@@ -411,6 +416,8 @@ namespace UnityEngine
 			Application.loadedLevelName = name;
 			ScenesLoaded.Add(name);
 			Build(scenes[index].Value);
+			// What the scene's Awake calls destroyed goes before the scene runs, as in the engine: it never starts.
+			DestroyDue();
 			if (sendLoaded)
 				foreach (MonoBehaviour b in Live())
 					if (Runs(b) && !Call(b, "OnLevelWasLoaded", index)) Call(b, "OnLevelWasLoaded");

@@ -1,0 +1,5 @@
+/// <summary>The social networks SocialManager works with.</summary>
+public enum SocialType
+{
+	FACEBOOK
+}
