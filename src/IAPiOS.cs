@@ -38,10 +38,23 @@ public class IAPiOS : IAPItem
 		}
 		
 		base.Init();
+		IAPXT.InitializationCompleted += OnInitializationCompleted;
+		IAPXT.InitializationFailed += OnInitializationFailed;
+		IAPXT.TransactionCompleted += OnTransactionCompleted;
+		IAPXT.TransactionFailed += OnTransactionFailed;
+		IAPXT.RestorationCompleted += OnRestorationCompleted;
+		IAPXT.RestorationFailed += OnRestorationFailed;
+		RegisterItems();
 	}
 	
 	void OnDestroy()
 	{
+		IAPXT.InitializationCompleted -= OnInitializationCompleted;
+		IAPXT.InitializationFailed -= OnInitializationFailed;
+		IAPXT.TransactionCompleted -= OnTransactionCompleted;
+		IAPXT.TransactionFailed -= OnTransactionFailed;
+		IAPXT.RestorationCompleted -= OnRestorationCompleted;
+		IAPXT.RestorationFailed -= OnRestorationFailed;
 	}
 	
 	public override void RegisterItems(bool force = false)
@@ -53,6 +66,8 @@ public class IAPiOS : IAPItem
 		{
 			
 		}
+		if ( !m_itemsRegistered && IAPManager.Instance.GetCurrentStore() == m_store )
+			IAPXT.Init( IAPManager.Instance.GetBundleIDs( m_store).ToArray());
 	}
 
 	/// <summary>
@@ -102,6 +117,7 @@ public class IAPiOS : IAPItem
 	
 	public override void PurchaseItem( string name)
 	{
+		IAPXT.Buy( name);
 	}
 	
 	public override bool HasPurchasedItem( string name )
@@ -112,6 +128,7 @@ public class IAPiOS : IAPItem
 	
 	public override void RestorePurchases()
 	{
+		IAPXT.RestoreCompletedTransactions();
 	}
 	
 

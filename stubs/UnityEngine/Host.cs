@@ -1,8 +1,9 @@
 // The engine stand-in's frame loop and the host's handle on it (not a Unity API): the scene table,
 // the MonoBehaviour lifecycle sent by reflection (Awake, OnEnable, Start, Update, LateUpdate, OnGUI,
 // OnDisable, OnDestroy, OnApplicationPause, OnLevelWasLoaded), Invoke by name, coroutines, destruction at
-// the end of the frame, level loading, input set by the host, and what the run records (log, URLs
-// opened, scenes loaded, sounds played). The player and the tests drive the game through this class.
+// the end of the frame, level loading, input set by the host, SDK callbacks run later (Later), and what
+// the run records (log, URLs opened, scenes loaded, sounds played, native alerts). The player and the
+// tests drive the game through this class.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -46,6 +47,7 @@ namespace UnityEngine
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<KeyValuePair<Object, double>> destroyQueue = new List<KeyValuePair<Object, double>>();
 		static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
+		static readonly List<KeyValuePair<double, Action>> later = new List<KeyValuePair<double, Action>>();
 		static List<MonoBehaviour> deferred;
 		static string pendingLevel;
 
@@ -62,6 +64,9 @@ namespace UnityEngine
 
 		public static string[] SceneNames { get { return scenes.Select(s => s.Key).ToArray(); } }
 
+		/// <summary>Raised by Reset: the SDK stand-ins drop their static state (subscribers, caches, test settings).</summary>
+		public static event Action Resetting;
+
 		/// <summary>Adds a scene the game can load by name; its builder creates the scene's objects.</summary>
 		public static void RegisterScene(string name, Action build)
 		{
@@ -77,6 +82,7 @@ namespace UnityEngine
 			invokes.Clear();
 			coroutines.Clear();
 			destroyQueue.Clear();
+			later.Clear();
 			deferred = null;
 			pendingLevel = null;
 			Log.Clear(); Urls.Clear(); ScenesLoaded.Clear(); Sounds.Clear(); Errors.Clear(); Alerts.Clear();
@@ -93,6 +99,8 @@ namespace UnityEngine
 			GUI.pendingClick = GUI.pendingText = null;
 			Application.loadedLevel = -1;
 			Application.loadedLevelName = null;
+			AndroidJavaClass.Reset();
+			if (Resetting != null) Resetting();
 		}
 
 		public static void SetScreen(int width, int height, float dpi)
@@ -244,6 +252,7 @@ namespace UnityEngine
 			foreach (MonoBehaviour b in Live())
 				if (Runs(b) && b.started) Call(b, "Update");
 			RunInvokes();
+			RunLater();
 			RunCoroutines();
 			foreach (MonoBehaviour b in Live())
 				if (Runs(b) && b.started) Call(b, "LateUpdate");
@@ -300,6 +309,22 @@ namespace UnityEngine
 				if (!Call(i.target, i.method)) AddLog("error", "Trying to Invoke method: " + i.target.GetType().Name + "." + i.method + " couldn't be called.");
 			}
 			invokes.RemoveAll(i => !i.target);
+		}
+
+		/// <summary>Runs an action in the frame when the clock has moved on by the given seconds (at least the next frame), as an SDK calls back later.</summary>
+		public static void Later(float seconds, Action action)
+		{
+			later.Add(new KeyValuePair<double, Action>(Time.now + Math.Max(seconds, 1e-4), action));
+		}
+
+		static void RunLater()
+		{
+			foreach (KeyValuePair<double, Action> p in later.Where(p => p.Key <= Time.now + 1e-6).ToList())
+			{
+				later.Remove(p);
+				try { p.Value(); }
+				catch (Exception e) { Fault(e); }
+			}
 		}
 
 		internal static Coroutine StartCoroutine(MonoBehaviour b, IEnumerator routine)

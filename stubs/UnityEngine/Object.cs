@@ -121,7 +121,8 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value)
 		{
 			foreach (Component c in components.ToList())
-				if (c is MonoBehaviour) Host.Call((MonoBehaviour)c, methodName, value == null ? null : new object[] { value });
+				// As the engine does, a receiver without a parameter is called without the value.
+				if (c is MonoBehaviour && (value == null || !Host.Call((MonoBehaviour)c, methodName, value))) Host.Call((MonoBehaviour)c, methodName);
 		}
 
 		public bool CompareTag(string t) { return tag == t; }

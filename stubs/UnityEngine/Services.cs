@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's services: the simulated clock (Time), the screen, input set by the host,
 // Debug logging into Host.Log, Application (LoadLevel through the host's scene table, OpenURL and Quit
-// recorded) and PlayerPrefs kept in memory and saved to a file under Application.persistentDataPath.
+// recorded), PlayerPrefs kept in memory and saved to a file under Application.persistentDataPath, and
+// iOS local notifications (NotificationServices), of which the game schedules none.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -193,5 +194,12 @@ namespace UnityEngine
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
 		public static void DeleteAll() { Values.Clear(); Save(); }
+	}
+
+	/// <summary>iOS local notifications. The game schedules none, so cancelling and clearing find none.</summary>
+	public static class NotificationServices
+	{
+		public static void CancelAllLocalNotifications() { }
+		public static void ClearLocalNotifications() { }
 	}
 }

@@ -1,0 +1,189 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Player;
+using UnityEngine;
+using U3DXT.iOS.Native.UIKit;
+using Xunit;
+
+/// <summary>The store, the ad networks and the native alerts, through GameManager and the ad test screen.</summary>
+public class StoreTests : GameTest
+{
+	/// <summary>Answers the alerts GameManager opens; on Android the answer comes back by this object's name.</summary>
+	public class AlertListener : MonoBehaviour
+	{
+		public readonly List<string> heard = new List<string>();
+		public void Yes() { heard.Add("yes"); }
+		public void No() { heard.Add("no"); }
+		public void Closed() { heard.Add("closed"); }
+	}
+
+	// The store of the build: the test's own call makes the next purchase of a bundle paid, or cancelled.
+	static void Pay(string bundle, string price)
+	{
+#if UNITY_ANDROID
+		OnePF.OpenIAB.TestPay(Scenes.BundleID(bundle), 1.99f, "USD", price);
+#else
+		U3DXT.iOS.IAP.IAPXT.TestPay(Scenes.BundleID(bundle), 1.99, "en_US@currency=USD", price);
+#endif
+	}
+
+	static void CancelNext()
+	{
+#if UNITY_ANDROID
+		OnePF.OpenIAB.TestCancelNext();
+#else
+		U3DXT.iOS.IAP.IAPXT.TestCancelNext();
+#endif
+	}
+
+	List<int> Buy(string bundle)
+	{
+		List<int> results = new List<int>();
+		GameManager.Instance.PurchaseBundle(bundle, results.Add);
+		Assert.True(GameManager.Instance.isPerformingPurchase);
+		Run("wait 0.5");
+		Assert.False(GameManager.Instance.isPerformingPurchase);
+		return results;
+	}
+
+	bool Logged(string line) { return Host.Log.Contains("log: " + line); }
+
+	[Fact]
+	public void FakeAdvertUIShowsAnInterstitialAndPlaysVideosThroughTheSDKEvents()
+	{
+		StartScene("FakeAdvertUI");
+		Run("wait 1");
+		Run("gui Is Connected?");
+		Run("gui Has Cached Interstitial?");
+		Assert.True(Logged("Is Connected?True") && Logged("Has Cached Interstitial?True"));
+
+		Run("gui Show Interstitial");
+		Run("wait 0.1");
+		Assert.True(ChartboostSDK.Chartboost.isImpressionVisible());
+		Run("wait 2.5");
+		Assert.False(ChartboostSDK.Chartboost.isImpressionVisible());
+		Assert.True(AdManager.Instance.IsInterstitialAvailable());
+
+		Run("gui Play Video");
+		Run("wait 3.5");
+		Assert.True(Logged("ChartboostAdManager::HasCompletedVideo True"));
+		Run("gui Force Tapjoy Play Video");
+		Run("wait 3.5");
+		Assert.True(Logged("TapJoyAdManager::HasCompletedVideo True"));
+		Assert.True(AdManager.Instance.IsVideoAvailable());
+	}
+
+	[Fact]
+	public void APurchaseFailsUnpaidAndCreditsNothing()
+	{
+		StartScene("FakeAdvertUI");
+		Run("wait 1");
+		Assert.Equal(new[] { -1 }, Buy("Bowl"));
+		Assert.Equal(0, PlayerProfile.premiumCurrency);
+		Assert.False(GameManager.Instance.HasPurchasedItem("Bowl"));
+	}
+
+	[Fact]
+	public void ARestoreFindsNothing()
+	{
+		StartScene("FakeAdvertUI");
+		Run("wait 1");
+		List<string> heard = new List<string>();
+		GameManager.Instance.RestorePurchases(() => heard.Add("restored"), e => heard.Add("failed: " + e));
+		Run("wait 0.5");
+		Assert.Equal(new[] { "restored" }, heard);
+		Assert.False(GameManager.Instance.HasPurchasedItem("Sidekick Spike") || GameManager.Instance.HasPurchasedItem("Dr. Woodstock"));
+	}
+
+	[Fact]
+	public void AnAlertsButtonsReachTheirCallbacks()
+	{
+		AlertListener listener = null;
+		StartScene(() =>
+		{
+			Scenes.Managers();
+			listener = new GameObject("AlertListener").AddComponent<AlertListener>();
+		});
+		GameManager.Instance.ShowYesNoPopup("Log out", "Sure?", listener.Yes, listener.No);
+		Host.Alert alert = Host.Alerts.Single();
+		Assert.Equal(new[] { "No", "Yes" }, alert.buttons.OrderBy(b => b));
+		Run("answer " + Array.IndexOf(alert.buttons, "Yes"));
+		GameManager.Instance.ShowYesNoPopup("", "Rate?", "Rate now", "Later", listener.Yes);
+		Run("answer " + Array.IndexOf(Host.Alerts.Single().buttons, "Later"));
+		GameManager.Instance.ShowAlertView("Purchase failed", "Unable to connect to the store.", listener.Closed);
+		Assert.Equal(new[] { "OK" }, Host.Alerts.Single().buttons);
+		Run("answer 0");
+		Assert.Empty(Host.Alerts);
+		Assert.Equal(new[] { "yes", "closed" }, listener.heard);
+	}
+
+	[Fact]
+	public void RatingsAlertYesOpensTheReviewPageAndLaterMovesTheNextPrompt()
+	{
+		StartScene(() => Scenes.Managers());
+		new UIAlertView("Rate us", "Enjoying the game?", new RatingsPopupDelegate(), "No thanks", "Yes").Show();
+		Run("answer 1");
+		Assert.StartsWith("itms-apps://itunes.apple.com/", Host.Urls.Single());
+		Assert.Equal(32, PlayerProfile.ratingsNextLevel);
+		Assert.Equal(1, PlayerPrefs.GetInt("ratingsHasRated"));
+
+		new UIAlertView("Rate us", "Enjoying the game?", new RatingsPopupDelegate(), "No thanks", "Yes").Show();
+		Run("answer 0");
+		Assert.Equal(57, PlayerPrefs.GetInt("ratingsNextLevel"));
+		Assert.Single(Host.Urls);
+	}
+
+	[Fact]
+	public void PurchaseBundleAnswersCancelledCurrencyOrItemAndCreditsWhatWasPaid()
+	{
+		StartScene("FakeAdvertUI");
+		Run("wait 1");
+		CancelNext();
+		Assert.Equal(new[] { 0 }, Buy("Basket"));
+
+		Pay("Basket", "$4.99");
+		Assert.Equal(new[] { 350 }, Buy("Basket"));
+		Assert.Equal(350, PlayerPrefs.GetInt("premiumCurrency"));
+		Assert.Equal(new[] { -1 }, Buy("Basket"));
+
+		Pay("Sidekick Spike", "$1.99");
+		Assert.Equal(new[] { -10 }, Buy("Sidekick Spike"));
+		Assert.Equal(1, PlayerPrefs.GetInt("itemSpike"));
+		Assert.Equal(8, PlayerProfile.MAX_LIVES);
+		Assert.Equal(350, PlayerProfile.premiumCurrency);
+	}
+
+	[Fact]
+	public void ABundlePriceComesFromTheStoreAndAnUnknownBundleHasNone()
+	{
+		Pay("Bowl", "$1.99");
+		StartScene("FakeAdvertUI");
+		Run("wait 1");
+		Assert.Equal("$1.99", GameManager.Instance.GetBundlePrice("Bowl"));
+		Assert.Equal("...", GameManager.Instance.GetBundlePrice("Bag"));
+		Assert.Equal("Bundle/Store not found", GameManager.Instance.GetBundlePrice("Crate"));
+	}
+
+	[Fact]
+	public void AVideoNotCachedOrClosedEarlyReportsFalse()
+	{
+		StartScene("FakeAdvertUI");
+		List<bool> results = new List<bool>();
+		Assert.False(GameManager.Instance.IsVideoAvailable());
+		GameManager.Instance.PlayVideo(results.Add);
+		Assert.Equal(new[] { false }, results);
+
+		Run("wait 1");
+		ChartboostSDK.Chartboost.TestCloseNextVideoEarly();
+		GameManager.Instance.PlayVideo(results.Add);
+		Run("wait 3");
+		// With Chartboost's video used up, the next one plays on Tapjoy.
+		TapjoyPlugin.TestCloseNextVideoEarly();
+		ChartboostAdManager.Instance.ShowRewardedVideo();
+		GameManager.Instance.PlayVideo(results.Add);
+		Run("wait 3.5");
+		Assert.Equal(new[] { false, false, false }, results);
+		Assert.True(Logged("ChartboostAdManager::HasCompletedVideo True"));
+	}
+}
