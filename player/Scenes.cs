@@ -21,6 +21,7 @@ namespace Player
 			Host.RegisterScene("IntroAnimation", () => { });
 			Host.RegisterScene("LandingScene", () => { });
 			Host.RegisterScene("MemoryCleaningScene", () => new GameObject("MemoryCleaner", typeof(MemoryCleaner)));
+			Host.RegisterScene("BasicScene", BasicScene);
 			Host.RegisterScene("FakeSoundUI", () =>
 			{
 				Managers();
@@ -49,6 +50,113 @@ namespace Player
 				GameObject channel = new GameObject("channel" + i, typeof(AudioSource), typeof(SoundChannel));
 				channel.transform.parent = g.transform;
 			}
+		}
+
+		/// <summary>
+		/// The level scene: the managers, the camera, the board (Match3, built at Start from the level the
+		/// map chose) with its prefabs under an inactive holder, the level's state machine with its
+		/// ingredient goals, and the row and column guides.
+		/// </summary>
+		public static void BasicScene()
+		{
+			Managers();
+			GameObject cam = new GameObject("Main Camera", typeof(Camera), typeof(ScreenOrientation));
+			cam.tag = "MainCamera";
+			cam.transform.position = new Vector3(0, 0, -10);
+
+			LevelStateMachine level = new GameObject("LevelStateMachine").AddComponent<LevelStateMachine>();
+			for (int i = 0; i < 3; i++)
+			{
+				level.ingredientGoals[i] = Under(level.gameObject, "ingredientGoals " + i).transform;
+				level.ingredientGoals[i].position = new Vector3(-0.2f + 0.2f * i, 0.75f, 0);
+			}
+
+			Match3 m3 = new GameObject("Match3").AddComponent<Match3>();
+			m3.level = level;
+			GameObject prefabs = Under(m3.gameObject, "prefabs");
+			prefabs.SetActive(false);
+			m3.trailFX = Under(prefabs, "trailFX", typeof(PolyTrailMoveTo));
+			m3.cookieFX = Under(prefabs, "cookieFX", typeof(ParticleSystem));
+			m3.cookieFX2 = Under(prefabs, "cookieFX2", typeof(ParticleSystem));
+			m3.cookieFX3 = Under(prefabs, "cookieFX3", typeof(ParticleSystem));
+			m3.eggFX = Under(prefabs, "eggFX", typeof(ParticleSystem));
+			m3.iceFX = Under(prefabs, "iceFX", typeof(ParticleSystem));
+			Under(m3.iceFX, "shards", typeof(AutoDestruct)).GetComponent<AutoDestruct>().enabled = false;
+			m3.candyDestroyer = Under(prefabs, "candyDestroyer", typeof(ShrinkAndDestroy), typeof(TranslateCandy));
+			m3.candyDestroyer.GetComponent<ShrinkAndDestroy>().candyBlast = Under(prefabs, "candyBlast", typeof(ParticleSystem), typeof(AutoDestruct));
+			m3.floatingScore = Under(prefabs, "floatingScore", typeof(TextMesh), typeof(Renderer), typeof(FloatingScore));
+
+			string[] colours = Enum.GetNames(typeof(Match3.CandyType));
+			m3.candyModels = new GameObject[colours.Length - 1];
+			for (int i = 0; i < m3.candyModels.Length; i++) m3.candyModels[i] = BlankModel(prefabs, "candyModels " + colours[i + 1], 0.05f);
+			m3.modifierModels = new GameObject[Enum.GetValues(typeof(Match3.CandyModifier)).Length];
+			foreach (Match3.CandyModifier m in Enum.GetValues(typeof(Match3.CandyModifier)))
+				if (m != Match3.CandyModifier.None && m != Match3.CandyModifier.EmptyCell && m != Match3.CandyModifier.Normal)
+					m3.modifierModels[(int)m] = BlankModel(prefabs, "modifierModels " + m, 0.05f);
+			Under(m3.modifierModels[(int)Match3.CandyModifier.Locked], "ice", typeof(IceVibrate)).GetComponent<IceVibrate>().enabled = false;
+			GameObject bomb = m3.modifierModels[(int)Match3.CandyModifier.BoardBombTriggered];
+			bomb.AddComponent<ParticleSystem>();
+			bomb.AddComponent<BurstFX>();
+			GameObject gobstopper = m3.modifierModels[(int)Match3.CandyModifier.Gobstopper];
+			gobstopper.AddComponent<VertexColour>().vertices = new[] { 0, 1, 2, 3 };
+			gobstopper.AddComponent<GobstopperAnimation>();
+			GameObject cookie = m3.modifierModels[(int)Match3.CandyModifier.FortuneCookie];
+			cookie.AddComponent<FortuneCookieGlowAnimation>();
+			cookie.AddComponent<RotateCandy>().enabled = false;
+			GameObject box = m3.modifierModels[(int)Match3.CandyModifier.CostumeContainer];
+			box.AddComponent<GiftBoxAnimation>().enabled = false;
+			box.GetComponent<GiftBoxAnimation>().lid = Under(box, "lid").transform;
+			m3.modifierModels[(int)Match3.CandyModifier.Ingredient].AddComponent<PolyTrailMoveTo>();
+
+			m3.maskModels = new GameObject[Enum.GetValues(typeof(Match3.MaskType)).Length];
+			for (Match3.MaskType t = Match3.MaskType.Normal; t <= Match3.MaskType.IceJelly2; t++)
+				m3.maskModels[(int)t] = BlankModel(prefabs, "maskModels " + t, 0.055f);
+			m3.iceModel = BlankModel(prefabs, "iceModel", 0.055f);
+			m3.iceModel.AddComponent<IceStaggerAppear>();
+			m3.iceModel.AddComponent<IceVibrate>().enabled = false;
+
+			RowColumnAssistant guides = new GameObject("RowColumnAssistant").AddComponent<RowColumnAssistant>();
+			guides.mainState = m3;
+			float cell = m3.cellSize;
+			GameObject columns = Under(guides.gameObject, "columns"), rows = Under(guides.gameObject, "rows");
+			guides.col1 = GuideStrip(columns, "col1", 0, 0, cell / 2, 4.5f * cell);
+			guides.col2 = GuideStrip(columns, "col2", cell, 0, cell / 2, 4.5f * cell);
+			guides.col3 = GuideStrip(columns, "col3", -cell, 0, cell / 2, 4.5f * cell);
+			guides.row1 = GuideStrip(rows, "row1", 0, 0, 4.5f * cell, cell / 2);
+			guides.row2 = GuideStrip(rows, "row2", 0, -cell, 4.5f * cell, cell / 2);
+			guides.row3 = GuideStrip(rows, "row3", 0, cell, 4.5f * cell, cell / 2);
+		}
+
+		static GameObject Under(GameObject parent, string name, params Type[] components)
+		{
+			GameObject g = new GameObject(name, components);
+			g.transform.parent = parent.transform;
+			return g;
+		}
+
+		/// <summary>A blank rectangle model (mesh and renderer) of this half-size (half-width, and half-height when it differs).</summary>
+		static GameObject BlankModel(GameObject parent, string name, float half, float halfHeight = 0)
+		{
+			float w = half, h = halfHeight > 0 ? halfHeight : half;
+			GameObject g = Under(parent, name, typeof(MeshFilter), typeof(Renderer));
+			g.GetComponent<MeshFilter>().sharedMesh = new Mesh
+			{
+				vertices = new[] { new Vector3(-w, h, 0), new Vector3(w, h, 0), new Vector3(-w, -h, 0), new Vector3(w, -h, 0) },
+				uv = new Vector2[4],
+				triangles = new[] { 0, 1, 2, 3, 2, 1 }
+			};
+			return g;
+		}
+
+		/// <summary>A guide strip: a rectangle tinted white, see-through, over all its corners.</summary>
+		static VertexColour GuideStrip(GameObject parent, string name, float x, float y, float halfWidth, float halfHeight)
+		{
+			GameObject g = BlankModel(parent, name, halfWidth, halfHeight);
+			g.transform.localPosition = new Vector3(x, y, 0);
+			VertexColour strip = g.AddComponent<VertexColour>();
+			strip.vertices = new[] { 0, 1, 2, 3 };
+			strip.tint = new Color(1, 1, 1, 0.35f);
+			return strip;
 		}
 
 		/// <summary>The text an object shows, or null.</summary>

@@ -1,4 +1,4 @@
-using Match3;
+using static Match3;
 using UnityEngine;
 
 public class GobstopperAnimation : MonoBehaviour {
