@@ -11,8 +11,6 @@ public class ServerTests : GameTest
 {
 	public ServerTests()
 	{
-		Server.Connection.Reset();
-		SignInService.Reset();
 		StartScene("TestServer");
 	}
 

@@ -7,12 +7,6 @@ using Xunit;
 /// <summary>The social test screens, and GameManager's friends, help and high-score rules on the local server.</summary>
 public class SocialTests : GameTest
 {
-	public SocialTests()
-	{
-		Server.Connection.Reset();
-		SignInService.Reset();
-	}
-
 	static GameManager Game { get { return GameManager.Instance; } }
 
 	void Connect()

@@ -51,7 +51,9 @@ namespace ServerNamespace.Server
 		/// <summary>The app version the client sends; downloadable content is named after it ("1.0.0.n").</summary>
 		public string Version { get { return "1.0.0"; } }
 
-		/// <summary>Forgets every store and goes back to Production, as a server started afresh (the tests' reset).</summary>
+		public Connection() { UnityEngine.Host.Resetting += Reset; }
+
+		/// <summary>Forgets every store and goes back to Production, as a server started afresh (with each new run of the host).</summary>
 		public void Reset()
 		{
 			stores.Clear();

@@ -37,6 +37,8 @@ namespace SignIn
 	{
 		static readonly string AccountsFile = Path.Combine(AppContext.BaseDirectory, "SignIn", "accounts.txt");
 
+		static SignInService() { Host.Resetting += Reset; }
+
 		public static bool IsInitialized { get; private set; }
 		/// <summary>The logged-in user, or null.</summary>
 		public static Account User { get; private set; }
