@@ -9,7 +9,7 @@ namespace Player
 	/// The scene table: for each scene the game loads by name, and each test screen its files hold, a
 	/// builder that creates the objects the scene holds, the way the scene would.
 	/// </summary>
-	public static class Scenes
+	public static partial class Scenes
 	{
 		/// <summary>Every sound the game's files play through the FX sound manager.</summary>
 		public static readonly string[] FxSounds = { "pu_chili", "pu_choco_layour", "pu_cookie", "pu_ingredient_drop", "pu_snowflake" };
@@ -18,9 +18,10 @@ namespace Player
 		/// <summary>Every bundle the game buys or prices by name: the currency packs, then the two items (not consumable).</summary>
 		public static readonly string[] Bundles = { "Bite", "Bunch", "Bundle", "Bowl", "Bag", "Basket", "Box", "Barrel", "Sidekick Spike", "Dr. Woodstock" };
 
-		/// <summary>Registers the builders in the game's build order: the game treats level index 0 as its first scene, map, which goes first once it can be built.</summary>
+		/// <summary>Registers the builders in the game's build order: the game treats level index 0 as its first scene, map.</summary>
 		public static void Register()
 		{
+			Host.RegisterScene("map", Map);
 			// These two scenes hold none of the project's scripts.
 			Host.RegisterScene("IntroAnimation", () => { });
 			Host.RegisterScene("LandingScene", () => { });

@@ -114,8 +114,10 @@ namespace Player
 			foreach (GameObject g in Host.Objects().Where(o => o.activeInHierarchy))
 			{
 				string text = Scenes.TextOf(g);
-				if (text == null) continue;
+				if (string.IsNullOrWhiteSpace(text)) continue;
 				Vector3 p = cam != null ? cam.WorldToScreenPoint(g.transform.position) : g.transform.position;
+				// Text placed off the screen is not seen.
+				if (cam != null && (p.x < 0 || p.y < 0 || p.x > UnityEngine.Screen.width || p.y > UnityEngine.Screen.height)) continue;
 				sb.AppendFormat(CultureInfo.InvariantCulture, "text {0} \"{1}\" at ({2:0}, {3:0})\n", Host.PathOf(g.transform), text.Replace("\n", "\\n"), p.x, p.y);
 			}
 			foreach (GUI.Control c in GUI.Controls) sb.Append("gui ").Append(c).Append('\n');

@@ -15,7 +15,7 @@ public class BitmapText : MonoBehaviour
 	float builtSize;
 	float builtSpacing;
 	
-	void Start()
+	void OnEnable()
 	{
 		RebuildText(true);
 	}
@@ -30,7 +30,8 @@ public class BitmapText : MonoBehaviour
 	/// </summary>
 	public void RebuildText(bool force)
 	{
-		if(!force && text == builtText && characterSize == builtSize && lineSpacing == builtSpacing)
+		// Nothing is drawn while the object is inactive; it is drawn when it is enabled again.
+		if(!gameObject.activeInHierarchy || (!force && text == builtText && characterSize == builtSize && lineSpacing == builtSpacing))
 		{
 			return;
 		}

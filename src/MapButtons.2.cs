@@ -123,7 +123,7 @@ public partial class MapButtons : MonoBehaviour {
 		Screen.autorotateToPortraitUpsideDown = PlayerProfile.od && !isRotLocked;
 		Screen.autorotateToPortrait = PlayerProfile.ou && !isRotLocked;
         
-		GameManager.SetOrientation(ScreenOrientation.AutoRotation);
+		GameManager.SetOrientation(UnityEngine.ScreenOrientation.AutoRotation);
     }
     
 	/// <summary>

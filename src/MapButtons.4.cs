@@ -123,13 +123,13 @@ public partial class MapButtons : MonoBehaviour
 					int height = Screen.height;
 					switch (Screen.orientation)
 					{
-					case ScreenOrientation.Portrait:
-					case ScreenOrientation.PortraitUpsideDown:
+					case UnityEngine.ScreenOrientation.Portrait:
+					case UnityEngine.ScreenOrientation.PortraitUpsideDown:
 						width = Mathf.Min(Screen.width, Screen.height);
 						height = Mathf.Max(Screen.width, Screen.height);
 						break;
-					case ScreenOrientation.LandscapeLeft:
-					case ScreenOrientation.LandscapeRight:
+					case UnityEngine.ScreenOrientation.LandscapeLeft:
+					case UnityEngine.ScreenOrientation.LandscapeRight:
 						width = Mathf.Max(Screen.width, Screen.height);
 						height = Mathf.Min(Screen.width, Screen.height);
 						break;

@@ -325,7 +325,7 @@ public partial class MapButtons : MonoBehaviour {
 		Screen.autorotateToLandscapeRight = PlayerProfile.or && !orientationLock;
 		Screen.autorotateToPortraitUpsideDown = PlayerProfile.od && !orientationLock;
 		Screen.autorotateToPortrait = PlayerProfile.ou && !orientationLock;
-		GameManager.SetOrientation(ScreenOrientation.AutoRotation);
+		GameManager.SetOrientation(UnityEngine.ScreenOrientation.AutoRotation);
 		Debug.Log("On Video Finished");
 		// Only a completed video counts toward the totals and starts a search. A failure returns
 		// to WatchVideos without counting.

@@ -668,7 +668,7 @@ public partial class MapButtons : MonoBehaviour
     /// flag both ways. With a delay, the first pass only switches pulses on. The last block then
     /// turns off the pulse for every unselected booster.
     /// </summary>
-    void SetupBoosters(float delay)
+    void SetupBoosters(float delay = 0f)
     {
         if (isPreGame2)
         {

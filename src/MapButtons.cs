@@ -557,7 +557,7 @@ public partial class MapButtons : MonoBehaviour
         Screen.autorotateToLandscapeRight = PlayerProfile.@or && !rotationLocked;
         Screen.autorotateToPortraitUpsideDown = PlayerProfile.od && !rotationLocked;
         Screen.autorotateToPortrait = PlayerProfile.ou && !rotationLocked;
-        GameManager.SetOrientation(ScreenOrientation.AutoRotation);
+        GameManager.SetOrientation(UnityEngine.ScreenOrientation.AutoRotation);
         Debug.Log("On Video Finished");
     }
 

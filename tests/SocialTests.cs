@@ -65,6 +65,8 @@ public class SocialTests : GameTest
 	{
 		StartScene("FakeLevelFriendsUI");
 		Connect();
+		// The screen shows the level before the one last chosen (a static other runs may have set).
+		LevelStateMachine.levelIndex = 1;
 		Run("load FakeLevelFriendsUI");
 		string page1 = Run("wait 0.05");
 		Assert.Contains("gui textarea \"1 / 2\"", page1);
