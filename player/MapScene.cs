@@ -215,6 +215,9 @@ namespace Player
 				label.position = ((Renderer)button.GetValue(buttons)).transform.position + new Vector3(0, 0, -0.01f);
 				Place(label);
 			}
+			// The About and legal panels draw their scrolling text.
+			buttons.info.AddComponent<AboutTextBox>();
+			buttons.legal.AddComponent<SimpleTextBox>();
 			buttons.map.SetActive(false);
 			buttons.levelList.levelList = (TextAsset)Resources.Load("levels");
 			buttons.music.clip = new AudioClip { name = "music" };

@@ -66,10 +66,14 @@ namespace Player
 				case "pause": Host.Pause(true); Host.Frame(); break;
 				case "resume": Host.Pause(false); Host.Frame(); break;
 				case "load": Application.LoadLevel(arg); Host.Frame(); break;
-				case "screen": break;
+				case "screen":
+					// "screen W H" turns or resizes the screen (the game sees it from its next frame).
+					float[] size = arg.Length > 0 ? arg.Split(' ').Select(Number).ToArray() : null;
+					if (size != null && size.Length == 2) { Host.SetScreen((int)size[0], (int)size[1], UnityEngine.Screen.dpi); Host.Frame(); }
+					break;
 				case "prefs": return string.Join("\n", PlayerPrefs.All().Select(p => p.Key + " = " + Convert.ToString(p.Value, CultureInfo.InvariantCulture))) + "\n";
 				case "quit": Quit = true; return "";
-				default: return "unknown command: " + words[0] + " (wait, click, press, release, drag, key, gui, type, answer, pause, resume, load, screen, prefs, quit)\n";
+				default: return "unknown command: " + words[0] + " (wait, click, press, release, drag, key, gui, type, answer, pause, resume, load, screen [W H], prefs, quit)\n";
 			}
 			if (Host.QuitRequested) Quit = true;
 			return (note == null ? "" : note + "\n") + Screen();
