@@ -215,8 +215,9 @@ namespace Player
 				label.position = ((Renderer)button.GetValue(buttons)).transform.position + new Vector3(0, 0, -0.01f);
 				Place(label);
 			}
-			// The About and legal panels draw their scrolling text.
-			buttons.info.AddComponent<AboutTextBox>();
+			// The About and legal panels draw their scrolling text; the About box draws its sixteen images (blank textures).
+			AboutTextBox about = buttons.info.AddComponent<AboutTextBox>();
+			for (int i = 1; i <= 16; i++) typeof(AboutTextBox).GetField("img" + i).SetValue(about, new Texture2D(32, 32) { name = "img" + i });
 			buttons.legal.AddComponent<SimpleTextBox>();
 			buttons.map.SetActive(false);
 			buttons.levelList.levelList = (TextAsset)Resources.Load("levels");

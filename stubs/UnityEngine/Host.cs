@@ -69,11 +69,13 @@ namespace UnityEngine
 		/// <summary>Raised by Reset: the SDK stand-ins drop their static state (subscribers, caches, test settings).</summary>
 		public static event Action Resetting;
 
-		/// <summary>Adds a scene the game can load by name; its builder creates the scene's objects.</summary>
+		/// <summary>Adds a scene the game can load by name; its builder creates the scene's objects. A scene registered again keeps its build index.</summary>
 		public static void RegisterScene(string name, Action build)
 		{
-			scenes.RemoveAll(s => s.Key == name);
-			scenes.Add(new KeyValuePair<string, Action>(name, build));
+			int index = scenes.FindIndex(s => s.Key == name);
+			KeyValuePair<string, Action> scene = new KeyValuePair<string, Action>(name, build);
+			if (index < 0) scenes.Add(scene);
+			else scenes[index] = scene;
 		}
 
 		/// <summary>Adds a prefab Resources.Load returns by this name; its builder creates the prefab's objects, kept out of the scene.</summary>
