@@ -69,7 +69,10 @@ namespace Player
 			map.textures = map.mapGroups.Select(g => (Texture)Resources.Load("MapGroup_" + g)).ToArray();
 			map.packedImages = map.mapGroups.Select(g =>
 			{
-				PackedImage image = Child(root, "packedImage" + g).AddComponent<PackedImage>();
+				GameObject holder = Child(root, "packedImage" + g);
+				// Tagged, as the characters find the map's packed images by tag and name.
+				holder.tag = "PackedImage";
+				PackedImage image = holder.AddComponent<PackedImage>();
 				image.table = (TextAsset)Resources.Load("PackedImage_" + g);
 				return image;
 			}).ToArray();
@@ -219,8 +222,12 @@ namespace Player
 			buttons.info.AddComponent<AboutTextBox>();
 			buttons.legal.AddComponent<SimpleTextBox>();
 			buttons.map.SetActive(false);
+			// The bubbles wait hidden like the popups; the second speech bubble holds its own text.
+			foreach (GameObject bubble in new[] { buttons.thoughtBubble, buttons.thoughtBubble2, buttons.speechBubble2 }) bubble.SetActive(false);
+			buttons.speechBubble_Text2.transform.parent = buttons.speechBubble2.transform;
 			buttons.levelList.levelList = (TextAsset)Resources.Load("levels");
 			buttons.music.clip = new AudioClip { name = "music" };
+			buttons.music.loop = true;
 		}
 
 		static int ChildCount(string name, int otherwise)
@@ -251,6 +258,8 @@ namespace Player
 			bool button = type == typeof(Renderer) || type == typeof(MeshFilter) || type == typeof(ScoreBarBackground) || type == typeof(VertexColorFade);
 			if (button) g = Quad(name, type == typeof(Renderer) ? 0.04f : 0.1f);
 			else g = new GameObject(name);
+			// A bar crops its texture with its fill, so its quad is mapped.
+			if (type == typeof(ScoreBarBackground)) g.GetComponent<MeshFilter>().sharedMesh.uv = new[] { new Vector2(0, 1), new Vector2(1, 1), new Vector2(0, 0), new Vector2(1, 0) };
 			g.transform.parent = parent.transform;
 			g.transform.localPosition = Cell(cell);
 			if (parent != popup)
@@ -286,7 +295,14 @@ namespace Player
 			int children = ChildCount(name, 0);
 			for (int i = 0; i < children; i++)
 			{
-				if (name.StartsWith("allFound_animations")) { Animated("character", g.transform, "Character_2", shared.atlas); continue; }
+				// The all-found character loads the next page's clip by name: it keeps no clip data of its own.
+				if (name.StartsWith("allFound_animations"))
+				{
+					AnimationManager character = Animated("character", g.transform, "Character_2", shared.atlas);
+					character.textAsset = null;
+					character.clearDataAfterLoading = true;
+					continue;
+				}
 				// A clue image: shown, hidden and popped in by the code; its child 0 holds the clue's mesh.
 				GameObject clue = Quad(name + "_" + i, 0.04f);
 				clue.transform.parent = g.transform;

@@ -224,7 +224,9 @@ namespace Player
 			SoundManager manager = (SoundManager)g.AddComponent(type);
 			foreach (string sound in sounds)
 				manager.m_audioClips.Add(new SoundItem { soundName = sound, soundFile = new AudioClip { name = sound } });
-			for (int i = 0; i < 4; i++)
+			// The interface sounds overlap more: a button's down and action sounds (the action twice on
+			// the map's buttons) with the sounds it starts, three at once when all the clues are found.
+			for (int i = 0; i < (type == typeof(UISoundManager) ? 8 : 4); i++)
 			{
 				GameObject channel = new GameObject("channel" + i, typeof(AudioSource), typeof(SoundChannel));
 				channel.transform.parent = g.transform;
