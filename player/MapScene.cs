@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 namespace Player
@@ -53,7 +54,7 @@ namespace Player
 		static StreamingMap StreamingMap(MapAssets shared)
 		{
 			// The page slots come first in the scene, so that their quad tables are set up before the map starts.
-			Vector3[] places = { new Vector3(0, 0, -2), Vector3.zero, new Vector3(0, 0.25f, 1), new Vector3(0, 0.45f, 2) };
+			Vector3[] places = { new Vector3(3, 0, -2), Vector3.zero, new Vector3(2, 0.25f, 1), new Vector3(2, 0.45f, 2) };
 			MapData[] pages = Enumerable.Range(0, 4).Select(i => Page(new GameObject("map" + i), shared)).ToArray();
 			GameObject root = new GameObject("StreamingMap");
 			for (int i = 0; i < 4; i++)
@@ -74,7 +75,8 @@ namespace Player
 				return image;
 			}).ToArray();
 			map.parallax = Child(root, "parallax").transform;
-			// The current page (slot 1) fills the screen; the previous one waits in front, the next two behind.
+			// The current page (slot 1) fills the screen; the previous one waits in front, the next two behind, all three off to the side
+			// (the game mirrors the side, x to 1 - x, on every other page).
 			map.dummies = places.Select((p, i) => { Transform t = Child(root, "dummy" + i).transform; t.localPosition = p; return t; }).ToArray();
 			map.snoopy = Animated("snoopy", root.transform, "Snoopy_Idle", shared.atlas);
 			map.spike = Animated("spike", root.transform, "Spike_Idle", shared.atlas);
@@ -105,22 +107,26 @@ namespace Player
 			Child(page.pathObj.gameObject, "path");
 			page.starsObj = Child(slot, "starsObj").transform;
 			page.facesObj = Child(slot, "facesObj").transform;
+			// The labels, markers and holders lie flat as the game's images do (x and z, y the depth), turned to
+			// face the camera: a character placed half a unit along a marker's y stands in front of it.
 			for (int i = 0; i < 15; i++)
 			{
-				GameObject number = Quad("number" + (i + 1), 0.04f);
+				GameObject number = Flat(Quad("number" + (i + 1), 0.04f));
 				number.transform.parent = page.numberObj;
 				number.transform.localPosition = LevelPosition(i);
 				UIText text = number.AddComponent<UIText>();
 				text.packedImage = shared.glyphs;
 				text.meshSeed = Resources.Load("MapMeshSeed");
 				number.AddComponent<ScreenScale>();
-				GameObject red = Quad("red" + (i + 1), 0.045f);
+				GameObject red = Flat(Quad("red" + (i + 1), 0.045f));
 				red.transform.parent = page.redObj;
 				red.transform.localPosition = LevelPosition(i);
 				red.AddComponent<ScreenScale>();
+				// As the page stands before the map marks it up: every level numbered, no current-level marker.
+				red.renderer.enabled = false;
 				foreach (Transform holder in new[] { page.starsObj, page.facesObj })
 				{
-					GameObject h = Quad(holder.name.Replace("Obj", "") + (i + 1), 0.01f);
+					GameObject h = Flat(Quad(holder.name.Replace("Obj", "") + (i + 1), 0.01f));
 					h.transform.parent = holder;
 					h.transform.localPosition = LevelPosition(i);
 					h.AddComponent<ScreenScale>();
@@ -132,6 +138,16 @@ namespace Player
 			foreach (GameObject prefab in new[] { star, frame }) prefab.transform.parent = shared.holder.transform;
 			page.starPrefabs = new UnityEngine.Object[] { star, star, star, frame };
 			return page;
+		}
+
+		/// <summary>Lays a quad in its x-z plane and turns it a quarter about x, so that it still faces the camera.</summary>
+		static GameObject Flat(GameObject quad)
+		{
+			Mesh mesh = quad.GetComponent<MeshFilter>().sharedMesh;
+			mesh.vertices = mesh.vertices.Select(v => new Vector3(v.x, 0, -v.y)).ToArray();
+			mesh.RecalculateBounds();
+			quad.transform.localRotation = Quaternion.Euler(90, 0, 0);
+			return quad;
 		}
 
 		// ---- MapButtons' inspector references ----
@@ -164,6 +180,9 @@ namespace Player
 		/// <summary>Labels the code wraps (AutoWrap) or places (UIElement).</summary>
 		static readonly string[] Wrapped = { "default_NextLifeText", "watchVideos_Title", "mapBlocker_Title", "mapBlocker2_Title", "buySpecial_Title", "buySpecial_DescRed", "buyLives_Title", "buyLives2_Title" };
 		static readonly string[] Placed = { "default_PremiumCurrencyText", "settings_Sound", "settings_Music", "buyBooster_Title" };
+
+		/// <summary>The parts of a high-score row (its row shows and hides them as a whole); the faces are quads the face atlas maps.</summary>
+		const string RowPart = @"^preGame2_(Face|PlayerFace|Rank|FriendText)(\d)$", RowFace = @"^preGame2_(Player)?Face\d$";
 
 		static void FillInspector(MapButtons buttons, MapAssets shared)
 		{
@@ -215,6 +234,13 @@ namespace Player
 				label.position = ((Renderer)button.GetValue(buttons)).transform.position + new Vector3(0, 0, -0.01f);
 				Place(label);
 			}
+			// A high-score row ("preGame2_Friend2") holds its parts ("preGame2_Rank2"), where they lie.
+			foreach (FieldInfo f in fields.Where(f => Regex.IsMatch(f.Name, RowPart)))
+			{
+				object part = f.GetValue(buttons);
+				Transform row = ((GameObject)typeof(MapButtons).GetField("preGame2_Friend" + Regex.Match(f.Name, RowPart).Groups[2].Value).GetValue(buttons)).transform;
+				(part is GameObject ? ((GameObject)part).transform : ((Component)part).transform).parent = row;
+			}
 			// The About and legal panels draw their scrolling text.
 			buttons.info.AddComponent<AboutTextBox>();
 			buttons.legal.AddComponent<SimpleTextBox>();
@@ -248,7 +274,7 @@ namespace Player
 			cells[popup] = cell + 1;
 
 			GameObject g;
-			bool button = type == typeof(Renderer) || type == typeof(MeshFilter) || type == typeof(ScoreBarBackground) || type == typeof(VertexColorFade);
+			bool button = type == typeof(Renderer) || type == typeof(MeshFilter) || type == typeof(ScoreBarBackground) || type == typeof(VertexColorFade) || Regex.IsMatch(name, RowFace);
 			if (button) g = Quad(name, type == typeof(Renderer) ? 0.04f : 0.1f);
 			else g = new GameObject(name);
 			g.transform.parent = parent.transform;
