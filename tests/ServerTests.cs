@@ -24,7 +24,7 @@ public class ServerTests : GameTest
 	}
 
 	/// <summary>Runs a server call to its end, as StartCoroutine would over the frames.</summary>
-	public static void Call(IEnumerator call) { while (call.MoveNext()) { } }
+	internal static void Call(IEnumerator call) { while (call.MoveNext()) { } }
 
 	[Fact]
 	public void SavedGameDataComesBackBySegmentInItsOwnEnvironmentOnly()
