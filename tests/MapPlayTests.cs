@@ -25,24 +25,6 @@ public class MapPlayTests : MapTest
 
 	static string MinutesFromNow(double minutes) { return DateTime.Now.AddMinutes(minutes).Ticks.ToString(CultureInfo.InvariantCulture); }
 
-	// The build's store: the test's own call makes the next purchase of a bundle paid, or cancelled.
-	static void Pay(string bundle, string price)
-	{
-#if UNITY_ANDROID
-		OnePF.OpenIAB.TestPay(Scenes.BundleID(bundle), 0.99f, "USD", price);
-#else
-		U3DXT.iOS.IAP.IAPXT.TestPay(Scenes.BundleID(bundle), 0.99, "en_US@currency=USD", price);
-#endif
-	}
-
-	static void CancelNext()
-	{
-#if UNITY_ANDROID
-		OnePF.OpenIAB.TestCancelNext();
-#else
-		U3DXT.iOS.IAP.IAPXT.TestCancelNext();
-#endif
-	}
 
 	// ---- the map ----
 
@@ -421,7 +403,7 @@ public class MapPlayTests : MapTest
 	public void TheShopShowsTheStoresPricesAndAnUnpaidPurchaseFailsOrIsCancelled()
 	{
 		// The store sells the Bowl (its next purchase paid), and nothing else.
-		Pay("Bowl", "$4.99");
+		TestData.Pay("Bowl", "$4.99");
 		StartMap(("progress", 40), ("abTestingGroup", 0), ("premiumCurrency", 7));
 		Click("map/default_PremiumCurrencyHolder/default_PremiumCurrency");
 		string shop = Run("wait 0.5");
@@ -433,7 +415,7 @@ public class MapPlayTests : MapTest
 		Click("currency/currency_Button1");
 		Assert.Contains("alert \"Purchase failed\"", Run("wait 0.5"));
 		Run("answer 0");
-		CancelNext();
+		TestData.CancelNext();
 		Click("currency/currency_Button2");
 		Assert.Contains("alert \"Purchase canceled\" The purchase could not be completed.", Run("wait 0.5"));
 		Run("answer 0");
@@ -453,7 +435,7 @@ public class MapPlayTests : MapTest
 	[Fact]
 	public void TheSidekickIsOfferedFromTheLivesOfferAndBuyingItReloadsTheMapWithEightLives()
 	{
-		Pay("Sidekick Spike", "$2.99");
+		TestData.Pay("Sidekick Spike", "$2.99");
 		StartMap(("progress", 40), ("nLives", 3));
 		Click("map/default_Lives");
 		Run("wait 0.5");

@@ -18,24 +18,6 @@ public class StoreTests : GameTest
 		public void Closed() { heard.Add("closed"); }
 	}
 
-	// The store of the build: the test's own call makes the next purchase of a bundle paid, or cancelled.
-	static void Pay(string bundle, string price)
-	{
-#if UNITY_ANDROID
-		OnePF.OpenIAB.TestPay(Scenes.BundleID(bundle), 1.99f, "USD", price);
-#else
-		U3DXT.iOS.IAP.IAPXT.TestPay(Scenes.BundleID(bundle), 1.99, "en_US@currency=USD", price);
-#endif
-	}
-
-	static void CancelNext()
-	{
-#if UNITY_ANDROID
-		OnePF.OpenIAB.TestCancelNext();
-#else
-		U3DXT.iOS.IAP.IAPXT.TestCancelNext();
-#endif
-	}
 
 	List<int> Buy(string bundle)
 	{
@@ -139,15 +121,15 @@ public class StoreTests : GameTest
 	{
 		StartScene("FakeAdvertUI");
 		Run("wait 1");
-		CancelNext();
+		TestData.CancelNext();
 		Assert.Equal(new[] { 0 }, Buy("Basket"));
 
-		Pay("Basket", "$4.99");
+		TestData.Pay("Basket", "$4.99");
 		Assert.Equal(new[] { 350 }, Buy("Basket"));
 		Assert.Equal(350, PlayerPrefs.GetInt("premiumCurrency"));
 		Assert.Equal(new[] { -1 }, Buy("Basket"));
 
-		Pay("Sidekick Spike", "$1.99");
+		TestData.Pay("Sidekick Spike", "$1.99");
 		Assert.Equal(new[] { -10 }, Buy("Sidekick Spike"));
 		Assert.Equal(1, PlayerPrefs.GetInt("itemSpike"));
 		Assert.Equal(8, PlayerProfile.MAX_LIVES);
@@ -157,7 +139,7 @@ public class StoreTests : GameTest
 	[Fact]
 	public void ABundlePriceComesFromTheStoreAndAnUnknownBundleHasNone()
 	{
-		Pay("Bowl", "$1.99");
+		TestData.Pay("Bowl", "$1.99");
 		StartScene("FakeAdvertUI");
 		Run("wait 1");
 		Assert.Equal("$1.99", GameManager.Instance.GetBundlePrice("Bowl"));

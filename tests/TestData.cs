@@ -84,6 +84,26 @@ public static class TestData
 		return font;
 	}
 
+	/// <summary>The build's store: the test's own call makes the next purchase of a bundle paid.</summary>
+	public static void Pay(string bundle, string price)
+	{
+#if UNITY_ANDROID
+		OnePF.OpenIAB.TestPay(Player.Scenes.BundleID(bundle), 1.99f, "USD", price);
+#else
+		U3DXT.iOS.IAP.IAPXT.TestPay(Player.Scenes.BundleID(bundle), 1.99, "en_US@currency=USD", price);
+#endif
+	}
+
+	/// <summary>The build's store: the test's own call makes the next purchase cancelled.</summary>
+	public static void CancelNext()
+	{
+#if UNITY_ANDROID
+		OnePF.OpenIAB.TestCancelNext();
+#else
+		U3DXT.iOS.IAP.IAPXT.TestCancelNext();
+#endif
+	}
+
 	static void Int(Stream s, int v) { s.WriteByte((byte)(v >> 24)); s.WriteByte((byte)(v >> 16)); s.WriteByte((byte)(v >> 8)); s.WriteByte((byte)v); }
 	static void Short(Stream s, int v) { s.WriteByte((byte)(v >> 8)); s.WriteByte((byte)v); }
 }
