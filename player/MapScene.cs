@@ -70,17 +70,17 @@ namespace Player
 			map.textures = map.mapGroups.Select(g => (Texture)Resources.Load("MapGroup_" + g)).ToArray();
 			map.packedImages = map.mapGroups.Select(g =>
 			{
-				GameObject holder = Child(root, "packedImage" + g);
+				GameObject holder = Under(root, "packedImage" + g);
 				// Tagged, as the characters find the map's packed images by tag and name.
 				holder.tag = "PackedImage";
 				PackedImage image = holder.AddComponent<PackedImage>();
 				image.table = (TextAsset)Resources.Load("PackedImage_" + g);
 				return image;
 			}).ToArray();
-			map.parallax = Child(root, "parallax").transform;
+			map.parallax = Under(root, "parallax").transform;
 			// The current page (slot 1) fills the screen; the previous one waits in front, the next two behind, all three off to the side
 			// (the game mirrors the side, x to 1 - x, on every other page).
-			map.dummies = places.Select((p, i) => { Transform t = Child(root, "dummy" + i).transform; t.localPosition = p; return t; }).ToArray();
+			map.dummies = places.Select((p, i) => { Transform t = Under(root, "dummy" + i).transform; t.localPosition = p; return t; }).ToArray();
 			map.snoopy = Animated("snoopy", root.transform, "Snoopy_Idle", shared.atlas);
 			map.spike = Animated("spike", root.transform, "Spike_Idle", shared.atlas);
 			map.woodstock = Animated("woodstock", map.snoopy.transform, "Woodstock_Idle", shared.atlas);
@@ -104,12 +104,12 @@ namespace Player
 			page.character = Animated("character", slot.transform, "Character_1", shared.atlas);
 			page.character.transform.localPosition = Vector3.zero;
 
-			page.numberObj = Child(slot, "numberObj").transform;
-			page.redObj = Child(slot, "redObj").transform;
-			page.pathObj = Child(slot, "pathObj").transform;
-			Child(page.pathObj.gameObject, "path");
-			page.starsObj = Child(slot, "starsObj").transform;
-			page.facesObj = Child(slot, "facesObj").transform;
+			page.numberObj = Under(slot, "numberObj").transform;
+			page.redObj = Under(slot, "redObj").transform;
+			page.pathObj = Under(slot, "pathObj").transform;
+			Under(page.pathObj.gameObject, "path");
+			page.starsObj = Under(slot, "starsObj").transform;
+			page.facesObj = Under(slot, "facesObj").transform;
 			// The labels, markers and holders lie flat as the game's images do (x and z, y the depth), turned to
 			// face the camera: a character placed half a unit along a marker's y stands in front of it.
 			for (int i = 0; i < 15; i++)
@@ -196,7 +196,7 @@ namespace Player
 			// Every popup is a GameObject field that other fields' names start with.
 			foreach (FieldInfo f in fields.Where(f => f.FieldType == typeof(GameObject) && fields.Any(o => o.Name.StartsWith(f.Name + "_"))))
 			{
-				GameObject popup = Child(root, f.Name);
+				GameObject popup = Under(root, f.Name);
 				popup.AddComponent<BouncePopAnimationLossy>();
 				// Popups wait hidden until the screen opens them; the title screen is up when the scene starts.
 				popup.SetActive(f.Name == "titleScreen");
@@ -204,7 +204,7 @@ namespace Player
 				f.SetValue(buttons, popup);
 			}
 			// The map screen's own buttons sit on the map, in the bottom rows under the level labels.
-			popups["default"] = popups.ContainsKey("map") ? popups["map"] : Child(root, "map");
+			popups["default"] = popups.ContainsKey("map") ? popups["map"] : Under(root, "map");
 			cells[popups["default"]] = 16;
 			buttons.map = popups["default"];
 
@@ -273,7 +273,7 @@ namespace Player
 			Type holder;
 			if (Holders.TryGetValue(name, out holder))
 			{
-				parent = Child(popup, name + "Holder");
+				parent = Under(popup, name + "Holder");
 				Behaviour held = (Behaviour)parent.AddComponent(holder);
 				if (held is UIElement) ((UIElement)held).orientationUpdate = false;
 				if (held is SineScaleCandyLossy) held.enabled = false;
@@ -310,7 +310,7 @@ namespace Player
 				g.AddComponent<UIElement>().orientationUpdate = false;
 				Place(g.transform);
 			}
-			if (name.EndsWith("TimerText") || name == "default_NextLifeText") Child(g, name + "Shadow").AddComponent<TextMesh>();
+			if (name.EndsWith("TimerText") || name == "default_NextLifeText") Under(g, name + "Shadow").AddComponent<TextMesh>();
 
 			if (name == "pause_Exit") g.AddComponent<BouncePopAnimation>();
 			if (name == "searching2_win" || name == "searching2_lose")
@@ -389,14 +389,6 @@ namespace Player
 		static Vector3 Cell(int k)
 		{
 			return new Vector3(-0.375f + 0.25f * (k % 4), 0.75f - 0.25f * (k / 4 % 7), 0);
-		}
-
-		static GameObject Child(GameObject parent, string name)
-		{
-			GameObject g = new GameObject(name);
-			g.transform.parent = parent.transform;
-			g.transform.localPosition = Vector3.zero;
-			return g;
 		}
 	}
 }

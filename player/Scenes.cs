@@ -145,13 +145,17 @@ namespace Player
 			return atlas;
 		}
 
-		/// <summary>A blank square mesh object of the given half size.</summary>
-		static GameObject Quad(string name, float halfSize)
+		/// <summary>A blank rectangle mesh object (mesh and renderer) of this half-size (half-width, and half-height when it differs).</summary>
+		static GameObject Quad(string name, float half, float halfHeight = 0)
 		{
+			float w = half, h = halfHeight > 0 ? halfHeight : half;
 			GameObject g = new GameObject(name, typeof(MeshFilter), typeof(Renderer));
-			Mesh mesh = new Mesh { vertices = new[] { new Vector3(-halfSize, halfSize, 0), new Vector3(halfSize, halfSize, 0), new Vector3(-halfSize, -halfSize, 0), new Vector3(halfSize, -halfSize, 0) } };
-			mesh.triangles = new[] { 0, 1, 2, 3, 2, 1 };
-			g.GetComponent<MeshFilter>().sharedMesh = mesh;
+			g.GetComponent<MeshFilter>().sharedMesh = new Mesh
+			{
+				vertices = new[] { new Vector3(-w, h, 0), new Vector3(w, h, 0), new Vector3(-w, -h, 0), new Vector3(w, -h, 0) },
+				uv = new Vector2[4],
+				triangles = new[] { 0, 1, 2, 3, 2, 1 }
+			};
 			return g;
 		}
 
@@ -320,20 +324,15 @@ namespace Player
 		{
 			GameObject g = new GameObject(name, components);
 			g.transform.parent = parent.transform;
+			g.transform.localPosition = Vector3.zero;
 			return g;
 		}
 
-		/// <summary>A blank rectangle model (mesh and renderer) of this half-size (half-width, and half-height when it differs).</summary>
+		/// <summary>A blank rectangle model (see Quad) under its parent.</summary>
 		static GameObject BlankModel(GameObject parent, string name, float half, float halfHeight = 0)
 		{
-			float w = half, h = halfHeight > 0 ? halfHeight : half;
-			GameObject g = Under(parent, name, typeof(MeshFilter), typeof(Renderer));
-			g.GetComponent<MeshFilter>().sharedMesh = new Mesh
-			{
-				vertices = new[] { new Vector3(-w, h, 0), new Vector3(w, h, 0), new Vector3(-w, -h, 0), new Vector3(w, -h, 0) },
-				uv = new Vector2[4],
-				triangles = new[] { 0, 1, 2, 3, 2, 1 }
-			};
+			GameObject g = Quad(name, half, halfHeight);
+			g.transform.parent = parent.transform;
 			return g;
 		}
 
