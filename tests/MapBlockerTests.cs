@@ -27,13 +27,6 @@ public class MapBlockerTests : MapTest
 		return Run("wait 0.5");
 	}
 
-	static void NextClueIn(TimeSpan wait)
-	{
-		PlayerPrefs.SetString("nextClue", DateTime.Now.Add(wait).Ticks.ToString(CultureInfo.InvariantCulture));
-	}
-
-	// A button, then the time the next popup takes to pop in.
-	string Tap(string path) { Click(path); return Run("wait 1"); }
 
 	static bool Shown(Component clueParent, int child) { return clueParent.transform.GetChild(child).gameObject.activeSelf; }
 	static bool Shown(GameObject clueParent, int child) { return Shown(clueParent.transform, child); }
@@ -67,17 +60,17 @@ public class MapBlockerTests : MapTest
 		Assert.False(Buttons.mapBlocker_Next.gameObject.activeSelf);
 
 		// Asking friends logs the player in and sends the request to every friend.
-		Tap("mapBlocker/mapBlocker_Facebook");
+		Open("mapBlocker/mapBlocker_Facebook", 1);
 		Assert.Equal("TestPlayer", SignInService.User.id);
 		Assert.Equal(4, SignInService.Requests.Single().to.Count);
 
-		Tap("mapBlocker/mapBlocker_Skip");
+		Open("mapBlocker/mapBlocker_Skip", 1);
 		Assert.Equal(State.Currency, State);
 		Assert.Equal(1, PlayerPrefs.GetInt("blockerProgress"));
-		Tap("currency/currency_Close");
+		Open("currency/currency_Close", 1);
 		Assert.Equal(State.MapBlocker, State);
 		// Below three clues, closing goes back to the map (model 1: friends and currency only).
-		Tap("mapBlocker/mapBlocker_Close");
+		Open("mapBlocker/mapBlocker_Close", 1);
 		Assert.Equal(State.Default, State);
 	}
 
@@ -86,7 +79,7 @@ public class MapBlockerTests : MapTest
 	{
 		AtBlocker(2, 1, ("premiumCurrency", 20), ("nVideosPerClue", 2));
 		Assert.Contains("mapBlocker_SkipCost \"5\"", Run("wait 0.1"));
-		Tap("mapBlocker/mapBlocker_Skip");
+		Open("mapBlocker/mapBlocker_Skip", 1);
 		Assert.Equal(State.AllFound, State);
 		Assert.Equal(15, PlayerPrefs.GetInt("premiumCurrency"));
 		Assert.Equal(3, PlayerPrefs.GetInt("lastBlockerProgress"));
@@ -101,34 +94,34 @@ public class MapBlockerTests : MapTest
 		Assert.Equal(State.MapBlocker2, State);
 		Assert.Contains("mapBlocker2_ContinueSearchText \"Earn clues\"", blocker);
 		Assert.Contains("mapBlocker2_TimerText \"00:00:00\"", blocker);
-		string videos = Tap("mapBlocker2/mapBlocker2_ContinueSearch");
+		string videos = Open("mapBlocker2/mapBlocker2_ContinueSearch", 1);
 		Assert.Equal(State.WatchVideos, State);
 		Assert.Contains("watchVideos_ButtonText \"Watch video\"", videos);
-		Tap("watchVideos/watchVideos_Close");
-		Tap("mapBlocker2/mapBlocker2_Close");
+		Open("watchVideos/watchVideos_Close", 1);
+		Open("mapBlocker2/mapBlocker2_Close", 1);
 		Assert.Equal(State.Default, State);
 	}
 
 	[Fact]
 	public void NextClueCountsDownTogglesTheReminderAndOpensTheVideosWhenTheWaitEnds()
 	{
-		NextClueIn(TimeSpan.FromHours(2));
+		SaveDate("nextClue", TimeSpan.FromHours(2));
 		AtBlocker(1, 0);
-		string countdown = Tap("mapBlocker2/mapBlocker2_ContinueSearch");
+		string countdown = Open("mapBlocker2/mapBlocker2_ContinueSearch", 1);
 		Assert.Equal(State.NextClue, State);
 		Assert.Contains("nextClue_Title \"Next video in\"", countdown);
 		Assert.Contains("nextClue_TimerText \"01:59:5", countdown);
 		Assert.False(Buttons.nextClue_NotifyMeTick.enabled);
-		Tap("nextClue/nextClue_NotifyMe");
+		Open("nextClue/nextClue_NotifyMe", 1);
 		Assert.True(Buttons.nextClue_NotifyMeTick.enabled);
 		Assert.Equal(1, PlayerPrefs.GetInt("notify"));
-		Tap("nextClue/nextClue_Next");
+		Open("nextClue/nextClue_Next", 1);
 		Assert.Equal(State.MapBlocker2, State);
 
 		// The countdown leaves by itself when the time comes (the clock is the device's).
-		NextClueIn(TimeSpan.FromSeconds(1));
+		SaveDate("nextClue", TimeSpan.FromSeconds(1));
 		PlayerProfile.Load();
-		Tap("mapBlocker2/mapBlocker2_ContinueSearch");
+		Open("mapBlocker2/mapBlocker2_ContinueSearch", 1);
 		Assert.Equal(State.NextClue, State);
 		while (DateTime.Now < PlayerProfile.nextClue) Run("wait 0.1");
 		Run("wait 0.1");
@@ -140,8 +133,8 @@ public class MapBlockerTests : MapTest
 	public void AVideoLeadsToTheSearchAndTheFirstSearchFindsAClipboard()
 	{
 		AtBlocker(0, 0);
-		Tap("mapBlocker2/mapBlocker2_ContinueSearch");
-		Tap("watchVideos/watchVideos_Play");
+		Open("mapBlocker2/mapBlocker2_ContinueSearch", 1);
+		Open("watchVideos/watchVideos_Play", 1);
 		Assert.False(Buttons.music.isPlaying);
 		string search = Run("wait 4");
 		Assert.Equal(State.Searching1, State);
@@ -149,7 +142,7 @@ public class MapBlockerTests : MapTest
 		Assert.Contains("searching1_desc \"Pick a place to search\"", search);
 		Assert.Equal(1, PlayerPrefs.GetInt("nVideosTotal"));
 
-		Tap("searching1/searching1_bHolder/searching1_b");
+		Open("searching1/searching1_bHolder/searching1_b", 1);
 		Assert.Contains("searching2_desc \"Searching the area...\"", Run("wait 0.1"));
 		Assert.Contains("searching2_desc \"You found part of a clue!\"", Run("wait 4.3"));
 		Assert.Contains("watchVideos_ButtonText \"Watch video\"", Run("wait 3"));
@@ -163,20 +156,20 @@ public class MapBlockerTests : MapTest
 	public void TheThirdClipboardGivesAClueThatTheBlockerShows()
 	{
 		AtBlocker(1, 0, ("clipboards", 2), ("videoFails", 4));
-		Tap("mapBlocker2/mapBlocker2_ContinueSearch");
-		Tap("watchVideos/watchVideos_Play");
+		Open("mapBlocker2/mapBlocker2_ContinueSearch", 1);
+		Open("watchVideos/watchVideos_Play", 1);
 		Run("wait 4");
-		Tap("searching1/searching1_cHolder/searching1_c");
+		Open("searching1/searching1_cHolder/searching1_c", 1);
 		Run("wait 4.5");
 		// A tap ends the search once its result shows.
-		string videos = Tap("searching2/searching2_title");
+		string videos = Open("searching2/searching2_title", 1);
 		Assert.Contains("watchVideos_ButtonText \"Get clue!\"", videos);
 		Assert.Equal(2, PlayerPrefs.GetInt("blockerProgress"));
 		Assert.Equal(0, PlayerPrefs.GetInt("videoFails"));
 		Assert.Equal(0, PlayerPrefs.GetInt("nVideosPerClue"));
 		Assert.True(PlayerProfile.nextClue > DateTime.Now.AddHours(23));
 
-		Tap("watchVideos/watchVideos_Play");
+		Open("watchVideos/watchVideos_Play", 1);
 		Assert.Equal(State.MapBlocker2, State);
 		Assert.Equal(0, PlayerPrefs.GetInt("clipboards"));
 		Assert.True(Shown(Buttons.mapBlocker2_ClueParent2, 0));
@@ -213,10 +206,10 @@ public class MapBlockerTests : MapTest
 	public void WithoutAVideoTheSearchStartsAnywayAndWithoutANetworkAnAlertSaysSo()
 	{
 		AtBlocker(0, 0);
-		Tap("mapBlocker2/mapBlocker2_ContinueSearch");
+		Open("mapBlocker2/mapBlocker2_ContinueSearch", 1);
 		List<AdItem> networks = AdManager.Instance.m_items.ToList();
 		AdManager.Instance.m_items.Clear();
-		Assert.Contains("alert \"\" No internet connection. [0: OK]", Tap("watchVideos/watchVideos_Play"));
+		Assert.Contains("alert \"\" No internet connection. [0: OK]", Open("watchVideos/watchVideos_Play", 1));
 		Run("answer 0");
 		Assert.Equal(State.WatchVideos, State);
 
@@ -224,7 +217,7 @@ public class MapBlockerTests : MapTest
 		AdItem empty = new GameObject("NoFill").AddComponent<AdItem>();
 		empty.m_isInit = true;
 		AdManager.Instance.m_items.Add(empty);
-		Assert.Contains("alert \"\" No video right now. Let's search anyway! [0: OK]", Tap("watchVideos/watchVideos_Play"));
+		Assert.Contains("alert \"\" No video right now. Let's search anyway! [0: OK]", Open("watchVideos/watchVideos_Play", 1));
 		Run("answer 0");
 		Assert.Equal(State.Searching1, State);
 		Assert.Equal(1, PlayerPrefs.GetInt("nVideosTotal"));
@@ -232,11 +225,11 @@ public class MapBlockerTests : MapTest
 		// A video closed before its end counts nothing.
 		AdManager.Instance.m_items = networks;
 		Run("wait 1");
-		Tap("searching1/searching1_aHolder/searching1_a");
+		Open("searching1/searching1_aHolder/searching1_a", 1);
 		Run("wait 7.5");
 		Assert.Equal(State.WatchVideos, State);
 		ChartboostSDK.Chartboost.TestCloseNextVideoEarly();
-		Tap("watchVideos/watchVideos_Play");
+		Open("watchVideos/watchVideos_Play", 1);
 		Run("wait 2");
 		Assert.Equal(State.WatchVideos, State);
 		Assert.Equal(1, PlayerPrefs.GetInt("nVideosTotal"));
@@ -249,7 +242,7 @@ public class MapBlockerTests : MapTest
 		StartTitle(("progress", 30), ("blockerProgress", 0), ("lastBlockerProgress", 0), ("monetizationModel", 1));
 		OnServer(Server.Connection.SendHelpRequest("TestPlayer", new[] { "John" }, "30", n => { }, null));
 		OnServer(Server.Connection.SendHelp("John", new Dictionary<string, string> { { "TestPlayer", "30" } }, n => { }, null));
-		Tap("titleScreen/titleScreen_Facebook");
+		Open("titleScreen/titleScreen_Facebook", 1);
 		Click("titleScreen/titleScreen_Play");
 		string clue = Run("wait 1");
 		Assert.Equal(State.ClueDiscovered, State);
@@ -260,7 +253,7 @@ public class MapBlockerTests : MapTest
 		Assert.Equal(1, PlayerPrefs.GetInt("blockerProgress"));
 		Assert.Empty(Help("TestPlayer"));
 
-		Tap("clueDiscovered/clueDiscovered_Next");
+		Open("clueDiscovered/clueDiscovered_Next", 1);
 		Assert.Equal(State.MapBlocker, State);
 	}
 
@@ -274,7 +267,7 @@ public class MapBlockerTests : MapTest
 			OnServer(Server.Connection.SendHelpRequest("TestPlayer", new[] { friend }, friend == "Anna" ? "30" : "45", n => { }, null));
 			OnServer(Server.Connection.SendHelp(friend, new Dictionary<string, string> { { "TestPlayer", "" } }, n => { }, null));
 		}
-		Tap("titleScreen/titleScreen_Facebook");
+		Open("titleScreen/titleScreen_Facebook", 1);
 		Click("titleScreen/titleScreen_Play");
 		Assert.Contains("clueDiscovered_FacebookText \"Kevin\"", Run("wait 1"));
 		Assert.True(Shown(Buttons.clueDiscovered_ClueParent, 3));
@@ -283,7 +276,7 @@ public class MapBlockerTests : MapTest
 		Assert.Contains("clueDiscovered_FacebookText \"John\"", Run("wait 1"));
 		Assert.Equal(2, PlayerPrefs.GetInt("blockerProgress"));
 		Assert.True(Shown(Buttons.clueDiscovered_ClueParent, 4));
-		Tap("clueDiscovered/clueDiscovered_Next");
+		Open("clueDiscovered/clueDiscovered_Next", 1);
 		Assert.Equal(State.MapBlocker, State);
 		Assert.Equal(2, PlayerPrefs.GetInt("blockerProgress"));
 	}
@@ -324,7 +317,7 @@ public class MapBlockerTests : MapTest
 		string speech = Run("wait 1");
 		Assert.Contains("speechBubble_Text2 \"Let's ask around. Someone must have seen her.\"", speech);
 		Assert.False(Buttons.speechBubble.activeSelf);
-		Tap("map/default_Play");
+		Open("map/default_Play", 1);
 		Assert.Equal(State.MapBlocker, State);
 	}
 
@@ -338,7 +331,7 @@ public class MapBlockerTests : MapTest
 		Click("map/default_Play");
 		Assert.Equal(State.None, State);
 		Assert.Contains("speechBubble_Text \"You found her! Thank you for playing. More levels soon!\"", Run("wait 1"));
-		Tap("map/default_Play");
+		Open("map/default_Play", 1);
 		Assert.Equal(State.Default, State);
 	}
 
@@ -347,7 +340,7 @@ public class MapBlockerTests : MapTest
 	{
 		StartTitle(("progress", 12));
 		OnServer(Server.Connection.SendHelpRequest("Kevin", new[] { "TestPlayer" }, "45", n => { }, null));
-		Tap("titleScreen/titleScreen_Facebook");
+		Open("titleScreen/titleScreen_Facebook", 1);
 		Click("titleScreen/titleScreen_Play");
 		string help = Run("wait 1");
 		Assert.Equal(State.HelpFriends, State);
@@ -357,7 +350,7 @@ public class MapBlockerTests : MapTest
 		// One of the three clues of the blocker at 45.
 		Assert.Equal(1, Enumerable.Range(3, 3).Count(i => Shown(Buttons.helpFriends_Clue1, i)));
 
-		Tap("helpFriends/helpFriends_Help");
+		Open("helpFriends/helpFriends_Help", 1);
 		Assert.Equal(State.Default, State);
 		Assert.Equal("45", Help("Kevin")["TestPlayer"]);
 		Assert.False(GameManager.Instance.HasFriendsRequests());
@@ -371,7 +364,7 @@ public class MapBlockerTests : MapTest
 		OnServer(Server.Connection.SendHelpRequest("Kevin", new[] { "TestPlayer" }, "45", n => { }, null));
 		OnServer(Server.Connection.SendHelpRequest("TestPlayer", new[] { "John" }, "30", n => { }, null));
 		OnServer(Server.Connection.SendHelp("John", new Dictionary<string, string> { { "TestPlayer", "" } }, n => { }, null));
-		Tap("titleScreen/titleScreen_Facebook");
+		Open("titleScreen/titleScreen_Facebook", 1);
 		Click("titleScreen/titleScreen_Play");
 		Run("wait 1");
 		Assert.Equal(State.ClueDiscovered, State);
@@ -381,7 +374,7 @@ public class MapBlockerTests : MapTest
 		Click("titleScreen/titleScreen_Play");
 		Run("wait 1");
 		Assert.Equal(State.HelpFriends, State);
-		Tap("helpFriends/helpFriends_Help");
+		Open("helpFriends/helpFriends_Help", 1);
 
 		Buttons.SetState(State.TitleScreen);
 		Run("wait 0.3");

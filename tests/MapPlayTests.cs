@@ -23,7 +23,6 @@ public class MapPlayTests : MapTest
 		return Run(string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {0} {1}", p.x, p.y + 80));
 	}
 
-	static string MinutesFromNow(double minutes) { return DateTime.Now.AddMinutes(minutes).Ticks.ToString(CultureInfo.InvariantCulture); }
 
 
 	// ---- the map ----
@@ -385,7 +384,7 @@ public class MapPlayTests : MapTest
 	[Fact]
 	public void TheNextLifeCountsDownAndLivesDueWhileAwayComeBack()
 	{
-		PlayerPrefs.SetString("nextLife", MinutesFromNow(-45));
+		SaveDate("nextLife", TimeSpan.FromMinutes(-45));
 		string map = StartMap(("progress", 40), ("nLives", 2));
 		// Two periods of 30 minutes ran out: two lives back, the next due in 15 minutes.
 		Assert.Contains("default_nLives \"4\"", map);

@@ -20,13 +20,19 @@ public abstract class MapTest : GameTest
 		LevelStateMachine.levelIndex = 1;
 	}
 
+	/// <summary>Saves a profile date (as PlayerProfile keeps them, in ticks) this long from now.</summary>
+	protected static void SaveDate(string key, TimeSpan fromNow)
+	{
+		PlayerPrefs.SetString(key, DateTime.Now.Add(fromNow).Ticks.ToString(CultureInfo.InvariantCulture));
+	}
+
 	protected MapButtons Buttons { get { return Host.Find("MapButtons").GetComponent<MapButtons>(); } }
 
 	/// <summary>Saves the profile values (PlayerPrefs ints) a test starts from, then starts the map on its title screen.</summary>
 	protected string StartTitle(params (string key, int value)[] profile)
 	{
 		PlayerPrefs.SetInt("hasWatchedIntro", 1);
-		PlayerPrefs.SetString("nextFacebookPrompt", DateTime.Now.AddDays(30).Ticks.ToString(CultureInfo.InvariantCulture));
+		SaveDate("nextFacebookPrompt", TimeSpan.FromDays(30));
 		foreach ((string key, int value) in profile) PlayerPrefs.SetInt(key, value);
 		PlayerProfile.Load();
 		StartScene("map");
@@ -47,4 +53,11 @@ public abstract class MapTest : GameTest
 	protected MapButtons.GameState State { get { return Buttons.GetState(); } }
 
 	protected string Click(string path) { return Run("click MapButtons/" + path); }
+
+	/// <summary>Clicks a button and waits for what it opens to pop in.</summary>
+	protected string Open(string path, float seconds = 0.5f)
+	{
+		Click(path);
+		return Run("wait " + seconds.ToString(CultureInfo.InvariantCulture));
+	}
 }

@@ -13,13 +13,6 @@ public class MapTitleTests : MapTest
 
 	static bool Android { get { return Application.platform == RuntimePlatform.Android; } }
 
-	/// <summary>Clicks a button and waits for what it opens (the popups pop in after 0.25 s).</summary>
-	string Open(string path)
-	{
-		Click(path);
-		return Run("wait 0.5");
-	}
-
 	/// <summary>Presses the button of that text on the first open alert (the order differs by build).</summary>
 	string Answer(string button)
 	{
