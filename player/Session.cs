@@ -109,6 +109,29 @@ namespace Player
 			Host.Frame();
 		}
 
+		/// <summary>The board in the cell codes of a level's layout (see FileManager), a row a line, and the level's score.</summary>
+		static void Board(StringBuilder sb, Match3 m3)
+		{
+			sb.AppendFormat("board: score {0}, jelly cleared {1}\n", m3.level.score, m3.level.jellyCleared);
+			for (int y = 0; y < 9; y++)
+			{
+				for (int x = 0; x < 9; x++)
+				{
+					Match3.Candy candy = m3.GetCandy(new Match3.Int2(x, y));
+					Match3.Mask mask = m3.GetMask(new Match3.Int2(x, y));
+					string code = candy.modifier <= Match3.CandyModifier.Normal ? ""
+						: FileManager.Pieces.FirstOrDefault(p => p.Value == candy.modifier).Key ?? candy.modifier.ToString();
+					if (candy.type != Match3.CandyType.None) code += FileManager.Colours[(int)candy.type - 1];
+					if (mask.type >= Match3.MaskType.Boundary) code = FileManager.Masks[(int)mask.type].ToString();
+					else if (code == "") code = "_";
+					string flags = (mask.type > Match3.MaskType.Normal && mask.type < Match3.MaskType.Boundary ? FileManager.Masks[(int)mask.type].ToString() : "")
+						+ (mask.ice ? "i" : "") + (mask.isSpawnPoint ? "s" : "") + (mask.isExit ? "x" : "");
+					sb.Append((flags == "" ? code : code + "/" + flags).PadRight(7));
+				}
+				sb.Append('\n');
+			}
+		}
+
 		/// <summary>What a user would see: texts, OnGUI controls, alerts, and what happened since the last print.</summary>
 		public string Screen()
 		{
@@ -124,6 +147,8 @@ namespace Player
 				if (cam != null && (p.x < 0 || p.y < 0 || p.x > UnityEngine.Screen.width || p.y > UnityEngine.Screen.height)) continue;
 				sb.AppendFormat(CultureInfo.InvariantCulture, "text {0} \"{1}\" at ({2:0}, {3:0})\n", Host.PathOf(g.transform), text.Replace("\n", "\\n"), p.x, p.y);
 			}
+			Match3 board = Host.Objects().Select(o => o.GetComponent<Match3>()).FirstOrDefault(m => m != null && m.HasBoard);
+			if (board != null) Board(sb, board);
 			foreach (GUI.Control c in GUI.Controls) sb.Append("gui ").Append(c).Append('\n');
 			foreach (Host.Alert a in Host.Alerts) sb.Append("alert ").Append(a).Append('\n');
 			foreach (string u in Host.Urls.Skip(urlsShown)) sb.Append("url opened: ").Append(u).Append('\n');

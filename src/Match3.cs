@@ -5,8 +5,9 @@ using System.Collections.Generic;
 /// <summary>
 /// The level's 9x9 board: a candy and a mask (the cell under it: jelly, ice, boundary, spawn and exit
 /// flags) per cell, index (0,0) at the top left with y growing downwards, and the models built for
-/// them from the inspector prefabs. FileManager fills the board when the level loads. The rules that
-/// hit cells (DestroyCandy and its blasts) are in Match3_0.cs.
+/// them from the inspector prefabs. FileManager fills the board when the level loads. The player
+/// swaps two neighbouring pieces; runs of three clear, the board refills from its spawn points and
+/// clears the runs that makes. The rules that hit cells (DestroyCandy and its blasts) are in Match3_0.cs.
 /// </summary>
 public partial class Match3 : MonoBehaviour {
 	
@@ -84,6 +85,10 @@ public partial class Match3 : MonoBehaviour {
 	
 	Candy[,] candies;
 	Mask[,] masks;
+	int nColours;
+	// The cell the player pressed on, until the release; and whether the board is still clearing and refilling.
+	Int2 pressedCell;
+	bool settling;
 	
 	// The highlight on the candy the player holds; the pop of a candy takes it away.
 	GameObject selectedCandyModel;
@@ -102,6 +107,7 @@ public partial class Match3 : MonoBehaviour {
 	float SFXdurationIngredientDrop = 0.5f;
 	
 	void Start() {
+		LevelStateMachine.firstMoveMade = false;
 		LevelData levelData = new LevelData();
 		Match3 m3 = this;
 		string levelID;
@@ -109,49 +115,247 @@ public partial class Match3 : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Fills the board for a level: candies of the level's colours, the top row as spawn points, and
-	/// the level's goal laid out: jelly from the bottom row up, ingredients on the top row with the
-	/// bottom row as exits, gobstoppers in the middle row. Then every model is built.
+	/// Fills the board for a level: from its layout (nine rows of cell codes, see FileManager) when it
+	/// has one; else candies of the level's colours, the top row as spawn points, and the level's goal
+	/// laid out: jelly from the bottom row up, ingredients on the top row with the bottom row as exits,
+	/// gobstoppers in the middle row. Plain candies without a colour are dealt one that makes no run of
+	/// three. Then every model is built.
 	/// </summary>
-	public void SetupBoard(LevelData data) {
+	public void SetupBoard(LevelData data, string[] layout = null) {
 		candies = new Candy[SIZE, SIZE];
 		masks = new Mask[SIZE, SIZE];
+		nColours = data.nColours;
 		spawnPoints.Clear();
 		exitPoints.Clear();
 		targetScore = 0f;
 		for (int y = 0; y < SIZE; y++) {
+			string[] row = layout != null ? layout[y].Split((char[])null, System.StringSplitOptions.RemoveEmptyEntries) : null;
 			for (int x = 0; x < SIZE; x++) {
 				Mask mask = new Mask();
-				mask.type = (8 - y) * SIZE + x < data.nGoal && data.objective == LevelData.Objective.Jelly ? MaskType.Jelly1 : MaskType.Normal;
-				mask.isSpawnPoint = y == 0;
-				mask.canSpawnIngredients = y == 0 && data.objective == LevelData.Objective.Ingredients;
-				mask.isExit = y == SIZE - 1 && data.objective == LevelData.Objective.Ingredients;
+				Candy candy = new Candy();
+				candy.score = candyScore;
+				if (row != null) {
+					FileManager.ReadCell(row[x], candy, mask);
+				} else {
+					mask.type = (8 - y) * SIZE + x < data.nGoal && data.objective == LevelData.Objective.Jelly ? MaskType.Jelly1 : MaskType.Normal;
+					mask.isSpawnPoint = y == 0;
+					mask.canSpawnIngredients = y == 0 && data.objective == LevelData.Objective.Ingredients;
+					mask.isExit = y == SIZE - 1 && data.objective == LevelData.Objective.Ingredients;
+					candy.modifier = CandyModifier.Normal;
+				}
 				if (mask.isSpawnPoint) spawnPoints.Add(new Int2(x, y));
 				if (mask.isExit) exitPoints.Add(new Int2(x, y));
 				masks[x, y] = mask;
-				
-				Candy candy = new Candy();
-				candy.modifier = CandyModifier.Normal;
-				candy.type = (CandyType)Random.Range(1, data.nColours + 1);
-				candy.score = candyScore;
 				candies[x, y] = candy;
 			}
 		}
-		if (data.objective == LevelData.Objective.Ingredients) {
+		if (layout == null && data.objective == LevelData.Objective.Ingredients) {
 			for (int i = 0; i < data.nGoal && i < 3; i++) {
 				candies[2 + 2 * i, 0].modifier = CandyModifier.Ingredient;
 				candies[2 + 2 * i, 0].type = (CandyType)(i + 1);
 			}
 		}
-		for (int i = 0; i < data.nGobstoppers && i < 4; i++) {
+		for (int i = 0; layout == null && i < data.nGobstoppers && i < 4; i++) {
 			candies[1 + 2 * i, 4].modifier = CandyModifier.Gobstopper;
 		}
 		for (int y = 0; y < SIZE; y++) {
 			for (int x = 0; x < SIZE; x++) {
+				Candy candy = candies[x, y];
+				if (candy.type == CandyType.None && (candy.modifier == CandyModifier.Normal || candy.modifier == CandyModifier.Gobstopper)) {
+					do candy.type = (CandyType)Random.Range(1, nColours + 1);
+					while (InRun(new Int2(x, y)));
+				}
 				CreateMaskModel(new Int2(x, y));
 				CreateCandyModel(new Int2(x, y), 0f);
 			}
 		}
+	}
+	
+	void Update() {
+		if (candies == null) return;
+		if (Input.GetMouseButtonDown(0)) pressedCell = WorldToIndex(Camera.main.ScreenToWorldPoint(Input.mousePosition));
+		if (Input.GetMouseButtonUp(0) && pressedCell != null) {
+			Int2 to = WorldToIndex(Camera.main.ScreenToWorldPoint(Input.mousePosition));
+			if (Time.time >= nextMoveAt && !settling && Mathf.Abs(to.x - pressedCell.x) + Mathf.Abs(to.y - pressedCell.y) == 1 && IsValidIndex(pressedCell) && IsValidIndex(to)) {
+				Move(pressedCell, to);
+			}
+			pressedCell = null;
+		}
+		if (settling && Time.time >= nextArrayCheck) Settle();
+	}
+	
+	/// <summary>
+	/// The player's move of the piece at a onto b: the two swap. A colour bomb swapped with a candy
+	/// clears every cell of that candy's colour; otherwise the swap must make a run, or it is swapped back.
+	/// </summary>
+	void Move(Int2 a, Int2 b) {
+		if (!CanMove(a) || !CanMove(b)) return;
+		Swap(a, b);
+		Int2 bomb = GetCandy(a).modifier == CandyModifier.ColourBomb ? a : GetCandy(b).modifier == CandyModifier.ColourBomb ? b : null;
+		CandyType colour = bomb != null && CanMatch(bomb == a ? b : a) ? GetCandy(bomb == a ? b : a).type : CandyType.None;
+		if (colour != CandyType.None) {
+			colourBombPos = bomb;
+			ArrayFcn(delegate(Int2 pos) {
+				if (GetCandy(pos).type == colour || pos.x == bomb.x && pos.y == bomb.y) GetCandy(pos).destroySpecial = DestroyAll(pos);
+			});
+		} else if (!MarkRuns()) {
+			Swap(a, b);
+			return;
+		}
+		LevelStateMachine.firstMoveMade = true;
+		ApplyHits();
+	}
+	
+	/// <summary>Marks every candy in a run of three or more for removal, and its neighbours as next to a match; false when there is no run.</summary>
+	bool MarkRuns() {
+		List<Int2> run = new List<Int2>();
+		ArrayFcn(delegate(Int2 pos) { if (InRun(pos)) run.Add(pos); });
+		foreach (Int2 pos in run) {
+			GetCandy(pos).destroyThis = true;
+			MarkNearbyCells(pos);
+		}
+		return run.Count > 0;
+	}
+	
+	/// <summary>
+	/// Applies the marked hits and their blasts, then wears down what stands next to a match and no
+	/// blast has hit (the containers, and blockers beside an iced candy, which blasts nothing), so each
+	/// piece takes one hit. Flags and death delays are reset, and the board settles after the last pop.
+	/// </summary>
+	void ApplyHits() {
+		SearchAndTrigger();
+		ArrayFcn(delegate(Int2 pos) {
+			Candy candy = GetCandy(pos);
+			if (candy.matchNearby && IsDestroyedByNearbyMatch(pos) && !(candy.blastNearby && IsDestroyedByNearbyBlast(pos))) candy.destroyThis = true;
+		});
+		SearchAndTrigger();
+		float lastPop = 0f;
+		ArrayFcn(delegate(Int2 pos) {
+			Candy candy = GetCandy(pos);
+			lastPop = Mathf.Max(lastPop, candy.deathDelay);
+			candy.matchNearby = candy.blastNearby = false;
+			candy.deathDelay = 0f;
+		});
+		SetNextArrayCheck(Time.time + 0.1f + lastPop);
+		settling = true;
+	}
+	
+	/// <summary>
+	/// Once the pops and falls are over: the board refills; when it is full, an ingredient on an exit
+	/// leaves the board and new runs clear, without a move; when nothing is left to do the board is still.
+	/// </summary>
+	void Settle() {
+		int steps = Refill();
+		if (steps > 0) {
+			SetNextArrayCheck(Time.time + 0.1f * steps);
+			return;
+		}
+		bool exit = false;
+		foreach (Int2 pos in exitPoints) {
+			if (GetMask(pos).isExit && GetCandy(pos).modifier == CandyModifier.Ingredient) GetCandy(pos).destroyThis = exit = true;
+		}
+		if (MarkRuns() || exit) ApplyHits();
+		else settling = false;
+	}
+	
+	/// <summary>
+	/// Lets the pieces fall a cell a step into the empty cells below them (through fall-through cells,
+	/// never past a boundary) and brings new plain candies of the level's colours in at the spawn
+	/// points, until nothing moves. Returns the steps taken (a cell takes 0.1 s).
+	/// </summary>
+	int Refill() {
+		int steps = 0;
+		for (bool moved = true; moved; ) {
+			moved = false;
+			for (int y = SIZE - 1; y > 0; y--) {
+				for (int x = 0; x < SIZE; x++) {
+					Int2 to = new Int2(x, y), from = new Int2(x, y - 1);
+					if (IsBoundary(to) || GetCandy(to).modifier != CandyModifier.EmptyCell) continue;
+					while (IsValidIndex(from) && GetMask(from).type == MaskType.BoundaryFallThrough) from.y--;
+					if (IsValidIndex(from) && CanMove(from)) {
+						Swap(from, to);
+						moved = true;
+					}
+				}
+			}
+			foreach (Int2 pos in spawnPoints) {
+				Candy candy = GetCandy(pos);
+				if (!GetMask(pos).isSpawnPoint || IsBoundary(pos) || candy.modifier != CandyModifier.EmptyCell) continue;
+				candy.modifier = CandyModifier.Normal;
+				candy.type = (CandyType)Random.Range(1, nColours + 1);
+				candy.score = candyScore;
+				CreateCandyModel(pos, 0f);
+				if (candy.obj) candy.obj.transform.position = IndexToWorld(new Int2(pos.x, pos.y - 1));
+				Place(pos);
+				moved = true;
+			}
+			if (moved) steps++;
+		}
+		return steps;
+	}
+	
+	/// <summary>Exchanges what stands in two cells; each model travels to its new cell.</summary>
+	void Swap(Int2 a, Int2 b) {
+		Candy candy = candies[a.x, a.y];
+		candies[a.x, a.y] = candies[b.x, b.y];
+		candies[b.x, b.y] = candy;
+		Place(a);
+		Place(b);
+	}
+	
+	/// <summary>Sends the model of what stands at pos on to that cell, and names it after it.</summary>
+	void Place(Int2 pos) {
+		GameObject obj = GetCandy(pos).obj;
+		if (!obj) return;
+		obj.name = "candy " + pos.x + "," + pos.y;
+		obj.GetComponent<TranslateCandy>().waypoints.Add(IndexToWorld(pos));
+	}
+	
+	/// <summary>Whether pos is in a row or column of three or more candies of its colour that can match.</summary>
+	bool InRun(Int2 pos) {
+		return CanMatch(pos) && (RunLength(pos, 1, 0) >= 3 || RunLength(pos, 0, 1) >= 3);
+	}
+	
+	int RunLength(Int2 pos, int dx, int dy) {
+		int length = 1;
+		for (int side = -1; side <= 1; side += 2) {
+			Int2 cell = new Int2(pos.x + side * dx, pos.y + side * dy);
+			for (; IsValidIndex(cell) && CanMatch(cell) && GetCandy(cell).type == GetCandy(pos).type; cell = new Int2(cell.x + side * dx, cell.y + side * dy)) length++;
+		}
+		return length;
+	}
+	
+	/// <summary>Plain, striped and wrapped candies match, and a locked candy (the match unlocks it).</summary>
+	bool CanMatch(Int2 pos) {
+		switch (GetCandy(pos).modifier) {
+			case CandyModifier.None:
+			case CandyModifier.Normal:
+			case CandyModifier.VStriped:
+			case CandyModifier.HStriped:
+			case CandyModifier.Wrapped:
+			case CandyModifier.Locked:
+				return GetCandy(pos).type != CandyType.None && !IsBoundary(pos);
+		}
+		return false;
+	}
+	
+	/// <summary>What the player can swap and what falls: candies and the pieces that travel (bombs, ingredients, gobstoppers, eggs, collectables), unless iced or locked.</summary>
+	bool CanMove(Int2 pos) {
+		switch (GetCandy(pos).modifier) {
+			case CandyModifier.ColourBomb:
+			case CandyModifier.Gobstopper:
+			case CandyModifier.Ingredient:
+			case CandyModifier.Egg:
+			case CandyModifier.Collectable:
+			case CandyModifier.Collectable2:
+				return !IsIce(pos) && !IsBoundary(pos);
+		}
+		return CanMatch(pos) && GetCandy(pos).modifier != CandyModifier.Locked && !IsIce(pos);
+	}
+	
+	/// <summary>Whether the board has been filled (a level that failed to load has none).</summary>
+	public bool HasBoard {
+		get { return candies != null; }
 	}
 	
 	public Vector3 IndexToWorld(Int2 pos) {

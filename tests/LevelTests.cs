@@ -1,12 +1,12 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static Match3;
 
 /// <summary>
-/// The level scene (BasicScene) and the level data: the row and column guides, the gobstoppers, the
-/// go-between scene, the level table, and the rules Match3 applies when a cell is hit.
+/// The level scene (BasicScene) and the level data: moves on the board (a match, a refused swap, a
+/// colour bomb, the refill's cascade) and the rules a match sets off on the layout levels (1, 2, 5 and
+/// 8), the row and column guides, the gobstoppers, the go-between scene and the level table.
 /// </summary>
 public class LevelTests : GameTest
 {
@@ -14,7 +14,7 @@ public class LevelTests : GameTest
 
 	static Int2 P(int x, int y) { return new Int2(x, y); }
 
-	/// <summary>Starts the level scene on a level and takes its board.</summary>
+	/// <summary>Starts the level scene on a level, as the map hands it over, and takes its board.</summary>
 	void StartLevel(string level)
 	{
 		LevelStateMachine.levelFileName = level;
@@ -22,26 +22,167 @@ public class LevelTests : GameTest
 		m3 = Host.Find("Match3").GetComponent<Match3>();
 	}
 
-	/// <summary>Calls one of the board's own (private) steps, as the rest of Match3 does.</summary>
-	object Call(string method, params object[] args)
+	/// <summary>The player's drag from one cell to another; returns the screen after it.</summary>
+	string Move(int x1, int y1, int x2, int y2)
 	{
-		return typeof(Match3).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(m3, args);
+		Vector3 a = Camera.main.WorldToScreenPoint(m3.IndexToWorld(P(x1, y1))), b = Camera.main.WorldToScreenPoint(m3.IndexToWorld(P(x2, y2)));
+		return Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1} {2} {3}", a.x, a.y, b.x, b.y));
 	}
 
-	T Field<T>(string name) { return (T)typeof(Match3).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(m3); }
-
-	/// <summary>Puts a piece in a cell and builds its model, as a level file's board would have it.</summary>
-	Candy Put(int x, int y, CandyModifier modifier, CandyType type = CandyType.Red, float delay = 0f)
+	/// <summary>The code of a cell in the board the screen print shows.</summary>
+	string Code(int x, int y)
 	{
-		Candy c = m3.GetCandy(P(x, y));
-		c.modifier = modifier;
-		c.type = type;
-		c.deathDelay = delay;
-		Call("CreateCandyModel", P(x, y), 0f);
-		return c;
+		string[] lines = Session.Screen().Split('\n');
+		int board = System.Array.FindIndex(lines, l => l.StartsWith("board:"));
+		return lines[board + 1 + y].Split(' ', System.StringSplitOptions.RemoveEmptyEntries)[x];
 	}
+
+	string Row(int y) { return string.Join(" ", Enumerable.Range(0, 9).Select(x => Code(x, y))); }
 
 	GameObject Clone(string name) { return Host.Objects().LastOrDefault(g => g.name == name + "(Clone)"); }
+
+	[Fact]
+	public void AMatchingMoveClearsTheRunScoresAndRefills()
+	{
+		StartLevel("level_1");
+		string screen = Move(0, 6, 1, 6);
+		Assert.Contains("board: score 60,", screen);
+		Assert.Equal(3, screen.Split('\n').Count(l => l.StartsWith("text floatingScore(Clone) \"20\"")));
+		Assert.Equal("_ o _ _", Code(0, 6) + " " + Code(1, 6) + " " + Code(0, 7) + " " + Code(0, 8));
+		Assert.True(LevelStateMachine.firstMoveMade);
+		Run("wait 0.2");
+		Assert.Equal("g", Code(0, 8));   // the candies above fell three cells
+		Assert.DoesNotContain("_", Session.Screen().Substring(Session.Screen().IndexOf("board:")));
+	}
+
+	[Fact]
+	public void AMoveThatMakesNoRunIsSwappedBack()
+	{
+		StartLevel("level_1");
+		GameObject candy = Host.Find("Match3/candy 4,4");
+		Assert.Contains("board: score 0,", Move(4, 4, 5, 4));
+		Assert.Equal("r o", Code(4, 4) + " " + Code(5, 4));
+		Assert.False(LevelStateMachine.firstMoveMade);
+		Run("wait 0.3");
+		Assert.Equal(m3.IndexToWorld(P(4, 4)), candy.transform.position);   // it went over and came back
+		Assert.Same(candy, Host.Find("Match3/candy 4,4"));
+		Move(4, 4, 6, 4);   // not a neighbour
+		Assert.Equal("r y", Code(4, 4) + " " + Code(6, 4));
+	}
+
+	[Fact]
+	public void AColourBombSwappedWithACandyClearsItsColourWithTrails()
+	{
+		StartLevel("level_1");
+		int greens = Enumerable.Range(0, 81).Count(i => Code(i % 9, i / 9).StartsWith("g"));
+		Assert.Contains("board: score " + (greens + 1) * 20 + ",", Move(4, 1, 5, 1));   // the bomb scores too
+		Assert.DoesNotContain(Enumerable.Range(0, 81), i => Code(i % 9, i / 9).StartsWith("g") || Code(i % 9, i / 9) == "C");
+		Assert.Equal(greens + 1, Host.Objects().Count(g => g.name == "trailFX(Clone)"));   // one to each cell, the bomb's own included
+		Vector3 bomb = m3.IndexToWorld(P(5, 1));
+		Assert.Equal(new Vector3(bomb.x, bomb.y, -0.1f), Clone("trailFX").transform.position);
+		Run("wait 2.2");
+		Vector3 last = m3.IndexToWorld(P(7, 8));
+		Assert.Contains(Host.Objects(), g => g.name == "trailFX(Clone)" && g.transform.position == new Vector3(last.x, last.y, -0.1f));
+		Run("wait 1.5");
+		Assert.Null(Clone("trailFX"));
+	}
+
+	[Fact]
+	public void TheRefillsRunsClearWithoutAMove()
+	{
+		StartLevel("level_1");
+		Move(0, 6, 1, 6);
+		Assert.Equal(0, m3.level.candiesRemoved[3]);
+		Run("wait 0.5");   // the column fell onto two greens: the three clear by themselves
+		Assert.Equal(3, m3.level.candiesRemoved[3]);
+		Assert.True(m3.level.score >= 120);
+	}
+
+	[Fact]
+	public void AMatchWearsTheBlockersBesideItALayerAndTheChainEndsThere()
+	{
+		StartLevel("level_2");
+		Assert.Equal("M3r M2r Mo o", Row(1).Substring(0, 12));
+		Move(2, 2, 2, 3);
+		Assert.Equal("M2r Mr o o", Row(1).Substring(0, 10));   // meringue of three and two layers; the orange candy under one
+		Assert.Equal("_ _ _ _", Code(0, 3) + " " + Code(1, 3) + " " + Code(3, 2) + " " + Code(2, 2));   // sugar cube, liquorice, marshmallow
+		Assert.Equal("Mr/s", Code(1, 0));   // worn blockers blast nothing
+		Assert.Equal(0.05f, Clone("cookieFX3").particleSystem.startDelay, 3);   // a ring 0.05 s after the pop
+		Assert.Single(Host.Sounds, s => s.clip == "pu_choco_layour");   // one dough sound for the ring
+		Assert.Equal(60, m3.level.score);   // blockers score nothing
+	}
+
+	[Fact]
+	public void IceAndALockHoldTheirCandyThroughAMatch()
+	{
+		StartLevel("level_2");
+		Move(8, 2, 8, 3);
+		Assert.Equal("r r _", Code(6, 2) + " " + Code(7, 2) + " " + Code(8, 2));   // unlocked and unfrozen, they stay
+		Assert.Equal("_ X", Code(6, 1) + " " + Code(7, 1));   // beside the iced candy the match wears the paw print, not the wall
+		Assert.Equal(0.5f, Clone("iceFX").particleSystem.startDelay, 3);   // the lock breaks 0.15 s after its shard's shake (0.35 s)
+		Assert.Equal(40, m3.level.score);
+		Run("wait 0.5");
+		Move(6, 5, 6, 4);   // unlocked, it clears with the next run
+		Assert.Equal("_ _ _", Code(6, 2) + " " + Code(6, 3) + " " + Code(6, 4));
+	}
+
+	[Fact]
+	public void ContainersOpenBesideAMatchAndAnIceBombFreezesItsRing()
+	{
+		StartLevel("level_2");
+		Move(5, 6, 5, 7);
+		Assert.Equal("_ _ _", Code(3, 5) + " " + Code(4, 5) + " " + Code(3, 7));
+		Assert.Equal("y/i _/i _/i r/i y/i y/i g/i r/i", string.Join(" ", new[] { Code(2, 6), Code(3, 6), Code(4, 6), Code(2, 7), Code(4, 7), Code(2, 8), Code(3, 8), Code(4, 8) }));
+		Assert.Contains(Host.Objects(), g => g.GetComponent<RotateCandy>() && g.GetComponent<RotateCandy>().enabled);   // the cookie cracks open
+		Assert.Contains(Host.Objects(), g => g.GetComponent<GiftBoxAnimation>() && g.GetComponent<GiftBoxAnimation>().enabled);   // the box lifts its lid
+		Assert.Equal(Time.time + 0.5f, Host.Sounds.Single(s => s.clip == "pu_snowflake").time, 1);
+		Renderer Ice(int x, int y) { return m3.GetMask(P(x, y)).obj.GetComponentInChildren<IceStaggerAppear>().renderer; }
+		Assert.False(Ice(2, 8).enabled);
+		Run("wait 0.6");   // bottom left first (0.555 s), top right (0.61 s) not yet
+		Assert.True(Ice(2, 8).enabled);
+		Assert.False(Ice(4, 6).enabled);
+		Run("wait 0.4");
+		Assert.True(Ice(4, 6).enabled);
+		Run("wait 2.5");   // the box's pop (3 s) has played: pieces fall into the frozen cells
+		Assert.Equal("_", Code(3, 7));   // under ice nothing moves on
+		Assert.NotEqual("_/i", Code(3, 6));
+	}
+
+	[Fact]
+	public void JellyLosesALayerUnderAMatchAndABoardBombHandsItsSpawnPointUp()
+	{
+		StartLevel("level_5");
+		Move(2, 7, 2, 8);
+		Assert.Equal("_ _/j _ o g/E", Code(0, 7) + " " + Code(1, 7) + " " + Code(2, 7) + " " + Code(2, 8) + " " + Code(3, 8));
+		Assert.Equal(2, m3.level.jellyCleared);   // one layer and ice jelly cleared; two layers leave one
+		Run("wait 0.5");
+		Move(8, 2, 8, 3);
+		Assert.Equal("r/s # _", Code(8, 0) + " " + Code(8, 1) + " " + Code(8, 2));
+		Assert.Contains(m3.spawnPoints, p => p.x == 8 && p.y == 0);
+		Assert.NotNull(Host.Find("Match3/modifierModels BoardBombTriggered(Clone)"));   // its burst plays on the board
+		Run("wait 1.1");
+		Assert.Null(Host.Find("Match3/modifierModels BoardBombTriggered(Clone)"));
+		Assert.Equal("r/s # _", Code(8, 0) + " " + Code(8, 1) + " " + Code(8, 2));   // nothing falls past a boundary
+	}
+
+	[Fact]
+	public void AnIngredientLeavesAtAnExitAndABoardBombPassesItsExitDown()
+	{
+		StartLevel("level_8");
+		Move(2, 8, 3, 8);
+		Assert.Equal("Nr _/x", Code(1, 7) + " " + Code(1, 8));
+		Run("wait 0.5");   // it fell onto the exit and left as a hit, flying to its goal
+		Assert.Equal(80, m3.level.score);
+		Assert.DoesNotContain("Nr", Session.Screen());
+		Assert.Single(Host.Sounds, s => s.clip == "pu_ingredient_drop");
+		Run("wait 1");
+		Move(8, 5, 8, 6);
+		Assert.Equal("= r/x", Code(8, 7) + " " + Code(8, 8));
+		Assert.Contains(m3.exitPoints, p => p.x == 8 && p.y == 8);
+		Assert.False(m3.GetMask(P(8, 7)).isExit);
+		Run("wait 1.5");
+		Assert.NotEqual("_", Code(8, 6));   // pieces fall through the bomb's cell
+	}
 
 	[Fact]
 	public void TheColumnGuideFollowsThePointerAndFadesInWhileItIsHeld()
@@ -131,188 +272,5 @@ public class LevelTests : GameTest
 		string missingID;
 		Assert.False(FileManager.Load(list.GetLevelName(600), ref m, ref missing, out missingID));
 		Assert.Contains("error: FileManager: no level named level_600", Host.Log);
-	}
-
-	[Fact]
-	public void AHitWearsBlockersDownALayerBreaksIceAndScoresPlainCandies()
-	{
-		StartLevel("level_1");
-		Candy meringe = Put(1, 1, CandyModifier.Meringe3, CandyType.Orange);
-		foreach (CandyModifier next in new[] { CandyModifier.Meringe2, CandyModifier.Meringe, CandyModifier.None })
-		{
-			Call("DestroyCandy", P(1, 1));
-			Assert.Equal(next, meringe.modifier);
-		}
-		Assert.Equal(CandyType.Orange, meringe.type);   // the candy under the cookie stays
-		Assert.Equal(CandyModifier.EmptyCell, Hit(1, 6, CandyModifier.Meringe).modifier);   // a red cookie has nothing under it
-		Assert.Equal(CandyModifier.EmptyCell, Hit(6, 1, CandyModifier.SugarCube).modifier);
-		Assert.Equal("pu_choco_layour", Host.Sounds.First().clip);
-
-		Candy locked = Hit(3, 8, CandyModifier.Locked, 0.4f);
-		Assert.Equal(CandyModifier.None, locked.modifier);
-		AutoDestruct shards = Clone("iceFX").transform.GetChild(0).GetComponent<AutoDestruct>();
-		Assert.True(shards.enabled);
-		Assert.Equal(0.55f, shards.duration, 3);
-
-		Call("Freeze", P(5, 8));
-		Candy iced = Hit(5, 8, CandyModifier.Normal);
-		Assert.False(m3.IsIce(P(5, 8)));
-		Assert.Equal(CandyModifier.Normal, iced.modifier);
-
-		Call("Freeze", P(8, 2));
-		Candy cookie = Hit(8, 2, CandyModifier.FortuneCookie);
-		Assert.Equal(CandyModifier.FortuneCookie, cookie.modifier);   // the first hit only breaks its ice
-		Call("DestroyCandy", P(8, 2));
-		Assert.Equal(CandyModifier.EmptyCell, cookie.modifier);
-		Assert.Equal(1f, cookie.deathDelay, 3);
-
-		LevelStateMachine level = m3.level;
-		Assert.Equal(0, level.score);
-		Hit(7, 7, CandyModifier.Normal, 0.2f, CandyType.Blue);
-		Assert.Equal(20, level.score);
-		Assert.Equal(1, level.candiesRemoved[4]);
-		Assert.DoesNotContain("floatingScore", Run("screen"));
-		Assert.Contains("text floatingScore(Clone) \"20\"", Run("wait 0.25"));
-	}
-
-	Candy Hit(int x, int y, CandyModifier modifier, float delay = 0f, CandyType type = CandyType.Red)
-	{
-		Candy c = Put(x, y, modifier, type, delay);
-		Call("DestroyCandy", P(x, y));
-		return c;
-	}
-
-	[Fact]
-	public void APopWearsDownTheBlockersAroundItOneRingLaterAndNoFurther()
-	{
-		StartLevel("level_1");
-		Put(4, 4, CandyModifier.Normal, CandyType.Red, 0.3f);
-		Candy left = Put(3, 4, CandyModifier.Meringe2);
-		Candy right = Put(5, 4, CandyModifier.PawPrint);
-		Candy above = Put(4, 3, CandyModifier.Meringe);
-		Call("Freeze", P(4, 3));
-		Candy below = Put(4, 5, CandyModifier.Meringe, CandyType.Red, 0.5f);
-		Candy farther = Put(2, 4, CandyModifier.Meringe);
-		Call("DestroyCandy", P(4, 4));
-
-		Assert.Equal(CandyModifier.Meringe, left.modifier);
-		Assert.Equal(0.35f, left.deathDelay, 3);
-		Assert.Equal(0.35f, Clone("cookieFX2").particleSystem.startDelay, 3);
-		Assert.Equal(CandyModifier.EmptyCell, right.modifier);
-		Assert.True(Field<bool>("wasChocolateCleared"));
-		Assert.False(m3.IsIce(P(4, 3)));
-		Assert.Equal(CandyModifier.Meringe, above.modifier);    // the blast only broke its ice
-		Assert.Equal(CandyModifier.Meringe, below.modifier);    // already due later than the blast
-		Assert.True(below.blastNearby);
-		Assert.Equal(CandyModifier.Meringe, farther.modifier);  // a worn blocker blasts nothing
-		Assert.Equal(0.3f, Host.Objects().First(g => g.name == "candyDestroyer(Clone)").GetComponent<ShrinkAndDestroy>().delay, 3);
-
-		// Two containers hit by a special candy side by side: the chain ends.
-		Put(6, 7, CandyModifier.FortuneCookie).destroySpecial = true;
-		Candy second = Put(7, 7, CandyModifier.FortuneCookie);
-		second.destroySpecial = true;
-		Call("DestroyCandy", P(6, 7));
-		Assert.Equal(CandyModifier.EmptyCell, m3.GetCandy(P(6, 7)).modifier);
-		Assert.Equal(CandyModifier.FortuneCookie, second.modifier);
-	}
-
-	[Fact]
-	public void AnIceBombFreezesTheCellsAroundItInAStagger()
-	{
-		StartLevel("level_1");
-		Put(4, 4, CandyModifier.IceBomb);
-		Call("Freeze", P(3, 3));
-		Call("DestroyCandy", P(4, 4));
-		Assert.Equal(CandyModifier.IceBombTriggered, m3.GetCandy(P(4, 4)).modifier);
-		float now = Time.time;
-		Call("SearchAndTrigger");
-
-		Assert.Equal(CandyModifier.EmptyCell, m3.GetCandy(P(4, 4)).modifier);
-		Assert.False(m3.IsIce(P(4, 4)));
-		Renderer Ice(int x, int y) { return m3.GetMask(P(x, y)).obj.GetComponentInChildren<IceStaggerAppear>().renderer; }
-		for (int y = 3; y <= 5; y++)
-			for (int x = 3; x <= 5; x++)
-				if (x != 4 || y != 4) Assert.True(m3.IsIce(P(x, y)));
-		Assert.True(m3.GetMask(P(3, 3)).obj.GetComponentInChildren<IceVibrate>().enabled);   // already iced: it shakes
-		Assert.True(Ice(3, 3).enabled);
-		Assert.False(Ice(3, 5).enabled);
-		Host.Sound snow = Host.Sounds.Single(s => s.clip == "pu_snowflake");
-		Assert.Equal(now + 0.5f, snow.time, 3);
-
-		Run("wait 0.6");   // the first in the order (bottom left, at 0.555 s) is in, the next (top right, 0.61 s) is not
-		Assert.True(Ice(3, 5).enabled);
-		Assert.False(Ice(5, 3).enabled);
-		Assert.False(Ice(4, 3).enabled);
-		Run("wait 0.4");
-		Assert.True(Ice(4, 3).enabled);
-	}
-
-	[Fact]
-	public void ABoardBombTakesItsCellOffTheBoardAndPassesItsFlagsOn()
-	{
-		StartLevel("level_1");
-		Run("wait 0.5");
-		Put(4, 4, CandyModifier.BoardBomb);
-		Mask mask = m3.GetMask(P(4, 4));
-		mask.type = MaskType.Jelly2;
-		mask.canSpawnEggs = mask.isExit = mask.isPortalBelow = true;
-		mask.portalBelow = P(4, 7);
-		m3.GetMask(P(4, 7)).isPortalAbove = true;
-		m3.GetMask(P(4, 5)).type = MaskType.Boundary;
-		mask.isSpawnPoint = true;
-		Call("DestroyCandy", P(4, 4));
-		Assert.Equal(MaskType.Jelly1, mask.type);
-		Run("wait 0.1");
-		Assert.Equal(Vector3.zero, Clone("candyDestroyer").transform.GetChild(0).localScale);   // the old bomb is gone from view
-
-		float now = Time.time;
-		Call("SearchAndTrigger");
-		Assert.Equal(MaskType.Boundary, mask.type);
-		Assert.False(mask.isSpawnPoint || mask.isExit || mask.canSpawnEggs || mask.isPortalBelow);
-		Assert.False(m3.GetMask(P(4, 7)).isPortalAbove);
-		Assert.True(m3.GetMask(P(4, 3)).isSpawnPoint && m3.GetMask(P(4, 3)).canSpawnEggs);
-		Assert.Contains(m3.spawnPoints, p => p.x == 4 && p.y == 3);
-		Assert.False(m3.GetMask(P(4, 5)).isExit);
-		Assert.True(m3.GetMask(P(4, 6)).isExit);
-		Assert.Contains(m3.exitPoints, p => p.x == 4 && p.y == 6);
-		Assert.Equal(1, m3.level.jellyCleared);
-		Assert.Equal(now + 1.15f, Field<float>("nextMoveAt"), 3);
-		Assert.Equal(0, m3.GetCandy(P(4, 4)).obj.transform.childCount);
-		Assert.NotNull(Host.Find("Match3/modifierModels BoardBombTriggered(Clone)"));   // its burst plays on the board
-		Run("wait 1.1");
-		Assert.Null(Host.Find("Match3/modifierModels BoardBombTriggered(Clone)"));
-	}
-
-	[Fact]
-	public void AColourBombMarksEveryCellItHitsAndSendsATrailToEach()
-	{
-		StartLevel("level_1");
-		typeof(Match3).GetField("colourBombPos", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(m3, P(0, 0));
-		Put(0, 0, CandyModifier.ColourBomb, CandyType.Red, 0.25f);
-		Candy target = Put(8, 8, CandyModifier.Normal);
-		Put(7, 8, CandyModifier.MetalWall, CandyType.None);
-
-		Assert.True((bool)Call("DestroyAll", P(0, 0)));
-		Assert.Equal(0.25f, m3.GetCandy(P(0, 0)).deathDelay);
-		Assert.True((bool)Call("DestroyAll", P(8, 8)));
-		Assert.True(target.destroyThis);
-		Assert.InRange(target.deathDelay, 0f, 2f);
-		GameObject trail = Clone("trailFX");
-		Vector3 from = m3.IndexToWorld(P(0, 0));
-		Assert.Equal(new Vector3(from.x, from.y, -0.1f), trail.transform.position);
-		Assert.False((bool)Call("DestroyAll", P(7, 8)));
-		Assert.False((bool)Call("DestroyAll", P(9, 0)));
-		Assert.Equal(2, Host.Objects().Count(g => g.name == "trailFX(Clone)"));   // none to the wall
-
-		Run("wait " + (target.deathDelay + 0.1f));
-		Vector3 to = m3.IndexToWorld(P(8, 8));
-		Assert.Equal(new Vector3(to.x, to.y, -0.1f), trail.transform.position);
-		Run("wait 1.5");
-		Assert.False(trail);
-
-		Call("SearchAndTrigger");
-		Assert.Equal(CandyModifier.EmptyCell, target.modifier);
-		Assert.Equal(CandyModifier.MetalWall, m3.GetCandy(P(7, 8)).modifier);
-		Assert.Equal(40, m3.level.score);
 	}
 }
