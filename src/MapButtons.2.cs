@@ -293,12 +293,11 @@ public partial class MapButtons : MonoBehaviour {
         case 53:PlayerProfile.ratingsNextLevel = 9;break;
         }
         PlayerPrefs.SetInt("ratingsNextLevel", PlayerProfile.ratingsNextLevel);
+        PlayerProfile.ratingsHasRated = 1;
+        PlayerPrefs.SetInt("ratingsHasRated", PlayerProfile.ratingsHasRated);
         Debug.Log("Clicked on Yes.");
     }
     void RatingsNo(){
-        
-        PlayerProfile.ratingsHasRated = 1;
-        PlayerPrefs.SetInt("ratingsHasRated", PlayerProfile.ratingsHasRated);
         
         // Declining takes the same step and then adds 4, so from 9 the next target is 36. A value
         // plus 4 is no longer 9, 32 or 53, so later declines only add 4.

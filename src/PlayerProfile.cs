@@ -149,7 +149,7 @@ public static class PlayerProfile
 	/// <summary>The shop variant shown to this player (0, 1 or 2), drawn once on the first run and kept.</summary>
 	public static int abTestingGroup{ get{ return group; } }
 	
-	/// <summary>The rating prompt is no longer shown once the player has answered it: the same saved value as ratingsHasRated.</summary>
+	/// <summary>The rating prompt is no longer shown once the player has rated the game: the same saved value as ratingsHasRated.</summary>
 	public static int ratingsDontAsk{ get{ return ratingsHasRated; } }
 	
 	public static float musicVolume{ get{ return music; } }

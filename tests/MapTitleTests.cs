@@ -96,25 +96,23 @@ public class MapTitleTests : MapTest
 	}
 
 	[Fact]
-	public void TheRatingPromptOpensTheStoreAndAsksAgainLaterOrNeverAgainAfterLater()
+	public void TheRatingPromptAsksAgainAfterLaterAndNeverAgainAfterRateNowOpensTheStore()
 	{
 		StartTitle(("progress", 9));
 		Run("load map");
 		Run("wait 0.2");
 		Assert.Equal("Rate us", Host.Alerts.Single().title);
+		Answer("Later");
+		Assert.Equal(36, PlayerPrefs.GetInt("ratingsNextLevel"));
+
+		PlayerProfile.SetProgress(36);
+		Run("load map");
+		Run("wait 0.2");
 		Answer("Rate now");
 		Assert.Equal(Android ? "https://play.google.com/store/apps/details?id=com.example.game"
 			: "itms-apps://itunes.apple.com/WebObjects/MZStore.woa/wa/viewContentsUserReviews?id=YOUR_APP_STORE_ID&onlyLatestVersion=true&pageNumber=0&sortOrdering=1&type=Purple+Software", Host.Urls.Single());
-		Assert.Equal(32, PlayerPrefs.GetInt("ratingsNextLevel"));
-
-		PlayerProfile.SetProgress(32);
-		Run("load map");
-		Run("wait 0.2");
-		Answer("Later");
 		Assert.Equal(1, PlayerPrefs.GetInt("ratingsHasRated"));
-		Assert.Equal(57, PlayerPrefs.GetInt("ratingsNextLevel"));
 
-		PlayerProfile.SetProgress(57);
 		Run("load map");
 		Run("wait 0.2");
 		Assert.Empty(Host.Alerts);
@@ -327,7 +325,7 @@ public class MapTitleTests : MapTest
 		Answer(answer);
 		Assert.Equal(next, PlayerPrefs.GetInt("ratingsNextLevel"));
 		Assert.Equal(next, PlayerProfile.ratingsNextLevel);
-		Assert.Equal(answer == "Later" ? 1 : 0, PlayerProfile.ratingsDontAsk);
+		Assert.Equal(answer == "Later" ? 0 : 1, PlayerProfile.ratingsDontAsk);
 	}
 
 	[Fact]

@@ -243,7 +243,7 @@ public class ProfileTests : GameTest
 		Assert.Equal(0, PlayerProfile.ratingsDontAsk);
 		Assert.Equal(9, PlayerProfile.ratingsNextLevel);
 
-		// What the rating prompt's "No" writes.
+		// What the rating prompt's "Rate now" writes.
 		PlayerProfile.ratingsHasRated = 1;
 		PlayerPrefs.SetInt("ratingsHasRated", PlayerProfile.ratingsHasRated);
 		Assert.Equal(1, PlayerProfile.ratingsDontAsk);
