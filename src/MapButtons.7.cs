@@ -791,7 +791,7 @@ public partial class MapButtons : MonoBehaviour
 			// then and the count fits the current cap. For example, 7 saved lives with a cap of 8
 			// returns 7.
 			if(oldSpikeValue >= 1 &&
-				oldLivesValue < PlayerProfile.MAX_LIVES)
+				oldLivesValue <= PlayerProfile.MAX_LIVES)
 			{
 				PlayerProfile.nLives = oldLivesValue;
 			}

@@ -264,6 +264,23 @@ public class MapTitleTests : MapTest
 		Assert.Empty(Host.Alerts);
 	}
 
+#if UNITY_ANDROID
+	[Fact]
+	public void RestorePurchasesThatFindTheSidekickKeepFullLives()
+	{
+		TestData.Pay("Sidekick Spike", "$1.99");
+		OpenSettings(("itemSpike", 1), ("nLives", 8));
+		// Bought on this device, then the store's inventory is read again (as the shop does).
+		GameManager.Instance.PurchaseBundle("Sidekick Spike", r => { });
+		Run("wait 0.5");
+		GameManager.Instance.CheckRegisteredItems(false);
+		Click("settings/settings_ResetGame");
+		Run("wait 0.5");
+		Assert.Equal(1, PlayerPrefs.GetInt("itemSpike"));
+		Assert.Equal(8, PlayerProfile.nLives);
+	}
+#endif
+
 	// ---- lifecycle and device ----
 
 	[Fact]
