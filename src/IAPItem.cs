@@ -133,7 +133,7 @@ public class IAPItem : ManagedItem
         //the more recent Unity versions seem to have two callbacks
         if (pEvent != null)
         {
-            pEvent.transactionTime = System.DateTime.Now.CompareTo(m_lastPurchaseStartDateTime);
+            pEvent.transactionTime = (int)(System.DateTime.Now - m_lastPurchaseStartDateTime).TotalMilliseconds;
 			
 			if (pEvent.transactionIdentifier == m_lastTransactionIdentifier)
 			{

@@ -86,11 +86,12 @@ public class IAPiOS : IAPItem
 		// flurryAnalytics calls.  This is called when a transaction has occurred while your app
 		// was inactive (for example if your app crashed and when it restarted, you had a pending
 		// transaction).
-		if ( !m_itemsRegistered)
-			FinishPendingTransactions();
-		// Set after the flush, so the flush runs only on the first successful initialization and
-		// replayed transactions see the items as registered.
+		// Set before the flush, so replayed transactions see the items as registered; the flush runs
+		// only on the first successful initialization.
+		bool wasRegistered = m_itemsRegistered;
 		m_itemsRegistered = true;
+		if ( !wasRegistered)
+			FinishPendingTransactions();
 	}
 	
 	
@@ -166,9 +167,8 @@ public class IAPiOS : IAPItem
 			RestorePurchasesFail(e.description);
 			
 		}
-		// This also runs after the described failure above, so the failure callback can fire twice
-		// with different messages.
-		RestorePurchasesFail("Transaction failed");
+		else
+			RestorePurchasesFail("Transaction failed");
 	}
 	
 	/// <summary>
@@ -220,9 +220,7 @@ public class IAPiOS : IAPItem
 			purchaseEvent.transactionReceiptBytes = e.transaction.transactionReceipt.ToByteArray();
 			purchaseEvent.receiptBytesLength = purchaseEvent.transactionReceiptBytes != null ? purchaseEvent.transactionReceiptBytes.Length : 0;
 			
-			// CompareTo gives only -1, 0 or 1, the sign of now against the purchase start, not an
-			// elapsed time.
-			purchaseEvent.transactionTime = System.DateTime.Now.CompareTo(m_lastPurchaseStartDateTime);
+			purchaseEvent.transactionTime = (int)(System.DateTime.Now - m_lastPurchaseStartDateTime).TotalMilliseconds;
 			
 			PurchaseItemSuccess(e.productID, purchaseEvent);
 		}

@@ -137,6 +137,42 @@ public class StoreTests : GameTest
 	}
 
 	[Fact]
+	public void APurchaseRecordsTheMillisecondsItTook()
+	{
+		StartScene("FakeAdvertUI");
+		Run("wait 1");
+		TestData.Pay("Basket", "$4.99");
+		PurchaseEvent paid = null;
+		DateTime start = DateTime.Now;
+		IAPManager.Instance.PurchaseItem("Basket", (name, e) => paid = e);
+		System.Threading.Thread.Sleep(50);
+		Run("wait 0.5");
+		Assert.InRange(paid.transactionTime, 50, (int)(DateTime.Now - start).TotalMilliseconds);
+	}
+
+#if !UNITY_ANDROID
+	[Fact]
+	public void TheIOSStoreCreditsAPurchaseThatCameBeforeItWasReadyAndReportsAFailedRestoreOnce()
+	{
+		// The store delivers a paid purchase before the game's store has finished starting.
+		string id = Scenes.BundleID("Basket");
+		TestData.Pay("Basket", "$4.99");
+		U3DXT.iOS.IAP.IAPXT.Init(new[] { id });
+		Run("wait 0.3");
+		U3DXT.iOS.IAP.IAPXT.Buy(id);
+		StartScene("FakeAdvertUI");
+		Run("wait 0.5");
+		Assert.Equal(350, PlayerPrefs.GetInt("premiumCurrency"));
+
+		List<string> heard = new List<string>();
+		TestData.CancelNext();
+		GameManager.Instance.RestorePurchases(() => heard.Add("restored"), e => heard.Add("failed: " + e));
+		Run("wait 0.5");
+		Assert.Equal(new[] { "failed: Cannot connect to iTunes Store" }, heard);
+	}
+#endif
+
+	[Fact]
 	public void ABundlePriceComesFromTheStoreAndAnUnknownBundleHasNone()
 	{
 		TestData.Pay("Bowl", "$1.99");

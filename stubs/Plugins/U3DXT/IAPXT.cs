@@ -1,7 +1,8 @@
 // Stand-in for the U3DXT iOS plugin's in-app purchase toolkit (U3DXT.iOS.IAP.IAPXT) and the Foundation
 // and StoreKit types it hands out. The store it fronts is unpaid: it knows no products, every purchase
 // fails, nothing is owned and a restore completes with nothing restored. Only a test's own call
-// (TestPay, TestCancelNext) adds a product whose next purchase is paid, or has the buyer cancel.
+// (TestPay, TestCancelNext) adds a product whose next purchase is paid, or has the buyer cancel the
+// next purchase or restore.
 // Every answer comes through the toolkit's events on a later frame.
 using System;
 using System.Collections.Generic;
@@ -143,7 +144,7 @@ namespace U3DXT.iOS.IAP
 			paying.Add(productID);
 		}
 
-		/// <summary>Test only: the buyer cancels the next purchase.</summary>
+		/// <summary>Test only: the buyer cancels the next purchase or restore.</summary>
 		public static void TestCancelNext() { cancelNext = true; }
 
 		/// <summary>Asks the store for these products; those it does not sell stay unknown.</summary>
@@ -194,10 +195,18 @@ namespace U3DXT.iOS.IAP
 			});
 		}
 
-		/// <summary>Nothing was ever bought from this store, so nothing is restored.</summary>
+		/// <summary>Nothing was ever bought from this store, so nothing is restored; a cancelled restore fails.</summary>
 		public static void RestoreCompletedTransactions()
 		{
-			Host.Later(StoreDelay, () => { if (RestorationCompleted != null) RestorationCompleted(null, EventArgs.Empty); });
+			Host.Later(StoreDelay, () =>
+			{
+				if (cancelNext)
+				{
+					cancelNext = false;
+					if (RestorationFailed != null) RestorationFailed(null, new U3DXTErrorEventArgs { description = "Cannot connect to iTunes Store" });
+				}
+				else if (RestorationCompleted != null) RestorationCompleted(null, EventArgs.Empty);
+			});
 		}
 	}
 }
