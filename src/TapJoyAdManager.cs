@@ -159,7 +159,7 @@ public class TapJoyAdManager : AdItem, ITapjoyEvent
 	{
 		Debug.Log("TapjoyAdManager::C#: Application Pause: " + pause + " expected transition: " + shouldTransition);
 		// While a direct play video is being shown, pause and resume are not forwarded to the
-		// plugin. Nothing in this class clears shouldTransition once it has been set.
+		// plugin; shouldTransition is cleared once the video's view has closed.
 		if ( shouldTransition == false )
 		{
 			if ( pause == true )
@@ -396,6 +396,7 @@ public class TapJoyAdManager : AdItem, ITapjoyEvent
 	{
 		Debug.Log("TapjoyAdManager::C#: HandleViewClosed");
 		viewIsShowing = false;
+		shouldTransition = false;
 		
 		// Only the first close after PlayVideo reports a result, and the flag stays set until the
 		// next PlayVideo.

@@ -54,6 +54,9 @@ public class StoreTests : GameTest
 		Run("wait 3.5");
 		Assert.True(Logged("TapJoyAdManager::HasCompletedVideo True"));
 		Assert.True(AdManager.Instance.IsVideoAvailable());
+		// Once the video is over, Tapjoy hears the app's pause again.
+		Run("pause");
+		Assert.True(Logged("Tapjoy: app paused"));
 	}
 
 	[Fact]

@@ -107,9 +107,9 @@ public static class TapjoyPlugin
 		});
 	}
 
-	/// <summary>The app's pause and resume; the stand-in keeps no session time.</summary>
-	public static void AppPause() { }
-	public static void AppResume() { }
+	/// <summary>The app's pause and resume, logged; the stand-in keeps no session time.</summary>
+	public static void AppPause() { Debug.Log("Tapjoy: app paused"); }
+	public static void AppResume() { Debug.Log("Tapjoy: app resumed"); }
 	public static int QueryTapPoints() { return points; }
 
 	/// <summary>The SDK's own alert telling the player how many points were earned.</summary>
