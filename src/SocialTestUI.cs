@@ -45,17 +45,16 @@ public class SocialTestUI : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Logs under the publish tags, so request results read as publish results in the log; the
-	/// friend list passed in is not shown.
+	/// The friend list passed in is not shown.
 	/// </summary>
 	public void RequestSuccess(bool cancelled, List<string> friends)
 	{
-		SocialManager.Instance.Log("SocialTestGUI PublishSuccessCB" + (cancelled ? " User cancelled" : string.Empty));
+		SocialManager.Instance.Log("SocialTestGUI RequestSuccessCB" + (cancelled ? " User cancelled" : string.Empty));
     }
 
 	public void RequestFail(string text)
 	{
-		SocialManager.Instance.Log("SocialTestGUI PublishFailCB " + text);
+		SocialManager.Instance.Log("SocialTestGUI RequestFailCB " + text);
 	}
 
 	public void GetFriendsSuccess(bool cancelled)

@@ -324,6 +324,8 @@ public class TestServer : MonoBehaviour
 	{
 		Debug.Log("RequestRefundSuccess:");
 		Debug.Log("infiniteCode: " + infiniteCode);
+		debugResultsInfo = "RequestRefundSuccess:" + "\n" +
+						   "infiniteCode: " + infiniteCode;
 		
 		// Infinite codes are applied at once; other codes first need a server validation round
 		// trip.
@@ -335,9 +337,6 @@ public class TestServer : MonoBehaviour
 		{
 			StartCoroutine(Server.Connection.ValidateRefund(playerID, refundCode, resourceType, value, ValidateRefundSuccess, GetConnectionInfo));
 		}
-		
-		debugResultsInfo = "RequestRefundSuccess:" + "\n" +
-						   "infiniteCode: " + infiniteCode;
 	}
 	
 	private void ValidateRefundSuccess(byte resourceType, string value)

@@ -64,12 +64,16 @@ public class ServerTests : GameTest
 	}
 
 	[Fact]
-	public void ARefundCodeGivesItsRewardOnce()
+	public void ARefundCodeGivesItsRewardOnceAndAnInfiniteCodeShowsItsReward()
 	{
 		Assert.Equal("ValidateRefundSuccess:\nresourceType: 0\nvalue: 50", Press("Request Refund Code").result);
 		var again = Press("Request Refund Code");
 		Assert.Equal("RequestRefund: code CANDY1 already used\nconnectionStatus: AlreadyExists\ntransactionStatus: Success", again.info);
 		Assert.Equal("", again.result);
+
+		// The code is the screen's inspector field.
+		Host.Find("TestServer").GetComponent<TestServer>().testRequestRefund = "OPEN45";
+		Assert.Equal("ValidateRefundSuccess:\nresourceType: 2\nvalue: level=45", Press("Request Refund Code").result);
 	}
 
 	[Fact]

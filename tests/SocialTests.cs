@@ -40,7 +40,7 @@ public class SocialTests : GameTest
 
 		Run("gui DISCONNECT");
 		Assert.Contains("gui button \"CONNECT\"", Run("wait 0.05"));
-		Assert.Contains("Connected FACEBOOK as Terry Player (TestPlayer)\nFriends: 4\nSocialTestGUI ConnectSuccessCB FACEBOOK\nSocialTestGUI PublishSuccessCB\nSocialTestGUI PublishSuccessCB\nDisconnected FACEBOOK", SocialManager.Instance.LogString);
+		Assert.Contains("Connected FACEBOOK as Terry Player (TestPlayer)\nFriends: 4\nSocialTestGUI ConnectSuccessCB FACEBOOK\nSocialTestGUI PublishSuccessCB\nSocialTestGUI RequestSuccessCB\nDisconnected FACEBOOK", SocialManager.Instance.LogString);
 	}
 
 	[Fact]
