@@ -32,8 +32,10 @@ namespace Player
 			Material fontMaterial = new Material((Shader)null) { name = "MapFont", mainTexture = new Texture2D(256, 256) };
 			MapAssets shared = new MapAssets { atlas = atlas, glyphs = glyphs.GetComponent<PackedImage>(), font = fontMaterial, holder = assets };
 
-			StreamingMap map = StreamingMap(shared);
+			// MapButtons updates before StreamingMap: its release clears the character-tap guard that
+			// StreamingMap's press sets, before StreamingMap acts on that release.
 			MapButtons buttons = new GameObject("MapButtons", typeof(AudioSource), typeof(MapButtons)).GetComponent<MapButtons>();
+			StreamingMap map = StreamingMap(shared);
 			map.mapButtons = buttons;
 			buttons.streamingMap = map;
 			FillInspector(buttons, shared);

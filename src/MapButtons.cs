@@ -291,7 +291,7 @@ public partial class MapButtons : MonoBehaviour
     public Transform allFound_ClueParent2;
     public Transform allFound_ClueParent3;
     
-    bool clickedOnCharacter = false;
+    public bool clickedOnCharacter = false;
     float nextClickOnCharacter = 0f;
     
     public bool watchVideosOn = false;

@@ -436,6 +436,7 @@ public class StreamingMap : MonoBehaviour
 				if (mouseDown)
 				{
 					clickedOnChar = true;
+					mapButtons.clickedOnCharacter = true;
 					mapData[1].PlayTappedAnimation();
 				}
 				else if (clickedOnChar)
@@ -461,6 +462,7 @@ public class StreamingMap : MonoBehaviour
 				if (mouseDown)
 				{
 					clickedOnSpike = true;
+					mapButtons.clickedOnCharacter = true;
 				}
 				else if (clickedOnSpike)
 				{
@@ -482,6 +484,7 @@ public class StreamingMap : MonoBehaviour
 					{
 						clickedOnSpike = false;
 						clickedOnSnoopy = true;
+						mapButtons.clickedOnCharacter = true;
 	
 						SnoopySearchingAnimation();
 					}
