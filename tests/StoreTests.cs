@@ -54,6 +54,9 @@ public class StoreTests : GameTest
 		Run("wait 3.5");
 		Assert.True(Logged("TapJoyAdManager::HasCompletedVideo True"));
 		Assert.True(AdManager.Instance.IsVideoAvailable());
+		// Once the video is over, Tapjoy hears the app's pause again.
+		Run("pause");
+		Assert.True(Logged("Tapjoy: app paused"));
 	}
 
 	[Fact]
@@ -135,6 +138,42 @@ public class StoreTests : GameTest
 		Assert.Equal(8, PlayerProfile.MAX_LIVES);
 		Assert.Equal(350, PlayerProfile.premiumCurrency);
 	}
+
+	[Fact]
+	public void APurchaseRecordsTheMillisecondsItTook()
+	{
+		StartScene("FakeAdvertUI");
+		Run("wait 1");
+		TestData.Pay("Basket", "$4.99");
+		PurchaseEvent paid = null;
+		DateTime start = DateTime.Now;
+		IAPManager.Instance.PurchaseItem("Basket", (name, e) => paid = e);
+		System.Threading.Thread.Sleep(50);
+		Run("wait 0.5");
+		Assert.InRange(paid.transactionTime, 50, (int)(DateTime.Now - start).TotalMilliseconds);
+	}
+
+#if !UNITY_ANDROID
+	[Fact]
+	public void TheIOSStoreCreditsAPurchaseThatCameBeforeItWasReadyAndReportsAFailedRestoreOnce()
+	{
+		// The store delivers a paid purchase before the game's store has finished starting.
+		string id = Scenes.BundleID("Basket");
+		TestData.Pay("Basket", "$4.99");
+		U3DXT.iOS.IAP.IAPXT.Init(new[] { id });
+		Run("wait 0.3");
+		U3DXT.iOS.IAP.IAPXT.Buy(id);
+		StartScene("FakeAdvertUI");
+		Run("wait 0.5");
+		Assert.Equal(350, PlayerPrefs.GetInt("premiumCurrency"));
+
+		List<string> heard = new List<string>();
+		TestData.CancelNext();
+		GameManager.Instance.RestorePurchases(() => heard.Add("restored"), e => heard.Add("failed: " + e));
+		Run("wait 0.5");
+		Assert.Equal(new[] { "failed: Cannot connect to iTunes Store" }, heard);
+	}
+#endif
 
 	[Fact]
 	public void ABundlePriceComesFromTheStoreAndAnUnknownBundleHasNone()
