@@ -121,6 +121,17 @@ public class MapTitleTests : MapTest
 		Assert.Equal(MapButtons.GameState.Default, State);
 	}
 
+	// The scene's own managers give way to the kept ones in the frame it loads, at any clock value.
+	[Fact]
+	public void TheMapLoadedAgainAfterAWhileKeepsOneSetOfManagers()
+	{
+		StartTitle();
+		Run("wait 32");
+		for (int i = 0; i < 8; i++) Run("load map");
+		Run("wait 0.1");
+		Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(GameManager)));
+	}
+
 	// ---- settings and support ----
 
 	[Fact]

@@ -397,7 +397,7 @@ namespace UnityEngine
 
 		// ---- destruction and scenes ----
 
-		internal static void ScheduleDestroy(Object obj, float time) { destroyQueue.Add(new KeyValuePair<Object, double>(obj, time)); }
+		internal static void ScheduleDestroy(Object obj, double time) { destroyQueue.Add(new KeyValuePair<Object, double>(obj, time)); }
 
 		internal static void DestroyNow(Object obj)
 		{

@@ -33,7 +33,7 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original) where T : Object { return (T)Host.Clone(original, null, null); }
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
-		public static void Destroy(Object obj, float t) { if (obj) Host.ScheduleDestroy(obj, Time.time + t); }
+		public static void Destroy(Object obj, float t) { if (obj) Host.ScheduleDestroy(obj, Time.now + t); }
 		public static void DestroyImmediate(Object obj) { if (obj) Host.DestroyNow(obj); }
 
 		public static void DontDestroyOnLoad(Object target)
