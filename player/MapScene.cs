@@ -385,10 +385,14 @@ namespace Player
 			place.screenPos = place.landscapeScreenPos = new Vector3(screen.x / Screen.width, screen.y / Screen.height, 0);
 		}
 
-		/// <summary>Grid cell k of a popup: four columns, seven rows over the portrait screen, far enough apart for the buttons' release margin.</summary>
+		/// <summary>
+		/// Grid cell k of a popup: four columns, seven rows over the portrait screen, far enough apart for the buttons' release margin;
+		/// past those 28, the points between them (three columns, six rows), clear of the buttons' press margin.
+		/// </summary>
 		static Vector3 Cell(int k)
 		{
-			return new Vector3(-0.375f + 0.25f * (k % 4), 0.75f - 0.25f * (k / 4 % 7), 0);
+			if (k >= 28) return new Vector3(-0.25f + 0.25f * ((k - 28) % 3), 0.625f - 0.25f * ((k - 28) / 3), 0);
+			return new Vector3(-0.375f + 0.25f * (k % 4), 0.75f - 0.25f * (k / 4), 0);
 		}
 	}
 }

@@ -31,13 +31,6 @@ public class MapBlockerTests : MapTest
 	static bool Shown(Component clueParent, int child) { return clueParent.transform.GetChild(child).gameObject.activeSelf; }
 	static bool Shown(GameObject clueParent, int child) { return Shown(clueParent.transform, child); }
 
-	// What another device left on the game server (a friend's request or help), before this player connects.
-	void OnServer(IEnumerator call)
-	{
-		GameManager.Instance.StartCoroutine(call);
-		Run("wait 0.1");
-	}
-
 	static Dictionary<string, string> Help(string id)
 	{
 		Dictionary<string, string> help = null;

@@ -307,6 +307,23 @@ public class MapPlayTests : MapTest
 		Assert.False(Buttons.preGame2_Next.gameObject.activeSelf);
 	}
 
+	// A third friend at level 7 makes a page to turn; the boosters still open their offer.
+	[Fact]
+	public void WithAFriendsPageToTurnTheBoostersOpenTheirOffer()
+	{
+		StartTitle(("progress", 13));
+		OnServer(Server.Connection.SaveGameData("Mike", 8, "", "level=8;scores=0,0,0,0,0,0,3000", "", false, ok => { }, null));
+		Click("titleScreen/titleScreen_Facebook");
+		Run("wait 0.5");
+		Click("titleScreen/titleScreen_Play");
+		Run("wait 0.5");
+		ClickPage("numberObj/number7");
+		Run("wait 0.5");
+		Assert.True(Buttons.preGame2_Next.gameObject.activeSelf);
+		Click("preGame2/preGame2_BoosterPoppingHolder/preGame2_BoosterPopping");
+		Assert.Contains("buyBooster_Title \"Popping Candy\"", Run("wait 0.5"));
+	}
+
 	[Fact]
 	public void BoostersAreBoughtWithCurrencyOrSendThePlayerToTheShop()
 	{

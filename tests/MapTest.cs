@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Globalization;
 using System.Reflection;
 using UnityEngine;
@@ -24,6 +25,13 @@ public abstract class MapTest : GameTest
 	protected static void SaveDate(string key, TimeSpan fromNow)
 	{
 		PlayerPrefs.SetString(key, DateTime.Now.Add(fromNow).Ticks.ToString(CultureInfo.InvariantCulture));
+	}
+
+	// What another device left on the game server (a friend's game, request or help), before this player connects.
+	protected void OnServer(IEnumerator call)
+	{
+		GameManager.Instance.StartCoroutine(call);
+		Run("wait 0.1");
 	}
 
 	protected MapButtons Buttons { get { return Host.Find("MapButtons").GetComponent<MapButtons>(); } }
