@@ -51,6 +51,7 @@ namespace Player
 				new GameObject("FakeLevelFriendsUI", typeof(FakeLevelFriendsUI));
 			});
 			Host.RegisterScene("FakeMapUI", FakeMapUI);
+			Host.RegisterScene("MapUI", MapUIScene);
 			Host.RegisterPrefab("MapMeshSeed", () => Quad("MapMeshSeed", 0.5f));
 			for (int i = MapStreaming.streamStart; i < MapNodes; i++)
 			{
@@ -95,6 +96,66 @@ namespace Player
 			ui.m_idleAnim = Resources.Load("Snoopy_Idle");
 			ui.m_firstAnim = Resources.Load("Snoopy_Search1");
 			ui.m_secondAnim = Resources.Load("Snoopy_Search2");
+		}
+
+		/// <summary>
+		/// The older map overlay: MapUI over its DummyMap, the pause button, and hidden until opened the pause menu (sound
+		/// and music toggles, exit, back), the popup and the exit popup; the darkening quad behind them.
+		/// </summary>
+		static void MapUIScene()
+		{
+			GameObject camera = new GameObject("Main Camera", typeof(Camera), typeof(ScreenOrientation));
+			camera.tag = "MainCamera";
+			camera.transform.position = new Vector3(0, 0, -10);
+			MapUI ui = new GameObject("MapUI", typeof(MapUI)).GetComponent<MapUI>();
+			ui.dummyMap = new GameObject("dummyMap", typeof(DummyMap)).GetComponent<DummyMap>();
+			ui.pauseButton = Button(ui.transform, "pauseButton", 0.3f, 0.7f);
+			ui.pauseMenu = Panel(ui, "pauseMenu");
+			ui.pause_soundButton = Toggle(ui.pauseMenu, "pause_soundButton", -0.2f);
+			ui.pause_musicButton = Toggle(ui.pauseMenu, "pause_musicButton", 0.2f);
+			ui.pause_exitButton = Button(ui.pauseMenu, "pause_exitButton", 0, -0.2f);
+			ui.pause_exitButton.gameObject.AddComponent<BouncePopAnimation>();
+			ui.pause_backButton = Button(ui.pauseMenu, "pause_backButton", 0, -0.5f);
+			GameObject darken = Quad("pause_darkenBackground", 1);
+			darken.AddComponent<VertexColour>();
+			ui.pause_darkenBackground = darken.AddComponent<VertexColorFade>();
+
+			ui.popupMenu = Panel(ui, "popupMenu", typeof(BouncePopAnimationLossy));
+			ui.popup_yesButton = Button(ui.popupMenu, "popup_yesButton", -0.2f, 0);
+			ui.popup_noButton = Button(ui.popupMenu, "popup_noButton", 0.2f, 0);
+			ui.popup_backButton = Button(ui.popupMenu, "popup_backButton", 0, -0.5f);
+			ui.popup_title = Under(ui.popupMenu.gameObject, "popup_title", typeof(TextMesh)).GetComponent<TextMesh>();
+			ui.popup_description = Under(ui.popupMenu.gameObject, "popup_description", typeof(TextMesh)).GetComponent<TextMesh>();
+
+			ui.exitGame = Panel(ui, "exitGame", typeof(BouncePopAnimationLossy));
+			ui.exitGame_yesButton = Button(ui.exitGame, "exitGame_yesButton", -0.2f, 0);
+			ui.exitGame_noButton = Button(ui.exitGame, "exitGame_noButton", 0.2f, 0);
+			ui.exitGame_title = Under(ui.exitGame.gameObject, "exitGame_title", typeof(TextMesh)).GetComponent<TextMesh>();
+		}
+
+		static Transform Panel(MapUI ui, string name, params Type[] components)
+		{
+			GameObject g = Under(ui.gameObject, name, components);
+			g.SetActive(false);
+			return g.transform;
+		}
+
+		static Renderer Button(Transform parent, string name, float x, float y)
+		{
+			GameObject g = Quad(name, 0.08f);
+			g.transform.parent = parent;
+			g.transform.localPosition = new Vector3(x, y, 0);
+			return g.renderer;
+		}
+
+		/// <summary>A sound or music toggle: its own renderer shows "off", its child's "on"; both start on.</summary>
+		static Renderer Toggle(Transform parent, string name, float x)
+		{
+			Renderer off = Button(parent, name, x, 0.2f);
+			off.gameObject.AddComponent<BouncePopAnimation>();
+			off.enabled = false;
+			Button(off.transform, name + "On", 0, 0).gameObject.AddComponent<BouncePopAnimation>();
+			return off;
 		}
 
 		/// <summary>The prefab MapStreaming loads for node i: a MapItem root whose children are the section's art.</summary>
