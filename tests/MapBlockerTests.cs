@@ -331,8 +331,8 @@ public class MapBlockerTests : MapTest
 	[Fact]
 	public void FriendsAskingForHelpAreShownAndHelpGoesToThemThroughTheServer()
 	{
+		// Kevin's request for the blocker at 30 waits on the local server from the start.
 		StartTitle(("progress", 12));
-		OnServer(Server.Connection.SendHelpRequest("Kevin", new[] { "TestPlayer" }, "45", n => { }, null));
 		Open("titleScreen/titleScreen_Facebook", 1);
 		Click("titleScreen/titleScreen_Play");
 		string help = Run("wait 1");
@@ -340,12 +340,12 @@ public class MapBlockerTests : MapTest
 		Assert.Contains("helpFriends_Title \"Help your friends!\"", help);
 		Assert.Contains("helpFriends_Name1 \"Kevin\"", help);
 		Assert.False(Buttons.helpFriends_GO2.activeSelf);
-		// One of the three clues of the blocker at 45.
-		Assert.Equal(1, Enumerable.Range(3, 3).Count(i => Shown(Buttons.helpFriends_Clue1, i)));
+		// One of the three clues of the blocker at 30.
+		Assert.Equal(1, Enumerable.Range(0, 3).Count(i => Shown(Buttons.helpFriends_Clue1, i)));
 
 		Open("helpFriends/helpFriends_Help", 1);
 		Assert.Equal(State.Default, State);
-		Assert.Equal("45", Help("Kevin")["TestPlayer"]);
+		Assert.Equal("30", Help("Kevin")["TestPlayer"]);
 		Assert.False(GameManager.Instance.HasFriendsRequests());
 	}
 
@@ -354,7 +354,6 @@ public class MapBlockerTests : MapTest
 	public void ArrivingOnTheMapAFriendsClueComesBeforeRequestsAndRequestsBeforeTheBlocker()
 	{
 		StartTitle(("progress", 30), ("blockerProgress", 0), ("lastBlockerProgress", 0));
-		OnServer(Server.Connection.SendHelpRequest("Kevin", new[] { "TestPlayer" }, "45", n => { }, null));
 		OnServer(Server.Connection.SendHelpRequest("TestPlayer", new[] { "John" }, "30", n => { }, null));
 		OnServer(Server.Connection.SendHelp("John", new Dictionary<string, string> { { "TestPlayer", "" } }, n => { }, null));
 		Open("titleScreen/titleScreen_Facebook", 1);

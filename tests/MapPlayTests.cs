@@ -14,6 +14,15 @@ public class MapPlayTests : MapTest
 	/// <summary>Clicks an object of the page on show ("redObj/red10"), whichever slot holds it.</summary>
 	string ClickPage(string child) { return Run("click " + Host.PathOf(Page.transform) + "/" + child); }
 
+	// Logged in from the title, on the map once the friend asking for help (waiting on the local server) is put off.
+	void ConnectedMap()
+	{
+		Open("titleScreen/titleScreen_Facebook");
+		Open("titleScreen/titleScreen_Play", 1);
+		Run("key escape");
+		Run("wait 0.5");
+	}
+
 	static Vector3 OnScreen(Component c) { return Camera.main.WorldToScreenPoint(c.transform.position); }
 
 	/// <summary>Taps a character's body, above where he stands (his feet are on a level's label or marker).</summary>
@@ -266,10 +275,7 @@ public class MapPlayTests : MapTest
 	public void ConnectedTheLevelPopupListsTheFriendsHighScoresInPages()
 	{
 		StartTitle(("progress", 13));
-		Click("titleScreen/titleScreen_Facebook");
-		Run("wait 0.5");
-		Click("titleScreen/titleScreen_Play");
-		Run("wait 0.5");
+		ConnectedMap();
 		string popup = ClickPage("numberObj/number1");
 		Assert.Equal(MapButtons.GameState.PreGame2, State);
 		Assert.Contains("preGame2_Title \"Level 1\"", popup);
@@ -296,10 +302,7 @@ public class MapPlayTests : MapTest
 	public void ConnectedTheCurrentLevelWithoutAScoreShowsADashForThePlayer()
 	{
 		StartTitle(("progress", 12));
-		Click("titleScreen/titleScreen_Facebook");
-		Run("wait 0.5");
-		Click("titleScreen/titleScreen_Play");
-		Run("wait 0.5");
+		ConnectedMap();
 		// Level 12: Kevin's 2530, then the player with no score yet.
 		string popup = ClickPage("redObj/red12");
 		Assert.Contains("preGame2_FriendText1 \"Kevin\\n2530\"", popup);
@@ -313,10 +316,7 @@ public class MapPlayTests : MapTest
 	{
 		StartTitle(("progress", 13));
 		OnServer(Server.Connection.SaveGameData("Mike", 8, "", "level=8;scores=0,0,0,0,0,0,3000", "", false, ok => { }, null));
-		Click("titleScreen/titleScreen_Facebook");
-		Run("wait 0.5");
-		Click("titleScreen/titleScreen_Play");
-		Run("wait 0.5");
+		ConnectedMap();
 		ClickPage("numberObj/number7");
 		Run("wait 0.5");
 		Assert.True(Buttons.preGame2_Next.gameObject.activeSelf);

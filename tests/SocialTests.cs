@@ -112,7 +112,6 @@ public class SocialTests : GameTest
 	public void FriendsAskingForHelpAreShownAndHelped()
 	{
 		StartScene("SocialTestUI");
-		ServerTests.Call(Server.Connection.SendHelpRequest("John", new[] { "TestPlayer" }, "45", n => { }, null));
 		ServerTests.Call(Server.Connection.SendHelpRequest("Stranger", new[] { "TestPlayer" }, "60", n => { }, null));
 		Assert.False(Game.HasFriendsRequests());
 		Connect();
@@ -121,12 +120,13 @@ public class SocialTests : GameTest
 		SocialUserData d1, d2, d3;
 		string c1, c2, c3;
 		Game.GetHelpRequestsData(out d1, out c1, out d2, out c2, out d3, out c3);
-		Assert.Equal(("John", "45", null, "", null, ""), (d1.m_id, c1, d2, c2, d3, c3));
+		// Kevin's request waits on the local server from the start.
+		Assert.Equal(("Kevin", "30", null, "", null, ""), (d1.m_id, c1, d2, c2, d3, c3));
 
 		Game.ValidateHelpRequests();
 		Assert.False(Game.HasFriendsRequests());
 		Run("wait 0.05");
-		Assert.Equal("45", Help("John")["TestPlayer"]);
+		Assert.Equal("30", Help("Kevin")["TestPlayer"]);
 		Assert.Empty(Help("Stranger"));
 	}
 

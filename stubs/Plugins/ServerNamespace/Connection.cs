@@ -2,8 +2,9 @@
 // coroutine that waits one frame, as for the answer of a server, then calls back. Behind it stands a
 // local server with no network: one in-memory store per environment holding the players' saved games,
 // help requests, help given and the refund codes used, started with the players listed in
-// players.txt. The refund codes come from refund-codes.txt and the downloadable content from the DLC
-// catalogue folder, all beside this file (copied to the build output).
+// players.txt and the help requests waiting in help-requests.txt. The refund codes come from
+// refund-codes.txt and the downloadable content from the DLC catalogue folder, all beside this file
+// (copied to the build output).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -71,6 +72,9 @@ namespace ServerNamespace.Server
 					// players.txt: id, level, header, public data, private data; tab-separated.
 					foreach (string[] f in Table("players.txt").Where(f => f.Length >= 5))
 						store.games[f[0]] = new SavedGame { level = int.Parse(f[1], CultureInfo.InvariantCulture), header = f[2], publicData = f[3], privateData = f[4] };
+					// help-requests.txt: requester, the player asked, request data; tab-separated.
+					foreach (string[] f in Table("help-requests.txt").Where(f => f.Length >= 3))
+						Of(store.requests, f[1])[f[0]] = f[2];
 				}
 				return store;
 			}
