@@ -188,6 +188,18 @@ public class MapPlayTests : MapTest
 	}
 
 	[Fact]
+	public void ATapOnSpikeOverALevelLabelOffersSpikeAndLeavesTheLevelShut()
+	{
+		StartMap(("progress", 40));
+		// Label 35 laid under Spike's body: both take the press, and the label's release is refused.
+		Vector3 body = OnScreen(Map.spike) + new Vector3(0, 80, 0);
+		Transform label = Page.numberObj.GetChild(4);
+		label.position = Camera.main.ScreenToWorldPoint(new Vector3(body.x, body.y, OnScreen(label).z));
+		Tap(Map.spike);
+		Assert.Equal(MapButtons.GameState.BuySpecial, State);
+	}
+
+	[Fact]
 	public void AtABlockerSnoopyAndPlayOpenTheBlockerAndTheCharacterTheThoughtBubble()
 	{
 		StartMap(("progress", 45), ("blockerLevel", 45), ("blockerProgress", 1), ("lastBlockerProgress", 1), ("monetizationModel", 1));
