@@ -207,7 +207,7 @@ namespace Player
 		}
 
 		/// <summary>A blank rectangle mesh object (mesh and renderer) of this half-size (half-width, and half-height when it differs).</summary>
-		static GameObject Quad(string name, float half, float halfHeight = 0)
+		public static GameObject Quad(string name, float half, float halfHeight = 0)
 		{
 			float w = half, h = halfHeight > 0 ? halfHeight : half;
 			GameObject g = new GameObject(name, typeof(MeshFilter), typeof(Renderer));

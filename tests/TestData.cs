@@ -57,17 +57,7 @@ public static class TestData
 	}
 
 	/// <summary>A blank object with a mesh and a renderer, as a mesh prefab or a placeholder.</summary>
-	public static GameObject Quad(string name, float halfSize)
-	{
-		GameObject g = new GameObject(name, typeof(MeshFilter), typeof(Renderer));
-		g.GetComponent<MeshFilter>().sharedMesh = new Mesh
-		{
-			vertices = new[] { new Vector3(-halfSize, halfSize, 0), new Vector3(halfSize, halfSize, 0), new Vector3(-halfSize, -halfSize, 0), new Vector3(halfSize, -halfSize, 0) },
-			uv = new Vector2[4],
-			triangles = new[] { 0, 1, 2, 3, 2, 1 }
-		};
-		return g;
-	}
+	public static GameObject Quad(string name, float halfSize) { return Player.Scenes.Quad(name, halfSize); }
 
 	/// <summary>A bitmap font in the BMFont XML form ImportFNT reads: space, A, B, V and a kerning pair.</summary>
 	public static ImportFNT Font(GameObject g)
