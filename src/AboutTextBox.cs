@@ -127,10 +127,11 @@ public class AboutTextBox : MonoBehaviour {
 		Rect boxRect = new Rect(Screen.width/2 - halfBoxWidth - boxMargin, Screen.height/2-halfBoxWidth - yOffset, halfBoxWidth*2f + scrollBarWidth + boxMargin ,halfBoxWidth*2.38f);
 		GUILayout.BeginArea(boxRect);
 		
-		// The vertical position is rebuilt from offsetY every frame, so offsetY decides where the
-		// view sits.
+		// The vertical position is rebuilt from offsetY every frame and kept back in it, so offsetY
+		// decides where the view sits and the scroll bar and wheel move it too.
 		Vector2 scrollOffset = new Vector2(Screen.width/2 - halfBoxWidth, offsetY);
 		scrollOffset = GUILayout.BeginScrollView(scrollOffset,  GUILayout.Width(halfBoxWidth*2f + scrollBarWidth + boxMargin - 3f),GUILayout.Height(halfBoxWidth*2.38f));
+		offsetY = scrollOffset.y;
 		
 		GUI.skin.box.wordWrap = true;
 		
@@ -178,6 +179,10 @@ public class AboutTextBox : MonoBehaviour {
 		
 		GUILayout.EndScrollView ();
 		GUILayout.EndArea();				
+		
+		// The hit test takes the box as drawn, scaled about the screen centre by the GUI matrix.
+		Vector3 boxTopLeft = GUI.matrix.MultiplyPoint3x4(new Vector3(boxRect.x, boxRect.y, 0f));
+		boxRect = new Rect(boxTopLeft.x, boxTopLeft.y, boxRect.width * uiScale, boxRect.height * uiScale);
 		
 		// Input.mousePosition counts y from the bottom, so the box's top-down y is flipped with
 		// Screen.height. The right edge accepts 15 px of slack.

@@ -62,9 +62,8 @@ public class FastNumbers : MonoBehaviour {
             // Four vertices per digit, so vertices 0-3 belong to digit 0, 4-7 to digit 1, and so
             // on.
             int index = Mathf.FloorToInt(i * 1f / 4);
-            // Each digit is offset only by a tiny 0.01 step on top of posX, so spacing comes from
-            // the packed vertices themselves.
-            Vector3 posOffset = new Vector3(posX + index * 0.01f, 0, 0);
+            // Each digit is offset by one digit width (fontSize) on top of posX.
+            Vector3 posOffset = new Vector3(posX + index * fontSize * scale * uiScale, 0, 0);
             if(index < numString.Length) {
                 Debug.Log("i: " + i + " index: " + index);
                 int currNum = int.Parse(string.Empty + numString[index]);

@@ -53,22 +53,26 @@ public class FastQuadTable : MonoBehaviour {
         System.IO.FileStream fs = new System.IO.FileStream(path + filename + ".txt", System.IO.FileMode.Create, System.IO.FileAccess.Write);
         System.IO.BinaryWriter bw = new System.IO.BinaryWriter(fs);
 
-        bw.Write(index);
-        bw.Write(length);
+        // Closed whatever happens, so a failed write does not leave the file open.
+        try {
+            bw.Write(index);
+            bw.Write(length);
 
-        print("Writing " + length + " Vertices");
+            print("Writing " + length + " Vertices");
 
-        for (int i = 0; i < length; i++) {
-            print("Writing Vertex Data: " + i + " " + meshFilter.mesh.vertices[i] + " " + meshFilter.mesh.uv[i]);
-            bw.Write(meshFilter.mesh.vertices[i].x);
-            bw.Write(meshFilter.mesh.vertices[i].y);
-            bw.Write(meshFilter.mesh.vertices[i].z);
+            for (int i = 0; i < length; i++) {
+                print("Writing Vertex Data: " + i + " " + meshFilter.mesh.vertices[i] + " " + meshFilter.mesh.uv[i]);
+                bw.Write(meshFilter.mesh.vertices[i].x);
+                bw.Write(meshFilter.mesh.vertices[i].y);
+                bw.Write(meshFilter.mesh.vertices[i].z);
 
-            bw.Write(meshFilter.mesh.uv[i].x);
-            bw.Write(meshFilter.mesh.uv[i].y);
+                bw.Write(meshFilter.mesh.uv[i].x);
+                bw.Write(meshFilter.mesh.uv[i].y);
+            }
+        } finally {
+            bw.Close();
+            fs.Close();
         }
-        bw.Close();
-        fs.Close();
     }
 
     private void SetupMesh() {

@@ -483,7 +483,7 @@ public class ImportFNT : MonoBehaviour {
                     italic = (int.Parse(attr.InnerText) > 0);
                     break;
 				
-				case "chasrset":
+				case "charset":
                     chasrset = attr.InnerText;
                     break;
 				

@@ -17,7 +17,8 @@ public class PopupManager
         obj[1] = message;
         obj[2] = okText;
 
-        if (okCallback != null)
+        // The answer comes back by object name, so only a MonoBehaviour's method can be called back.
+        if (okCallback != null && okCallback.Target is MonoBehaviour)
         {
             var methodInfo = okCallback.Target as MonoBehaviour;
             obj[3] = methodInfo.gameObject.name;
@@ -50,7 +51,7 @@ public class PopupManager
         obj[2] = okText;
         obj[3] = cancelText;
 
-        if (okCallback != null)
+        if (okCallback != null && okCallback.Target is MonoBehaviour)
         {
             var methodInfo = okCallback.Target as MonoBehaviour;
             obj[4] = methodInfo.gameObject.name;
@@ -60,6 +61,12 @@ public class PopupManager
                 obj[6] = cancelCallback.Method.Name;
             else
                 obj[6] = string.Empty;
+        }
+        else if (cancelCallback != null && cancelCallback.Target is MonoBehaviour)
+        {
+            obj[4] = (cancelCallback.Target as MonoBehaviour).gameObject.name;
+            obj[5] = string.Empty;
+            obj[6] = cancelCallback.Method.Name;
         }
         else
         {

@@ -21,9 +21,9 @@ public class ScreenScale : MonoBehaviour
 						// is 1600 px or more. Example: 1080x1920 gives 1.6875, then 0.84375.
 						scale = Mathf.Min(Screen.width, Screen.height)/640f;
 						if(Mathf.Max(Screen.width, Screen.height) >= 1600) scale *= 0.5f;
-						
-						lastVertexScale = scale * corr;
 				}
+				// liveUpdate rescales the vertices by the ratio of a new scale to this one.
+				lastVertexScale = scale * corr;
 
 				if(version2) Setup();
 				else

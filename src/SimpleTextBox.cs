@@ -52,15 +52,18 @@ public class SimpleTextBox : MonoBehaviour
 				GUILayout.BeginArea(r);
 				Vector2 scrollPosition = new Vector2(Screen.width/2 - yOffset, offsetY);
 				scrollPosition = GUILayout.BeginScrollView(scrollPosition, GUILayout.Width(yOffset * 2f + scrollCorr), GUILayout.Height(yOffset * 1.5f));
+				offsetY = scrollPosition.y;
 				GUI.skin.box.wordWrap = true;
 				GUILayout.Box(text, sty);
 				GUILayout.EndScrollView();
 				GUILayout.EndArea();
+				Vector3 topLeft = GUI.matrix.MultiplyPoint3x4(new Vector3(r.x, r.y, 0));
+				r = new Rect(topLeft.x, topLeft.y, r.width * uiScale, r.height * uiScale);
 		
 				if(Input.GetMouseButtonDown(0))
 				{
 						lastClick = Time.time;
-						// The hit test uses the unscaled rect with y flipped, because Input
+						// The hit test uses the rect as drawn (scaled) with y flipped, because Input
 						// measures from the bottom; it allows 15 px extra on the right.
 						if(Input.mousePosition.x > r.x)
 						{

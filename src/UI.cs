@@ -55,9 +55,9 @@ public class UI
 		}
 		
 		// World units per screen pixel: the full visible height (2*orthographicSize) divided by
-		// pixel height, multiplied by PlayerProfile.cameraScale again. Example: portrait with a
-		// factor of 1 on a 1280-pixel-high screen gives 1.8/1280 = 0.0014.
-		camScale = MainCamera.orthographicSize * 2 / (h) * PlayerProfile.cameraScale;
+		// pixel height. Example: portrait with a factor of 1 on a 1280-pixel-high screen gives
+		// 1.8/1280 = 0.0014.
+		camScale = MainCamera.orthographicSize * 2 / (h);
 	}
 
 	public static bool IsMouseOverButton(Renderer obj){

@@ -42,8 +42,8 @@ public class UIText : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		// On screens 1600 pixels or larger, glyphs are halved in scale and spaced twice as far
-		// apart.
-		if(Mathf.Max(Screen.width, Screen.height) >= 1600f){
+		// apart, once: of Unity's Start and SetString's, the second skips this.
+		if(!isSetup && Mathf.Max(Screen.width, Screen.height) >= 1600f){
 			spacing *= 2;
 			scale *= 0.5f;
 		}
@@ -58,6 +58,7 @@ public class UIText : MonoBehaviour {
 		if(!isSetup){
 			PopulateString();
 			UpdateString();
+			isSetup = true;
 		}
 	}
 	
@@ -223,8 +224,8 @@ public class UIText : MonoBehaviour {
 	}
 
 	public void SetString(string newString){
-		// Start runs here so SetString can be used before Unity calls Start; isSetup stops Unity's
-		// own Start from populating a second time.
+		// Start runs here so SetString can be used before Unity calls Start; isSetup stops the
+		// other Start from scaling or populating a second time.
 		if(!isSetup){
 			Start();
 			isSetup = true;
@@ -249,6 +250,8 @@ public class UIText : MonoBehaviour {
 			foreach(GameObject gameObj in meshes){
 				if(gameObj){
 					GameObject.Destroy(gameObj);
+					// The mesh was made for this glyph at run time, so it goes with it.
+					GameObject.Destroy(gameObj.GetComponent<MeshFilter>().sharedMesh);
 				}
 			}
 		}
@@ -259,6 +262,7 @@ public class UIText : MonoBehaviour {
 			foreach(GameObject gameObj in meshes2){
 				if(gameObj){
 					GameObject.Destroy(gameObj);
+					GameObject.Destroy(gameObj.GetComponent<MeshFilter>().sharedMesh);
 				}
 			}
 		}

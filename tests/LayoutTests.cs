@@ -72,6 +72,25 @@ public class LayoutTests : GameTest
 	}
 
 	[Fact]
+	public void ScreenScaleWithLiveUpdateScalesTheMeshOnceAndThenByEachChange()
+	{
+		ScreenScale marker = null;
+		StartScene(() =>
+		{
+			TestData.MainCamera();
+			marker = TestData.Quad("Marker", 1).AddComponent<ScreenScale>();
+			marker.version2 = true;
+			marker.liveUpdate = true;
+			marker.scale = 2;
+		});
+		Run("wait 0.1");
+		Assert.Equal(2, marker.GetComponent<MeshFilter>().sharedMesh.vertices[1].x, 4);
+		marker.scale = 3;
+		Run("wait 0.1");
+		Assert.Equal(3, marker.GetComponent<MeshFilter>().sharedMesh.vertices[1].x, 4);
+	}
+
+	[Fact]
 	public void PackedImageFindsItsSubImagesAndLoadsATableByName()
 	{
 		PackedImage atlas = null;

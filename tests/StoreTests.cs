@@ -103,6 +103,20 @@ public class StoreTests : GameTest
 		Assert.Equal(new[] { "yes", "closed" }, listener.heard);
 	}
 
+#if UNITY_ANDROID
+	[Fact]
+	public void AnAlertWhoseCallbackIsALambdaStillOpens()
+	{
+		StartScene(() => Scenes.Managers());
+		GameManager.Instance.ShowAlertView("Saved", "Done.", () => Debug.Log("closed"));
+		Run("answer 0");
+		GameManager.Instance.ShowYesNoPopup("Log out", "Sure?", () => Debug.Log("yes"), null);
+		Assert.Equal(2, Host.Alerts.Single().buttons.Length);
+		Run("answer 0");
+		Assert.Empty(Host.Alerts);
+	}
+#endif
+
 	[Fact]
 	public void RatingsAlertYesOpensTheReviewPageAndLaterMovesTheNextPrompt()
 	{

@@ -47,4 +47,24 @@ public class TextBoxTests : GameTest
 		Run("drag 320 500 320 700");
 		Assert.True(Box(credits).rect.y < box.rect.y - 50);
 	}
+
+#if UNITY_ANDROID
+	[Fact]
+	public void AboutTextBoxDrawnTwiceAsLargeOnAWideScreenScrollsOnADragInsideTheBoxAsDrawn()
+	{
+		Host.SetScreen(1280, 2272, 326);
+		StartScene(() =>
+		{
+			AboutTextBox about = new GameObject("About").AddComponent<AboutTextBox>();
+			for (int i = 1; i <= 16; i++)
+				typeof(AboutTextBox).GetField("img" + i).SetValue(about, new Texture2D(32, 32) { name = "img" + i });
+		});
+		Run("screen");
+		string credits = Localization.Get("development_team");
+		float top = Box(credits).rect.y;
+		// The box, 441 wide at scale 1, is drawn from x 218 to 1100: 300 lies inside it only as drawn.
+		Run("drag 300 700 300 900");
+		Assert.True(Box(credits).rect.y < top - 50);
+	}
+#endif
 }

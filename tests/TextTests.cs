@@ -40,6 +40,25 @@ public class TextTests : GameTest
 	}
 
 	[Fact]
+	public void UITextOnALargeScreenHalvesItsScaleAndDoublesItsSpacingOnce()
+	{
+		Host.SetScreen(1080, 1920, 480);
+		UIText level = null;
+		StartScene(() =>
+		{
+			TestData.MainCamera();
+			level = new GameObject("Level").AddComponent<UIText>();
+			level.packedImage = Atlas("1_30.png", "1_30b.png");
+			level.meshSeed = TestData.Quad("seed", 0);
+		});
+		level.SetString("11");
+		Assert.Equal(50, level.spacing);
+		Assert.Equal(0.5f, level.scale);
+		Mesh one = level.transform.GetChild(0).GetComponent<MeshFilter>().sharedMesh;
+		Assert.Equal(20 * 0.5f * UI.GetScale() * UI.GetUIScale(), one.bounds.size.x, 5);
+	}
+
+	[Fact]
 	public void BitmapTextDrawsWrappedLinesFromItsFontAndResetUndoesTheWrap()
 	{
 		BitmapText title = null;
@@ -115,6 +134,8 @@ public class TextTests : GameTest
 		Assert.Equal(0f, uv[4].x, 4);
 		Assert.Equal(14 * 20 / 256f, uv[8].x, 4);
 		Assert.Equal(Vector3.zero, face.mesh.vertices[12]);
+		// One digit width (the font size, 24) from one digit to the next.
+		Assert.Equal(24 * UI.GetScale() * UI.GetUIScale(), face.mesh.vertices[4].x - face.mesh.vertices[0].x, 5);
 		Assert.Equal(7 * 20 / 256f, back.mesh.uv[0].x, 4);
 	}
 }
