@@ -17,7 +17,7 @@ public class IAPAndroid : IAPItem
 	
 	//the item being purchased
 	private string pendingPurchaseItem = string.Empty;
-	//true if a request for consumption has succeed.  This is used to start another billing event immediately.
+	//true while a purchase waits for a requested consumption to finish.  This is used to start the billing event once it has.
 	private bool performPurchaseAfterConsume = false;
 	
 	void OnEnable ()
@@ -158,7 +158,11 @@ public class IAPAndroid : IAPItem
             Purchase purchase = m_inventory.GetPurchase(name);
             if (purchase != null)
             {
+				//the purchase is made once the consume has finished (consumePurchaseSucceededEvent)
+				pendingPurchaseItem = name;
+				performPurchaseAfterConsume = true;
                 OpenIAB.consumeProduct(purchase);
+				return;
             }
         }
 
@@ -332,9 +336,10 @@ public class IAPAndroid : IAPItem
 		Debug.Log("consumePurchaseSucceededEvent: " + purchase);
 		
 		//if there is a purchase waiting (usually when a user tried to buy a consumed product), perform it now!
+		//(straight to the store: the inventory from the last query still lists the consumed purchase)
 		if ( performPurchaseAfterConsume && pendingPurchaseItem == purchase.Sku )
 		{
-			PurchaseItem(purchase.Sku);
+			OpenIAB.purchaseProduct(purchase.Sku, string.Empty);
 			pendingPurchaseItem = string.Empty;
 			performPurchaseAfterConsume = false;
 		}
@@ -342,6 +347,14 @@ public class IAPAndroid : IAPItem
 
 	void consumePurchaseFailedEvent(string error) {
 		Debug.Log("consumePurchaseFailedEvent: " + error);
+		
+		//a purchase waiting on the consume still goes to the store, which answers whether it can be bought
+		if ( performPurchaseAfterConsume )
+		{
+			OpenIAB.purchaseProduct(pendingPurchaseItem, string.Empty);
+			pendingPurchaseItem = string.Empty;
+			performPurchaseAfterConsume = false;
+		}
 	}
 
 	// Called to report successful restore result. Not all receipts

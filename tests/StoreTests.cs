@@ -175,6 +175,24 @@ public class StoreTests : GameTest
 	}
 #endif
 
+#if UNITY_ANDROID
+	[Fact]
+	public void ABasketStillOwnedIsConsumedBeforeItIsBoughtAgain()
+	{
+		// A paid Basket whose consume never came is still owned when the game's store starts.
+		TestData.Pay("Basket", "$4.99");
+		OnePF.OpenIAB.purchaseProduct(Scenes.BundleID("Basket"), string.Empty);
+		Run("wait 0.3");
+		StartScene("FakeAdvertUI");
+		Run("wait 1");
+		TestData.Pay("Basket", "$4.99");
+		Assert.Equal(new[] { 350 }, Buy("Basket"));
+		// The inventory still lists the consumed one: its consume fails and the purchase goes on.
+		TestData.Pay("Basket", "$4.99");
+		Assert.Equal(new[] { 350 }, Buy("Basket"));
+	}
+#endif
+
 	[Fact]
 	public void ABundlePriceComesFromTheStoreAndAnUnknownBundleHasNone()
 	{

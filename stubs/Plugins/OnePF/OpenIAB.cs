@@ -131,11 +131,14 @@ namespace OnePF
 
 		public static void purchaseProduct(string sku, string developerPayload)
 		{
+			// As with the store's buy request, what is owned when the purchase is asked counts: a
+			// consume still under way doesn't free the product.
+			bool ownedNow = owned.ContainsKey(sku);
 			Host.Later(StoreDelay, () =>
 			{
 				if (cancelNext) { cancelNext = false; OpenIABEventManager.PurchaseFailed("User canceled. (response: -1005:User cancelled)"); return; }
 				if (!catalogue.ContainsKey(sku)) { OpenIABEventManager.PurchaseFailed("Unable to buy item (response: 4:Item Unavailable)"); return; }
-				if (owned.ContainsKey(sku)) { OpenIABEventManager.PurchaseFailed("Unable to buy item (response: 7:Item Already Owned)"); return; }
+				if (ownedNow || owned.ContainsKey(sku)) { OpenIABEventManager.PurchaseFailed("Unable to buy item (response: 7:Item Already Owned)"); return; }
 				if (!paying.Remove(sku)) { OpenIABEventManager.PurchaseFailed("Unable to buy item (response: 6:Error)"); return; }
 				orders++;
 				string order = "GPA.0000-0000-0000-" + orders.ToString("00000", CultureInfo.InvariantCulture);
