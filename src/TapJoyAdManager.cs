@@ -72,7 +72,7 @@ public class TapJoyAdManager : AdItem, ITapjoyEvent
             }
         }
         // With no matching entry the serialized m_appId and m_appSignature are kept and used for
-        // the Android connect.
+        // the connect.
         if(cbInfo == null)
         {
             Debug.LogWarning("ChartboostAdManager::Init NO APP for " + store.ToString());
@@ -95,9 +95,7 @@ public class TapJoyAdManager : AdItem, ITapjoyEvent
         {
 			flags.Add(ENABLE_LOGGING_IOS, true);
             flags.Add("TJC_OPTION_COLLECT_MAC_ADDRESS", "1");
-            // The iOS connect passes fixed strings and ignores the credentials chosen from
-            // m_cbInfos above.
-            TapjoyPlugin.RequestTapjoyConnect("YOUR_TAPJOY_IOS_APP_ID", "YOUR_TAPJOY_IOS_SECRET_KEY", flags);
+            TapjoyPlugin.RequestTapjoyConnect(m_appId, m_appSignature, flags);
         }
     }
 

@@ -36,6 +36,8 @@ public class StoreTests : GameTest
 	{
 		StartScene("FakeAdvertUI");
 		Run("wait 1");
+		// Tapjoy connects with the app id chosen for the build's store.
+		Assert.True(Logged("Tapjoy: connecting app TAPJOY_" + GameManager.Instance.GetAppStore() + "_APP_ID"));
 		Run("gui Is Connected?");
 		Run("gui Has Cached Interstitial?");
 		Assert.True(Logged("Is Connected?True") && Logged("Has Cached Interstitial?True"));

@@ -98,8 +98,10 @@ public static class TapjoyPlugin
 	/// <summary>Test only: the viewer closes the next video before its end.</summary>
 	public static void TestCloseNextVideoEarly() { closeNextVideoEarly = true; }
 
+	/// <summary>Connects on a later frame; the app id asked for is logged.</summary>
 	public static void RequestTapjoyConnect(string appId, string secretKey, Dictionary<string, object> flags)
 	{
+		Debug.Log("Tapjoy: connecting app " + appId);
 		Host.Later(ConnectTime, () =>
 		{
 			connected = true;
