@@ -208,9 +208,10 @@ public class ChartboostAdManager : AdItem
 	
 	void OnEnable()
 	{
-		// The first enabled instance keeps the SDK subscriptions and survives scene loads; any
-		// later copy destroys its own object before subscribing or initialising.
-		if (Instance == null) 
+		// The first enabled instance keeps the SDK subscriptions and survives scene loads, and
+		// subscribes again when it is enabled again; any later copy destroys its own object before
+		// subscribing or initialising.
+		if (Instance == null || Instance == this) 
 		{
 			Instance = this;
 			DontDestroyOnLoad (this.gameObject);

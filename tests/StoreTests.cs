@@ -207,6 +207,21 @@ public class StoreTests : GameTest
 	}
 
 	[Fact]
+	public void ChartboostDisabledAndEnabledAgainStaysAndReportsItsVideos()
+	{
+		StartScene("FakeAdvertUI");
+		Run("wait 1");
+		ChartboostAdManager chartboost = ChartboostAdManager.Instance;
+		chartboost.gameObject.SetActive(false);
+		chartboost.gameObject.SetActive(true);
+		List<bool> results = new List<bool>();
+		GameManager.Instance.PlayVideo(results.Add);
+		Run("wait 3.5");
+		Assert.True(chartboost != null);
+		Assert.Equal(new[] { true }, results);
+	}
+
+	[Fact]
 	public void AVideoNotCachedOrClosedEarlyReportsFalse()
 	{
 		StartScene("FakeAdvertUI");
