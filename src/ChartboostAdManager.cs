@@ -199,6 +199,14 @@ public class ChartboostAdManager : AdItem
 		// Set here and read on dismiss or close, so the complete event has to arrive before the
 		// closing event for the reward to count.
 		hasCompletedRewardedVideo = true;
+		
+		// The callback passed to ShowRewardedVideo hears of the watched video once.
+		if (ShowRewardedVideoCallback != null)
+		{
+			Action callback = ShowRewardedVideoCallback;
+			ShowRewardedVideoCallback = null;
+			callback();
+		}
 	}
 	
 	////////////////////////////////////////////////////////////////

@@ -207,7 +207,7 @@ public class StoreTests : GameTest
 	}
 
 	[Fact]
-	public void ChartboostDisabledAndEnabledAgainStaysAndReportsItsVideos()
+	public void ChartboostDisabledAndEnabledAgainStaysAndReportsItsVideosAndRewards()
 	{
 		StartScene("FakeAdvertUI");
 		Run("wait 1");
@@ -219,6 +219,14 @@ public class StoreTests : GameTest
 		Run("wait 3.5");
 		Assert.True(chartboost != null);
 		Assert.Equal(new[] { true }, results);
+
+		// A rewarded video shown with a callback calls it when watched to the end, not when closed early.
+		chartboost.ShowRewardedVideo(() => results.Add(true));
+		Run("wait 4");
+		ChartboostSDK.Chartboost.TestCloseNextVideoEarly();
+		chartboost.ShowRewardedVideo(() => results.Add(false));
+		Run("wait 4");
+		Assert.Equal(new[] { true, true }, results);
 	}
 
 	[Fact]
