@@ -101,7 +101,7 @@ public class TapJoyAdManager : AdItem, ITapjoyEvent
 
     void Awake()
     {
-		// Only the first instance subscribes. OnDisable still unsubscribes on any instance, which
+		// Only the first instance subscribes. OnDestroy still unsubscribes on any instance, which
 		// removes nothing when that instance never subscribed.
 		if ( null == Instance )
 		{
@@ -171,9 +171,9 @@ public class TapJoyAdManager : AdItem, ITapjoyEvent
 		}
 	}
 	
-	void OnDisable()
+	void OnDestroy()
 	{
-		Debug.Log("TapjoyAdManager::C#: Disabling and removing Tapjoy Events");
+		Debug.Log("TapjoyAdManager::C#: Destroying and removing Tapjoy Events");
 		
 		// Remove the Tapjoy Connect callbacks
 		TapjoyPlugin.connectCallSucceeded -= HandleTapjoyConnectSuccess;

@@ -207,26 +207,29 @@ public class StoreTests : GameTest
 	}
 
 	[Fact]
-	public void ChartboostDisabledAndEnabledAgainStaysAndReportsItsVideosAndRewards()
+	public void TheAdNetworksDisabledAndEnabledAgainStayAndReportTheirVideosAndRewards()
 	{
 		StartScene("FakeAdvertUI");
 		Run("wait 1");
 		ChartboostAdManager chartboost = ChartboostAdManager.Instance;
-		chartboost.gameObject.SetActive(false);
-		chartboost.gameObject.SetActive(true);
-		List<bool> results = new List<bool>();
-		GameManager.Instance.PlayVideo(results.Add);
+		AdManager.Instance.gameObject.SetActive(false);
+		AdManager.Instance.gameObject.SetActive(true);
+		List<bool> videos = new List<bool>();
+		GameManager.Instance.PlayVideo(videos.Add);
+		Run("wait 3.5");
+		TapJoyAdManager.Instance.PlayVideo(videos.Add);
 		Run("wait 3.5");
 		Assert.True(chartboost != null);
-		Assert.Equal(new[] { true }, results);
+		Assert.Equal(new[] { true, true }, videos);
 
 		// A rewarded video shown with a callback calls it when watched to the end, not when closed early.
-		chartboost.ShowRewardedVideo(() => results.Add(true));
+		int rewards = 0;
+		chartboost.ShowRewardedVideo(() => rewards++);
 		Run("wait 4");
 		ChartboostSDK.Chartboost.TestCloseNextVideoEarly();
-		chartboost.ShowRewardedVideo(() => results.Add(false));
+		chartboost.ShowRewardedVideo(() => rewards++);
 		Run("wait 4");
-		Assert.Equal(new[] { true, true }, results);
+		Assert.Equal(1, rewards);
 	}
 
 	[Fact]
