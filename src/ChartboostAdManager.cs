@@ -199,6 +199,14 @@ public class ChartboostAdManager : AdItem
 		// Set here and read on dismiss or close, so the complete event has to arrive before the
 		// closing event for the reward to count.
 		hasCompletedRewardedVideo = true;
+		
+		// The callback passed to ShowRewardedVideo hears of the watched video once.
+		if (ShowRewardedVideoCallback != null)
+		{
+			Action callback = ShowRewardedVideoCallback;
+			ShowRewardedVideoCallback = null;
+			callback();
+		}
 	}
 	
 	////////////////////////////////////////////////////////////////
@@ -208,9 +216,10 @@ public class ChartboostAdManager : AdItem
 	
 	void OnEnable()
 	{
-		// The first enabled instance keeps the SDK subscriptions and survives scene loads; any
-		// later copy destroys its own object before subscribing or initialising.
-		if (Instance == null) 
+		// The first enabled instance keeps the SDK subscriptions and survives scene loads, and
+		// subscribes again when it is enabled again; any later copy destroys its own object before
+		// subscribing or initialising.
+		if (Instance == null || Instance == this) 
 		{
 			Instance = this;
 			DontDestroyOnLoad (this.gameObject);

@@ -72,7 +72,7 @@ public class TapJoyAdManager : AdItem, ITapjoyEvent
             }
         }
         // With no matching entry the serialized m_appId and m_appSignature are kept and used for
-        // the Android connect.
+        // the connect.
         if(cbInfo == null)
         {
             Debug.LogWarning("ChartboostAdManager::Init NO APP for " + store.ToString());
@@ -95,15 +95,13 @@ public class TapJoyAdManager : AdItem, ITapjoyEvent
         {
 			flags.Add(ENABLE_LOGGING_IOS, true);
             flags.Add("TJC_OPTION_COLLECT_MAC_ADDRESS", "1");
-            // The iOS connect passes fixed strings and ignores the credentials chosen from
-            // m_cbInfos above.
-            TapjoyPlugin.RequestTapjoyConnect("YOUR_TAPJOY_IOS_APP_ID", "YOUR_TAPJOY_IOS_SECRET_KEY", flags);
+            TapjoyPlugin.RequestTapjoyConnect(m_appId, m_appSignature, flags);
         }
     }
 
     void Awake()
     {
-		// Only the first instance subscribes. OnDisable still unsubscribes on any instance, which
+		// Only the first instance subscribes. OnDestroy still unsubscribes on any instance, which
 		// removes nothing when that instance never subscribed.
 		if ( null == Instance )
 		{
@@ -173,9 +171,9 @@ public class TapJoyAdManager : AdItem, ITapjoyEvent
 		}
 	}
 	
-	void OnDisable()
+	void OnDestroy()
 	{
-		Debug.Log("TapjoyAdManager::C#: Disabling and removing Tapjoy Events");
+		Debug.Log("TapjoyAdManager::C#: Destroying and removing Tapjoy Events");
 		
 		// Remove the Tapjoy Connect callbacks
 		TapjoyPlugin.connectCallSucceeded -= HandleTapjoyConnectSuccess;

@@ -36,6 +36,8 @@ public class StoreTests : GameTest
 	{
 		StartScene("FakeAdvertUI");
 		Run("wait 1");
+		// Tapjoy connects with the app id chosen for the build's store.
+		Assert.True(Logged("Tapjoy: connecting app TAPJOY_" + GameManager.Instance.GetAppStore() + "_APP_ID"));
 		Run("gui Is Connected?");
 		Run("gui Has Cached Interstitial?");
 		Assert.True(Logged("Is Connected?True") && Logged("Has Cached Interstitial?True"));
@@ -189,6 +191,24 @@ public class StoreTests : GameTest
 	}
 #endif
 
+#if UNITY_ANDROID
+	[Fact]
+	public void ABasketStillOwnedIsConsumedBeforeItIsBoughtAgain()
+	{
+		// A paid Basket whose consume never came is still owned when the game's store starts.
+		TestData.Pay("Basket", "$4.99");
+		OnePF.OpenIAB.purchaseProduct(Scenes.BundleID("Basket"), string.Empty);
+		Run("wait 0.3");
+		StartScene("FakeAdvertUI");
+		Run("wait 1");
+		TestData.Pay("Basket", "$4.99");
+		Assert.Equal(new[] { 350 }, Buy("Basket"));
+		// The inventory still lists the consumed one: its consume fails and the purchase goes on.
+		TestData.Pay("Basket", "$4.99");
+		Assert.Equal(new[] { 350 }, Buy("Basket"));
+	}
+#endif
+
 	[Fact]
 	public void ABundlePriceComesFromTheStoreAndAnUnknownBundleHasNone()
 	{
@@ -198,6 +218,32 @@ public class StoreTests : GameTest
 		Assert.Equal("$1.99", GameManager.Instance.GetBundlePrice("Bowl"));
 		Assert.Equal("...", GameManager.Instance.GetBundlePrice("Bag"));
 		Assert.Equal("Bundle/Store not found", GameManager.Instance.GetBundlePrice("Crate"));
+	}
+
+	[Fact]
+	public void TheAdNetworksDisabledAndEnabledAgainStayAndReportTheirVideosAndRewards()
+	{
+		StartScene("FakeAdvertUI");
+		Run("wait 1");
+		ChartboostAdManager chartboost = ChartboostAdManager.Instance;
+		AdManager.Instance.gameObject.SetActive(false);
+		AdManager.Instance.gameObject.SetActive(true);
+		List<bool> videos = new List<bool>();
+		GameManager.Instance.PlayVideo(videos.Add);
+		Run("wait 3.5");
+		TapJoyAdManager.Instance.PlayVideo(videos.Add);
+		Run("wait 3.5");
+		Assert.True(chartboost != null);
+		Assert.Equal(new[] { true, true }, videos);
+
+		// A rewarded video shown with a callback calls it when watched to the end, not when closed early.
+		int rewards = 0;
+		chartboost.ShowRewardedVideo(() => rewards++);
+		Run("wait 4");
+		ChartboostSDK.Chartboost.TestCloseNextVideoEarly();
+		chartboost.ShowRewardedVideo(() => rewards++);
+		Run("wait 4");
+		Assert.Equal(1, rewards);
 	}
 
 	[Fact]
