@@ -298,8 +298,8 @@ public class AnimationManager : MonoBehaviour
 	{
 		if (anim != null)
 		{
-			// The upper bound is the frame count itself, one past the last valid frame index.
-			currentFrame = Mathf.Clamp(n, 0, anim.GetFrames());
+			// The upper bound is the last valid frame index.
+			currentFrame = Mathf.Clamp(n, 0, anim.GetFrames() - 1);
 		}
 	}
 	
@@ -490,7 +490,7 @@ public class AnimationManager : MonoBehaviour
 		currentFrame = Mathf.RoundToInt((t - startTime + Time.deltaTime) * frameRate);	
 		
 		//Move through the layers
-		
+		bool populated = true;
 		for (int layer = 0; layer < layerCount; ++layer)
 		{
 			try
@@ -502,6 +502,7 @@ public class AnimationManager : MonoBehaviour
 			catch
 			{
 				//Just wait for a valid mesh on next update!
+				populated = false;
 			}
 		}
 		
@@ -511,7 +512,8 @@ public class AnimationManager : MonoBehaviour
 			MergeAllLayers();
 		}	
 		
-		meshArrayPopulated = true;
+		// A failed layer leaves the array unpopulated, so its quad is created on a later update.
+		meshArrayPopulated = populated;
 		
 		//Protect the current frame! DO NOT skip too many
 		if (currentFrame - lastFrame > MAX_SKIP)
@@ -658,7 +660,7 @@ public class AnimationManager : MonoBehaviour
 		
 		// Each list a layer appears in multiplies its tint in; a layer listed twice in a list gets
 		// that tint twice. With the defaults of -1 no layer is tinted.
-		if (layers1.Length > 0)
+		if (layers1.Length > 0 || layers2.Length > 0 || layers3.Length > 0)
 		{
 			foreach (int l in layers1)
 			{
@@ -964,14 +966,15 @@ public class AnimationManager : MonoBehaviour
 	{
 		if (gameObject.activeInHierarchy)
         {
-			if (textAsset != null)
+			// With neither source, as after a load with clearDataAfterLoading, the TextAsset path
+			// rebuilds the loaded animation.
+			if (textAsset != null || resourceFile == null)
 			{
 				SwitchAnimation(ref textAsset);
 			}
 			else
 			{
-				// Needs resourceFile when there is no textAsset; the TextAsset path avoids a
-				// resource lookup by name.
+				// The TextAsset path avoids a resource lookup by name.
 				SwitchAnimation(resourceFile.name); 
 			}
 		}

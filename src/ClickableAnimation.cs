@@ -42,9 +42,9 @@ public class ClickableAnimation : MonoBehaviour
 
         }
 
-        // A held press stays selected while the pointer remains over the target, with a fixed 20
-        // margin when all children are tested.
-        if (selected)
+        // A held press, up to its release frame, stays selected while the pointer remains over the
+        // target, with a fixed 20 margin when all children are tested.
+        if (selected && (Input.GetMouseButton(0) || Input.GetMouseButtonUp(0)))
         {
             bool val = false;
 

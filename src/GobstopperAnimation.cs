@@ -25,6 +25,7 @@ public class GobstopperAnimation : MonoBehaviour {
             SetColour(targetColour);
         }
         else {
+          startColour = targetColour;
           vColour.tint = targetColour;
           vColour.tint2 = targetColour;
           vColour.UpdateVertexColours();
@@ -51,7 +52,8 @@ public class GobstopperAnimation : MonoBehaviour {
 					scaleMod = 1 - 0.15f * Mathf.Cos((t - 1) * 10) * Mathf.Exp(-(t - 1));
 				}
 			vColour.tint = Color.Lerp(startColour, targetColour, t/2.5f);
-			vColour.tint2 = Color.Lerp(startColour, targetColour, t/2.5f);
+			// The first phase keeps its white flash on tint2.
+			if (t >= 1) vColour.tint2 = Color.Lerp(startColour, targetColour, t/2.5f);
 			
 			if (t > d3 + 3)
 			{

@@ -33,9 +33,8 @@ public class LinkedObject : MonoBehaviour
         // Needs a parent; with none, parentTransform is null and the lookup below throws.
         parentTransform = transform.parent;
 
-        // The parent renderer is cached once, so a later reparent keeps the first parent's
-        // renderer.
-        if (parentRenderer == null)
+        // The parent renderer is cached, and looked up again after a reparent.
+        if (parentRenderer == null || parentRenderer.transform != parentTransform)
         {
             parentRenderer = parentTransform.GetComponent<Renderer>();
         }

@@ -103,17 +103,17 @@ public class RowColumnAssistant : MonoBehaviour {
 		}
 		
 		if(showCol){
-			if(p2.x > 0)
+			if(p2.x < 8)
 			{
 				// Side strips reach full alpha once the pointer is 1/7 unit off the column centre.
-				// They stay hidden at edge columns.
+				// A strip beyond the board's edge stays hidden.
 				alpha2 = Mathf.Clamp01(r * 7f) * alpha;
 			}
 			else 
 			{
 				alpha2 = 0;
 			}
-			if(p2.x < 8)
+			if(p2.x > 0)
 			{
 				alpha3 = Mathf.Clamp01(-r * 7f) * alpha;
 			}
@@ -180,7 +180,7 @@ public class RowColumnAssistant : MonoBehaviour {
 				alpha = (1f + Mathf.Cos(currentTime * Mathf.PI))/2f;		
 			}
 			
-			if(p2.y > 0)
+			if(p2.y < 8)
 			{
 				alpha2 = Mathf.Clamp01(-r * 7f) * alpha;		
 			}
@@ -189,7 +189,7 @@ public class RowColumnAssistant : MonoBehaviour {
 				alpha2 = 0;
 			}
 			
-			if(p2.y < 8)
+			if(p2.y > 0)
 			{
 				alpha3 = Mathf.Clamp01(r * 7f) * alpha;
 			}

@@ -52,4 +52,38 @@ public class AnimationTests : GameTest
 		Assert.Equal(1, anim.transform.childCount);
 		Assert.True(anim.isPlaying);
 	}
+
+	[Fact]
+	public void JoltRebuildsAnAnimationWhoseDataWasClearedAfterLoading()
+	{
+		AnimationManager anim = Character(TestData.Animation(10, 2), true);
+		anim.clearDataAfterLoading = true;
+		anim.LoadAnimation("Character_1");   // the clip in hand is loaded, then let go
+		Run("wait 0.2");
+		Assert.Null(anim.textAsset);
+		anim.Jolt();
+		Assert.InRange(anim.currentFrame, 0, 2);
+		Run("wait 0.1");
+		Assert.Equal(10, anim.anim.GetFrames());
+		Assert.Equal(2, anim.transform.childCount);
+		Assert.True(anim.isPlaying);
+	}
+
+	[Fact]
+	public void ALayerWhoseImageIsNotLoadedYetAppearsOnceItIs()
+	{
+		AnimationManager anim = null;
+		StartScene(() =>
+		{
+			TestData.MainCamera();
+			anim = TestData.Animated(new GameObject("Character"), TestData.Animation(10, 1));
+			((GameObject)anim.packedImage).GetComponent<PackedImage>().table = null;   // its table comes later
+		});
+		Run("wait 0.1");
+		Assert.Equal(0, anim.transform.childCount);
+		anim.GetPackedImageInstance().LoadBin("PackedImage_1");   // as the map loads a group's table
+		Run("wait 0.1");
+		Assert.Equal(1, anim.transform.childCount);
+		Assert.Equal("Layer 0: blank", anim.transform.GetChild(0).name);
+	}
 }

@@ -102,6 +102,19 @@ public class MapManagerTests : GameTest
 	}
 
 	[Fact]
+	public void ACharacterReportsNoTouchOnceTheButtonIsUpThoughThePointerStaysOverIt()
+	{
+		StartScene("FakeMapUI");
+		ClickableAnimation character = Host.Find("MapManager/Map_0/character").GetComponent<ClickableAnimation>();
+		Run("press MapManager/Map_0/character/hitArea");
+		Assert.True(character.selected);
+		Run("release");
+		Run("wait 0.1");
+		Assert.False(character.selected);
+		Assert.False(character.IsGettingTouch());
+	}
+
+	[Fact]
 	public void AnimClipsSwitchNowOrAfterADelayAndReturnToRestOnlyWhenTimed()
 	{
 		AnimClips clips = null;
