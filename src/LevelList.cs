@@ -20,13 +20,13 @@ public class LevelList : MonoBehaviour
 		
 		for (int i = 0; i < levelNames.Length; i++)
 		{
-			string[] split = levelNames[i].Split (',');
+			string[] split = levelNames[i].TrimEnd ('\r').Split (',');
 			
 			if (split.Length > 1)
 			{
 				// Takes the second field minus its first character, which is assumed to be a
-				// separator space: "3, forest" gives "forest". A line ending in "\r" keeps it in
-				// the name.
+				// separator space: "3, forest" gives "forest". A line's "\r" (Windows line
+				// endings) is dropped first.
 				levelNames[i] = split [1].Substring (1, split [1].Length - 1);
 			}// end if
 			

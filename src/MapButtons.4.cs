@@ -279,7 +279,7 @@ public partial class MapButtons : MonoBehaviour
 				
 				// Nothing is shown while a purchase is in progress, so no dialog opens on top of
 				// it.
-				if (!GameManager.Instance.isPerformingPurchase)
+				if (GameManager.Instance == null || !GameManager.Instance.isPerformingPurchase)
 				{					
 					if (PlayerProfile.blockerProgress > -1 && PlayerProfile.lastBlockerProgress > -1)
 					{

@@ -834,7 +834,7 @@ public partial class MapButtons : MonoBehaviour
             else
                 preGame2_Friend1.SetActive(false);
 
-            if (friend1 != " " && rank[0] >= 0 && score[0] >= 0)
+            if (friend1 != " " && rank[1] >= 0 && score[1] >= 0)
             {
                 preGame2_Friend2.SetActive(true);
                 preGame2_FriendText2.text = names[1] + "\n" + score[1];
@@ -870,7 +870,7 @@ public partial class MapButtons : MonoBehaviour
             else
                 preGame2_Friend2.SetActive(false);
 
-            if (friend2 != " " && rank[0] >= 0 && score[0] >= 0)
+            if (friend2 != " " && rank[2] >= 0 && score[2] >= 0)
             {
                 preGame2_Friend3.SetActive(true);
                 preGame2_FriendText3.text = names[2] + "\n" + score[2];

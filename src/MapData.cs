@@ -165,7 +165,7 @@ public class MapData : MonoBehaviour
 		if (!starsCreated)
 			return;
 		
-		for (int i = 0; i < starsObj.childCount; i++)
+		for (int i = 0; i < numberObj.childCount; i++)
 		{
 			ActivateStars(i);
 		}
@@ -513,9 +513,9 @@ public class MapData : MonoBehaviour
 					// second. After that the idle clip is reloaded.
 					float seconds = (character.anim.GetFrames()-1)*1f / 30f;
 
-					// Cancels every pending Invoke on this component, including a pending
-					// ChangeTexture retry.
-					CancelInvoke();
+					// Cancels only a pending LoadCharacter, so a pending ChangeTexture retry still
+					// runs.
+					CancelInvoke("LoadCharacter");
 					Invoke("LoadCharacter", seconds);
 				}
 			}

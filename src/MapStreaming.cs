@@ -165,7 +165,7 @@ public class MapStreaming : MonoBehaviour
 
         // Saved so the node can be briefly activated and scaled to one while the new children are
         // set up, then restored.
-        bool wasActive = MapManager.Instance.m_items[index].gameObject.activeInHierarchy;
+        bool wasActive = MapManager.Instance.m_items[index].gameObject.activeSelf;
         Vector3 scale = MapManager.Instance.m_items[index].transform.localScale;
         for (int i = 0; i < childCount; i++)
         {
@@ -312,11 +312,12 @@ public class MapStreaming : MonoBehaviour
     }
 
     /// <summary>
-    /// Fallback text for a section with no file or missing keys; nextCharacter is not reset here.
+    /// Fallback text for a section with no file or missing keys.
     /// </summary>
     public static void SetDefaultStrings()
     {
         characterName = " ";
+        nextCharacter = string.Empty;
 
         speechBubbleEN = "Belle's gone\nmissing?! Don't\nworry, Snoopy,\nwe'll find her.";
         speechBubbleFR = "Belle a disparu ?!\nNe t'inquiètes\npas, Snoopy,\non va la retrouver.";

@@ -60,7 +60,7 @@ public class MapUI : MonoBehaviour {
     }
 
     void Update () {
-        if (Input.GetKeyDown("l"))
+        if (Input.GetKeyDown("l") && Application.isEditor)
         {
             PlayerProfile.SetLocalization("de");
         }
@@ -254,6 +254,7 @@ public class MapUI : MonoBehaviour {
     {
         if (buttonDown != null)
             buttonDown.localScale = new Vector3(1, 1, 1);
+        buttonID = -1;
     }
 
     void Update_PauseMenu()
@@ -334,6 +335,8 @@ public class MapUI : MonoBehaviour {
             {
                 EnablePopup(false);
             }
+
+            ReleaseButton();
         }
     }
 

@@ -193,9 +193,8 @@ public class StreamingMap : MonoBehaviour
 	/// </summary>
 	void ReadMapGroupingFile()
 	{
-		// The file is split on '\n' only, so a trailing newline produces a third, empty row and
-		// fails the two-row check.
-		string[] lines = mapGroupingFile.text.Split("\n"[0]);
+		// Trailing line breaks are trimmed first, so a file ending in a newline still has two rows.
+		string[] lines = mapGroupingFile.text.TrimEnd().Split("\n"[0]);
 		
 		if (lines.Length != 2)
 		{
@@ -1321,16 +1320,16 @@ public class StreamingMap : MonoBehaviour
 	
 	void CheckTextures( bool forward, bool carefulCheck = false)
 	{
-		// prevIndex becomes one more than the last mapGroups entry that is at or below mapIndex.
+		// prevIndex becomes one more than the last mapGrouping entry that is at or below mapIndex.
 		// nextIndex is the neighbouring group that should also be resident, chosen from the
 		// mapSplitter threshold. Both groups are then loaded if they are not already present.
 		int prevIndex = -1;
 		int nextIndex = -1;
 		
 		prevIndex = 0;
-		for (int i = 0; i < mapGroups.Length; i++)
+		for (int i = 0; i < mapGrouping.Length; i++)
 		{
-			if (mapGroups[i] <= mapIndex)
+			if (mapGrouping[i] <= mapIndex)
 			{
 				prevIndex = i + 1;
 			}
@@ -1563,6 +1562,9 @@ public class StreamingMap : MonoBehaviour
 		
 		if (phase != oldPhase)
 		{
+			// The map moved, so it settles again once it comes to rest.
+			isStatic = false;
+			
 			if (debugString != string.Empty)
 			{
 				Debug.Log(debugString);

@@ -87,6 +87,12 @@ public class FontAndListTests : GameTest
 		});
 		Assert.Equal("lollipop_lake", list.GetLevelName(2));
 		Assert.Equal("level_7", list.GetLevelName(7));
+
+		// A list saved with Windows line endings names its levels the same.
+		list = new GameObject("windowsList").AddComponent<LevelList>();
+		list.levelList = new TextAsset("1, candy_forest\r\n2, lollipop_lake\r\n");
+		Assert.Equal("candy_forest", list.GetLevelName(1));
+		Assert.Equal("lollipop_lake", list.GetLevelName(2));
 	}
 
 	[Theory]

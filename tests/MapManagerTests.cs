@@ -197,6 +197,22 @@ public class MapManagerTests : GameTest
 	}
 
 	[Fact]
+	public void ANodeStreamedInWhileTheMapIsHiddenShowsAgainWithTheMap()
+	{
+		PlayerProfile.progress = 290;
+		StartScene("FakeMapUI");
+		Run("wait 0.1");
+		Map.m_snoopyMap = 27;
+		Map.m_streaming.DestroyMap(19);
+		Run("wait 0.1");
+		Map.gameObject.SetActive(false);
+		Map.m_streaming.CreateMap(19);
+		Map.gameObject.SetActive(true);
+		Assert.True(Loaded(19));
+		Assert.True(Map.m_items[19].gameObject.activeInHierarchy);
+	}
+
+	[Fact]
 	public void SpeechTextReadsKeyValueLinesWithLineBreaksAndEqualsSignsInValues()
 	{
 		string resources = Path.Combine(DataPath, "Resources");

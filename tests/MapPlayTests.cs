@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using Player;
 using UnityEngine;
@@ -116,6 +117,37 @@ public class MapPlayTests : MapTest
 			return Enumerable.Range(0, holder.childCount).Count(s => holder.GetChild(s).renderer.enabled);
 		};
 		Assert.Equal(new[] { 2, 0, 0, 0, 3, 0, 0, 0, 0, 0 }, Enumerable.Range(0, 10).Select(shown));
+	}
+
+	[Fact]
+	public void TurningBackToTheFirstPageShowsTheStarsOfEveryLevelOnIt()
+	{
+		PlayerPrefs.SetString("stars", "0102".PadRight(PlayerProfile.MAX_LEVEL, '0'));
+		StartMap(("progress", 20));
+		Click("map/default_Prev");
+		Run("wait 1");
+		Assert.Equal(1, Page.firstLevel);
+		Assert.Equal(new[] { 0, 1, 0, 2 }, Enumerable.Range(0, 4).Select(i => Page.numberObj.GetChild(i).Find("stars" + (i + 1))).Select(h => Enumerable.Range(0, h.childCount).Count(s => h.GetChild(s).renderer.enabled)));
+	}
+
+	[Fact]
+	public void EachPageShowsItsGroupsTextureWhateverGroupsWereLoadedBefore()
+	{
+		// Pages 0-11 are group 1, 12-23 group 2, 24 on group 3, here from a grouping file ending in a newline.
+		string resources = Path.Combine(DataPath, "Resources");
+		Directory.CreateDirectory(resources);
+		foreach (string file in Directory.GetFiles(Host.ResourcesPath)) File.Copy(file, Path.Combine(resources, Path.GetFileName(file)));
+		File.WriteAllText(Path.Combine(resources, "MapGrouping.txt"), "12,24\n6,18\n");
+		Host.ResourcesPath = resources;
+		StartMap(("progress", 200));
+		foreach (int page in new[] { 13, 12, 11 })
+		{
+			Assert.Equal(page, Map.mapIndex);
+			Assert.Equal("MapGroup_" + (page < 12 ? 1 : 2), Page.mapSection.sharedMaterial.mainTexture.name);
+			Click("map/default_Prev");
+			Run("wait 1");
+		}
+		Assert.DoesNotContain("not ready", Host.Log);
 	}
 
 	[Fact]
