@@ -27,15 +27,18 @@ public class TextBoxTests : GameTest
 		Assert.Contains(Localization.Get("responsible_for_this_game"), Box("Springfield").text);
 	}
 
+	// The about box with its sixteen images, as the map's info popup holds it.
+	static void About()
+	{
+		AboutTextBox about = new GameObject("About").AddComponent<AboutTextBox>();
+		for (int i = 1; i <= 16; i++)
+			typeof(AboutTextBox).GetField("img" + i).SetValue(about, new Texture2D(32, 32) { name = "img" + i });
+	}
+
 	[Fact]
 	public void AboutTextBoxShowsTheVersionAndCreditsAndScrollsOnlyWhileDraggedInsideTheBox()
 	{
-		StartScene(() =>
-		{
-			AboutTextBox about = new GameObject("About").AddComponent<AboutTextBox>();
-			for (int i = 1; i <= 16; i++)
-				typeof(AboutTextBox).GetField("img" + i).SetValue(about, new Texture2D(32, 32) { name = "img" + i });
-		});
+		StartScene(About);
 		Run("screen");
 		string credits = Localization.Get("development_team");
 		GUI.Control box = Box(credits);
@@ -53,12 +56,7 @@ public class TextBoxTests : GameTest
 	public void AboutTextBoxDrawnTwiceAsLargeOnAWideScreenScrollsOnADragInsideTheBoxAsDrawn()
 	{
 		Host.SetScreen(1280, 2272, 326);
-		StartScene(() =>
-		{
-			AboutTextBox about = new GameObject("About").AddComponent<AboutTextBox>();
-			for (int i = 1; i <= 16; i++)
-				typeof(AboutTextBox).GetField("img" + i).SetValue(about, new Texture2D(32, 32) { name = "img" + i });
-		});
+		StartScene(About);
 		Run("screen");
 		string credits = Localization.Get("development_team");
 		float top = Box(credits).rect.y;
