@@ -47,7 +47,7 @@ public class FastQuadTable : MonoBehaviour {
     /// the same layout.
     /// </summary>
     private void WriteQuadTable() {
-        int index = 0;
+        int version = 0;
         int length = meshFilter.mesh.vertices.Length;
 
         System.IO.FileStream fs = new System.IO.FileStream(path + filename + ".txt", System.IO.FileMode.Create, System.IO.FileAccess.Write);
@@ -55,7 +55,7 @@ public class FastQuadTable : MonoBehaviour {
 
         // Closed whatever happens, so a failed write does not leave the file open.
         try {
-            bw.Write(index);
+            bw.Write(version);
             bw.Write(length);
 
             print("Writing " + length + " Vertices");
@@ -87,35 +87,35 @@ public class FastQuadTable : MonoBehaviour {
         triangles = new int[fixedQuads * 6];
         colors = new Color[fixedQuads * 4];
 
-        int num = 0;
-        int num2 = 0;
+        int indexInQuad = 0;
+        int quadStart = 0;
 
         // Six indices per quad offset by four vertices each, e.g. quad 1 uses 4,5,6,7,6,5.
         for(int i = 0; i < fixedQuads * 6; i ++) {
-            switch (num) {
+            switch (indexInQuad) {
                 case 0:
-                    triangles[i] = 0 + num2;
+                    triangles[i] = 0 + quadStart;
                 break;
                 case 1:
-                    triangles[i] = 1 + num2;
+                    triangles[i] = 1 + quadStart;
                 break;
                 case 2:
-                    triangles[i] = 2 + num2;
+                    triangles[i] = 2 + quadStart;
                 break;
                 case 3:
-                    triangles[i] = 3 + num2;
+                    triangles[i] = 3 + quadStart;
                 break;
                 case 4:
-                    triangles[i] = 2 + num2;
+                    triangles[i] = 2 + quadStart;
                 break;
                 case 5:
-                    triangles[i] = 1 + num2;
+                    triangles[i] = 1 + quadStart;
                 break;
             }
-            num ++;
-            if(num > 5) {
-                num = 0;
-                num2 += 4;
+            indexInQuad ++;
+            if(indexInQuad > 5) {
+                indexInQuad = 0;
+                quadStart += 4;
             }
         }
 
@@ -145,7 +145,7 @@ public class FastQuadTable : MonoBehaviour {
 
         // Rescales positions to the current screen against a 1136-pixel longest side, e.g. 0.5 on
         // a 2272-pixel screen.
-        float num = 1136f / (Mathf.Max(Screen.width, Screen.height) * 1f);
+        float screenFactor = 1136f / (Mathf.Max(Screen.width, Screen.height) * 1f);
         if(file == string.Empty) {
             file = filename;
         }
@@ -172,9 +172,9 @@ public class FastQuadTable : MonoBehaviour {
                 // layout disappear.
                 for(int i = 0; i < count; i ++) {
                     if(i < length) {
-                        vertices[i].x = br.ReadSingle() * num;
-                        vertices[i].y = br.ReadSingle() * num;
-                        vertices[i].z = br.ReadSingle() * num;
+                        vertices[i].x = br.ReadSingle() * screenFactor;
+                        vertices[i].y = br.ReadSingle() * screenFactor;
+                        vertices[i].z = br.ReadSingle() * screenFactor;
                         uv[i].x = br.ReadSingle();
                         uv[i].y = br.ReadSingle();
 
