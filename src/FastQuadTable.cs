@@ -119,14 +119,10 @@ public class FastQuadTable : MonoBehaviour {
             }
         }
 
-        Vector3 vector = Vector3.zero;
-        Vector2 vector2 = Vector2.zero;
-        Color color = Color.white;
-
         for(int j = 0; j < fixedQuads * 4; j ++) {
-            vertices[j] = vector;
-            uv[j] = vector2;
-            colors[j] = color;
+            vertices[j] = Vector3.zero;
+            uv[j] = Vector2.zero;
+            colors[j] = Color.white;
         }
 
         mesh.vertices = vertices;
