@@ -20,8 +20,8 @@ public class PopupManager
         // The answer comes back by object name, so only a MonoBehaviour's method can be called back.
         if (okCallback != null && okCallback.Target is MonoBehaviour)
         {
-            var methodInfo = okCallback.Target as MonoBehaviour;
-            obj[3] = methodInfo.gameObject.name;
+            var target = okCallback.Target as MonoBehaviour;
+            obj[3] = target.gameObject.name;
             obj[4] = okCallback.Method.Name;
         }
         else
@@ -53,8 +53,8 @@ public class PopupManager
 
         if (okCallback != null && okCallback.Target is MonoBehaviour)
         {
-            var methodInfo = okCallback.Target as MonoBehaviour;
-            obj[4] = methodInfo.gameObject.name;
+            var target = okCallback.Target as MonoBehaviour;
+            obj[4] = target.gameObject.name;
             obj[5] = okCallback.Method.Name;
 
             if (cancelCallback != null)
@@ -115,13 +115,13 @@ public class PopupManager
         }
 
         AndroidJavaClass ajc = new AndroidJavaClass("com.fennefen.androidnative.Bridge");
-        object[] text = new object[4];
-        text[0] = title;
-        text[1] = message;
-        text[2] = (long)time.Subtract(System.DateTime.Now).TotalMilliseconds;
-        text[3] = icon;
+        object[] args = new object[4];
+        args[0] = title;
+        args[1] = message;
+        args[2] = (long)time.Subtract(System.DateTime.Now).TotalMilliseconds;
+        args[3] = icon;
 
-        ajc.CallStatic("SendNotification", text);
+        ajc.CallStatic("SendNotification", args);
 #endif
     }
 
