@@ -60,8 +60,8 @@ public class UI
 		camScale = MainCamera.orthographicSize * 2 / (h);
 	}
 
-	public static bool IsMouseOverButton(Renderer obj){
-		return IsMouseOverButton(obj, 0, 1f);
+	public static bool IsMouseOverButton(Renderer button){
+		return IsMouseOverButton(button, 0, 1f);
 	}
 
 	/// <summary>
@@ -69,18 +69,18 @@ public class UI
 	/// that many pixels on every side; scale resizes it about its centre. Comparisons are strict,
 	/// so a pointer exactly on an edge misses. A null renderer returns false.
 	/// </summary>
-	public static bool IsMouseOverButton(Renderer obj, int margin, float scale = 1f){
+	public static bool IsMouseOverButton(Renderer button, int margin, float scale = 1f){
 		bool result = false;
-		if(obj != null){
+		if(button != null){
 
 	        //rect offset for pixel snapped coordinates
-	        Vector3 min = MainCamera.WorldToScreenPoint (obj.bounds.min);
-	        Vector3 max = MainCamera.WorldToScreenPoint (obj.bounds.max);
+	        Vector3 min = MainCamera.WorldToScreenPoint (button.bounds.min);
+	        Vector3 max = MainCamera.WorldToScreenPoint (button.bounds.max);
 		
 			// Rebuilds the box around the projected centre so it scales symmetrically instead of
 			// growing from the min corner.
 			if(scale != 1){
-		        Vector3 center = MainCamera.WorldToScreenPoint(obj.bounds.center);
+		        Vector3 center = MainCamera.WorldToScreenPoint(button.bounds.center);
 		        float w = (max.x - min.x) * scale;
 				float h = (max.y - min.y) * scale;
 		
@@ -109,10 +109,10 @@ public class UI
 	/// bounds holds half-extents in pixels around the transform's screen position moved by offset,
 	/// so the box is 2*bounds wide before margin is added.
 	/// </summary>
-	public static bool IsMouseOverButton(Transform obj, int margin, Vector2 bounds, Vector3 offset){
+	public static bool IsMouseOverButton(Transform button, int margin, Vector2 bounds, Vector3 offset){
 		bool result = false;
-		if(obj != null){
-	        Vector3 center = MainCamera.WorldToScreenPoint(obj.position) + offset;
+		if(button != null){
+	        Vector3 center = MainCamera.WorldToScreenPoint(button.position) + offset;
 
 	        if(Input.mousePosition.x > center.x - bounds.x - margin){
 		        if(Input.mousePosition.y > center.y - bounds.y - margin){
@@ -134,13 +134,13 @@ public class UI
 	/// so depth does not add to the distance. Unlike the rectangle tests, a null renderer here
 	/// throws.
 	/// </summary>
-	public static bool IsMouseOverRoundButton(Renderer obj, float scale){
+	public static bool IsMouseOverRoundButton(Renderer button, float scale){
 		bool result = false;
 		
-        Vector3 center = MainCamera.WorldToScreenPoint(obj.bounds.center);
+        Vector3 center = MainCamera.WorldToScreenPoint(button.bounds.center);
         center.z = 0;
 
-        Vector3 max = MainCamera.WorldToScreenPoint(obj.bounds.max);
+        Vector3 max = MainCamera.WorldToScreenPoint(button.bounds.max);
         max.y = center.y;
         max.z = 0;
 
@@ -185,9 +185,9 @@ public class UI
 	// World <=> Screen/Pixel conversions
 	
 	public static Vector3 WorldToScreen(Vector3 worldPos){
-		Vector3 temp = WorldToPixel(worldPos);
+		Vector3 pixelPos = WorldToPixel(worldPos);
 		
-		Vector3 result = new Vector3(temp.x/Screen.width, temp.y/Screen.height, worldPos.z);
+		Vector3 result = new Vector3(pixelPos.x/Screen.width, pixelPos.y/Screen.height, worldPos.z);
 		
 		return result;
 	}
@@ -219,9 +219,9 @@ public class UI
 	}
 	
 	public static Vector3 ScreenToWorld(Vector3 screenPos){
-		Vector3 temp = new Vector3(screenPos.x * Screen.width, screenPos.y * Screen.height, screenPos.z);
+		Vector3 pixelPos = new Vector3(screenPos.x * Screen.width, screenPos.y * Screen.height, screenPos.z);
 		
-		return PixelToWorld(temp);
+		return PixelToWorld(pixelPos);
 	}
 	
 	// Manage UI Elements
