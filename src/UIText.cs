@@ -149,16 +149,16 @@ public class UIText : MonoBehaviour {
 	}
 	
 	bool isSetup = false;
-	private void UpdateMesh(ref GameObject obj, string imageName, int n, float zoffset){
+	private void UpdateMesh(ref GameObject glyphObject, string imageName, int n, float zoffset){
 		int index = packedImage.GetIndexForImageName(imageName);
 		
 		//be careful about floating point, text.Length could be 10, but 7/4 != ~2
 		
-		float zfix = 0.0007f;
+		float xNudge = 0.0007f;
 		
 		// Text with an odd length gets no x nudge; even lengths shift by 0.0007.
 		if(text.Length * 1f/2f - Mathf.Round(text.Length * 1f/2f) != 0){
-			zfix = 0f;
+			xNudge = 0f;
 		}
 		
 		if(index > -1){
@@ -200,21 +200,21 @@ public class UIText : MonoBehaviour {
 				}
 			}
 						
-			obj.GetComponent<MeshFilter>().mesh.vertices = vertices;
-			obj.GetComponent<MeshFilter>().mesh.uv = uvs;
-			obj.GetComponent<MeshFilter>().mesh.triangles = tris;
-			obj.GetComponent<MeshFilter>().mesh.colors = vertexColors;
-			obj.GetComponent<MeshFilter>().mesh.RecalculateBounds();
-			obj.GetComponent<MeshFilter>().mesh.Optimize();
+			glyphObject.GetComponent<MeshFilter>().mesh.vertices = vertices;
+			glyphObject.GetComponent<MeshFilter>().mesh.uv = uvs;
+			glyphObject.GetComponent<MeshFilter>().mesh.triangles = tris;
+			glyphObject.GetComponent<MeshFilter>().mesh.colors = vertexColors;
+			glyphObject.GetComponent<MeshFilter>().mesh.RecalculateBounds();
+			glyphObject.GetComponent<MeshFilter>().mesh.Optimize();
 			
-			obj.name = imageName;
+			glyphObject.name = imageName;
 			
-			obj.transform.localPosition = new Vector3(zfix, zOffset, 0);
+			glyphObject.transform.localPosition = new Vector3(xNudge, zOffset, 0);
 			
-			obj.transform.localScale = Vector3.one;
+			glyphObject.transform.localScale = Vector3.one;
 			
 		}else{
-			obj.GetComponent<MeshFilter>().mesh.Clear();
+			glyphObject.GetComponent<MeshFilter>().mesh.Clear();
 			
 			// The warning fires only for the foreground copy, so a missing glyph logs once.
 			if(zoffset == 0){
