@@ -33,7 +33,7 @@ public class SimpleTextBox : MonoBehaviour
 		void OnGUI()
 		{
 				// Compensate scale.
-				float yOffset = 200f;
+				float halfBoxWidth = 200f;
 				float scrollCorr = 30f;
 				float yCorr = 10;
 				float x0 = Screen.width/2;
@@ -46,12 +46,12 @@ public class SimpleTextBox : MonoBehaviour
 		
 				// Then do the ordinary!
 			
-				Rect r = new Rect(Screen.width/2 - yOffset, Screen.height/2 - yOffset - yCorr, yOffset * 2f + scrollCorr, yOffset * 1.5f);
+				Rect r = new Rect(Screen.width/2 - halfBoxWidth, Screen.height/2 - halfBoxWidth - yCorr, halfBoxWidth * 2f + scrollCorr, halfBoxWidth * 1.5f);
 				// The area is 430 wide and 300 high, centred horizontally, with its top 210 above
 				// the screen centre.
 				GUILayout.BeginArea(r);
-				Vector2 scrollPosition = new Vector2(Screen.width/2 - yOffset, offsetY);
-				scrollPosition = GUILayout.BeginScrollView(scrollPosition, GUILayout.Width(yOffset * 2f + scrollCorr), GUILayout.Height(yOffset * 1.5f));
+				Vector2 scrollPosition = new Vector2(Screen.width/2 - halfBoxWidth, offsetY);
+				scrollPosition = GUILayout.BeginScrollView(scrollPosition, GUILayout.Width(halfBoxWidth * 2f + scrollCorr), GUILayout.Height(halfBoxWidth * 1.5f));
 				offsetY = scrollPosition.y;
 				GUI.skin.box.wordWrap = true;
 				GUILayout.Box(text, sty);
