@@ -36,7 +36,7 @@ public class ScreenUtils
             height = Screen.width;
         }
 
-        float aspectRatioF = (float)height / (float)width;
+        float aspectRatioF = height / width;
 
         // Examples: 1024x768 gives 1.33, 4:3; 960x640 gives exactly 1.5, 3:2; 800x480 gives 1.67,
         // 15:9; 1280x720 gives 1.78, 16:9.
