@@ -14,7 +14,6 @@ public class ManagedItem : MonoBehaviour
 
     public virtual void Init()
     {
-        System.Type obj = GetType();
         m_isInit = true;
     }
 }
