@@ -193,9 +193,9 @@ public class ChartboostAdManager : AdItem
 	{
 		Debug.Log ("ChartboostAdManager::didShowRewardedVideoEvent: " + location);
 	}
-	private void DidCompleteRewardedVideoEvent(ChartboostSDK.CBLocation location, int i) 
+	private void DidCompleteRewardedVideoEvent(ChartboostSDK.CBLocation location, int reward) 
 	{
-		Debug.Log ("ChartboostAdManager::DidCompleteRewardedVideoEvent: " + location + " for " + i);
+		Debug.Log ("ChartboostAdManager::DidCompleteRewardedVideoEvent: " + location + " for " + reward);
 		// Set here and read on dismiss or close, so the complete event has to arrive before the
 		// closing event for the reward to count.
 		hasCompletedRewardedVideo = true;
