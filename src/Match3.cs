@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// flags) per cell, index (0,0) at the top left with y growing downwards, and the models built for
 /// them from the inspector prefabs. FileManager fills the board when the level loads. The player
 /// swaps two neighbouring pieces; runs of three clear, the board refills from its spawn points and
-/// clears the runs that makes. The rules that hit cells (DestroyCandy and its blasts) are in Match3_0.cs.
+/// clears the runs that makes. The rules that hit cells (DestroyCandy and its blasts) are in Match3.Destruction.cs.
 /// </summary>
 public partial class Match3 : MonoBehaviour {
 	
@@ -24,7 +24,7 @@ public partial class Match3 : MonoBehaviour {
 	/// <summary>Normal is a plain cell; the two boundaries are off the board (BoundaryFallThrough lets pieces fall through).</summary>
 	public enum MaskType { Normal, Jelly1, Jelly2, IceJelly1, IceJelly2, Boundary, BoundaryFallThrough }
 	
-	// Lower-case names, as Match3_0.cs calls them.
+	// Lower-case names, as Match3.Destruction.cs calls them.
 #pragma warning disable CS8981
 	public delegate bool redel(Int2 pos);
 	public delegate void del(Int2 pos);
