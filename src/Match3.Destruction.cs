@@ -9,37 +9,37 @@ public partial class Match3 : MonoBehaviour {
     private void MarkNearbyCells(Int2 pos) {
         Int2 cell = new Int2(pos.x, pos.y);
         --cell.x;
-        bool flag = false;
+        bool sourceIced = false;
         // When the matched cell is under ice, Marshmallow neighbours are left unmarked; every
         // other neighbour is marked either way.
         if (this.IsIce(pos)) {
-            flag = true;
+            sourceIced = true;
         }
         if (this.IsValidIndex(cell)) {
             // The condition reads "not Marshmallow, or source not iced", so a neighbour is skipped
             // only when both hold.
-            if (this.GetCandy(cell).modifier != Match3.CandyModifier.Marshmallow || !flag) {
+            if (this.GetCandy(cell).modifier != Match3.CandyModifier.Marshmallow || !sourceIced) {
                 this.GetCandy(cell).matchNearby = true;
             }
         }
         ++cell.x;
         ++cell.y;
         if (this.IsValidIndex(cell)) {
-            if (this.GetCandy(cell).modifier != Match3.CandyModifier.Marshmallow || !flag) {
+            if (this.GetCandy(cell).modifier != Match3.CandyModifier.Marshmallow || !sourceIced) {
                 this.GetCandy(cell).matchNearby = true;
             }
         }
         ++cell.x;
         --cell.y;
         if (this.IsValidIndex(cell)) {
-            if (this.GetCandy(cell).modifier != Match3.CandyModifier.Marshmallow || !flag) {
+            if (this.GetCandy(cell).modifier != Match3.CandyModifier.Marshmallow || !sourceIced) {
                 this.GetCandy(cell).matchNearby = true;
             }
         }
         --cell.x;
         --cell.y;
         if (this.IsValidIndex(cell)) {
-            if (this.GetCandy(cell).modifier != Match3.CandyModifier.Marshmallow || !flag) {
+            if (this.GetCandy(cell).modifier != Match3.CandyModifier.Marshmallow || !sourceIced) {
                 this.GetCandy(cell).matchNearby = true;
             }
         }
