@@ -52,20 +52,20 @@ public partial class Match3 : MonoBehaviour {
     private void MarkNearbyCells2(Int2 pos) {
         Int2 cell = new Int2(pos.x, pos.y);
         --cell.x;
-        float num = 0f;
+        float blastDelay = 0f;
         if (this.DestructionTriggersNearbyCandies(pos)) {
             // Each ring of the chain fires 0.05 s after its source. Example: a source with
             // deathDelay 0.3 gives neighbours 0.35, and their neighbours 0.40.
-            num = this.GetCandy(pos).deathDelay + 0.05f;
+            blastDelay = this.GetCandy(pos).deathDelay + 0.05f;
             if (this.IsValidIndex(cell)) {
                 // blastNearby is set on every valid neighbour, even one that is not destroyed
                 // below.
                 this.GetCandy(cell).blastNearby = true;
-                // A neighbour already set to die at or after num is left alone. This stops
+                // A neighbour already set to die at or after blastDelay is left alone. This stops
                 // re-entry through DestroyCandy, which calls back into this method, so two
                 // adjacent blasters cannot recurse forever: each step needs a strictly larger
                 // delay.
-                if (this.GetCandy(cell).deathDelay < num && this.IsDestroyedByNearbyBlast(cell)) {
+                if (this.GetCandy(cell).deathDelay < blastDelay && this.IsDestroyedByNearbyBlast(cell)) {
                     // An iced neighbour only loses its ice to the blast; the candy under it stays
                     // and is not given the new delay.
                     if (this.IsIce(cell)) {
@@ -74,7 +74,7 @@ public partial class Match3 : MonoBehaviour {
                         this.GetCandy(cell).destroyThis = true;
                         // The delay is set before DestroyCandy so that the FX and any further
                         // chain from this neighbour start from the later time.
-                        this.GetCandy(cell).deathDelay = num;
+                        this.GetCandy(cell).deathDelay = blastDelay;
                         this.DestroyCandy(cell);
                     }
                 }
@@ -83,12 +83,12 @@ public partial class Match3 : MonoBehaviour {
             ++cell.y;
             if (this.IsValidIndex(cell)) {
                 this.GetCandy(cell).blastNearby = true;
-                if (this.GetCandy(cell).deathDelay < num && this.IsDestroyedByNearbyBlast(cell)) {
+                if (this.GetCandy(cell).deathDelay < blastDelay && this.IsDestroyedByNearbyBlast(cell)) {
                     if (this.IsIce(cell)) {
                         this.UnFreeze(cell);
                     } else {
                         this.GetCandy(cell).destroyThis = true;
-                        this.GetCandy(cell).deathDelay = num;
+                        this.GetCandy(cell).deathDelay = blastDelay;
                         this.DestroyCandy(cell);
                     }
                 }
@@ -97,12 +97,12 @@ public partial class Match3 : MonoBehaviour {
             --cell.y;
             if (this.IsValidIndex(cell)) {
                 this.GetCandy(cell).blastNearby = true;
-                if (this.GetCandy(cell).deathDelay < num && this.IsDestroyedByNearbyBlast(cell)) {
+                if (this.GetCandy(cell).deathDelay < blastDelay && this.IsDestroyedByNearbyBlast(cell)) {
                     if (this.IsIce(cell)) {
                         this.UnFreeze(cell);
                     } else {
                         this.GetCandy(cell).destroyThis = true;
-                        this.GetCandy(cell).deathDelay = num;
+                        this.GetCandy(cell).deathDelay = blastDelay;
                         this.DestroyCandy(cell);
                     }
                 }
@@ -111,12 +111,12 @@ public partial class Match3 : MonoBehaviour {
             --cell.y;
             if (this.IsValidIndex(cell)) {
                 this.GetCandy(cell).blastNearby = true;
-                if (this.GetCandy(cell).deathDelay < num && this.IsDestroyedByNearbyBlast(cell)) {
+                if (this.GetCandy(cell).deathDelay < blastDelay && this.IsDestroyedByNearbyBlast(cell)) {
                     if (this.IsIce(cell)) {
                         this.UnFreeze(cell);
                     } else {
                         this.GetCandy(cell).destroyThis = true;
-                        this.GetCandy(cell).deathDelay = num;
+                        this.GetCandy(cell).deathDelay = blastDelay;
                         this.DestroyCandy(cell);
                     }
                 }
