@@ -49,7 +49,7 @@ public partial class Match3 : MonoBehaviour {
     /// MarkNearbyCells. It does nothing at all when the candy at pos is one whose destruction does
     /// not trigger neighbours.
     /// </summary>
-    private void MarkNearbyCells2(Int2 pos) {
+    private void BlastNearbyCells(Int2 pos) {
         Int2 cell = new Int2(pos.x, pos.y);
         --cell.x;
         float blastDelay = 0f;
@@ -285,7 +285,7 @@ public partial class Match3 : MonoBehaviour {
                     // Neighbours are blasted unless this cell dies only from a nearby match. A
                     // special hit still blasts them even then.
                     if (!this.IsDestroyedByNearbyMatch(pos) || this.GetCandy(pos).destroySpecial) {
-                        this.MarkNearbyCells2(pos);
+                        this.BlastNearbyCells(pos);
                     }
                     if (this.GetCandy(pos).modifier == Match3.CandyModifier.PawPrint) {
                         this.wasChocolateCleared = true;
