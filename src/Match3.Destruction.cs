@@ -129,58 +129,58 @@ public partial class Match3 : MonoBehaviour {
     /// listed, returns true.
     /// </summary>
     private bool DestructionTriggersNearbyCandies(Int2 pos) {
-        bool flag = true;
+        bool triggersNearby = true;
         switch (this.GetCandy(pos).modifier) {
             case Match3.CandyModifier.PawPrint: {
-                flag = false;
+                triggersNearby = false;
                 break;
             }
             case Match3.CandyModifier.Meringe: {
-                flag = false;
+                triggersNearby = false;
                 break;
             }
             case Match3.CandyModifier.Meringe2: {
-                flag = false;
+                triggersNearby = false;
                 break;
             }
             case Match3.CandyModifier.Meringe3: {
-                flag = false;
+                triggersNearby = false;
                 break;
             }
             case Match3.CandyModifier.SugarCube: {
-                flag = false;
+                triggersNearby = false;
                 break;
             }
             case Match3.CandyModifier.MetalWall: {
-                flag = false;
+                triggersNearby = false;
                 break;
             }
             case Match3.CandyModifier.Liquorice: {
-                flag = false;
+                triggersNearby = false;
                 break;
             }
             case Match3.CandyModifier.Marshmallow: {
-                flag = false;
+                triggersNearby = false;
                 break;
             }
             case Match3.CandyModifier.BoardBomb: {
-                flag = false;
+                triggersNearby = false;
                 break;
             }
             case Match3.CandyModifier.Locked: {
-                flag = false;
+                triggersNearby = false;
                 break;
             }
             case Match3.CandyModifier.IceBomb: {
-                flag = false;
+                triggersNearby = false;
                 break;
             }
         }
         // Ice overrides the modifier: a frozen candy never blasts neighbours, whatever it is.
         if (this.IsIce(pos)) {
-            flag = false;
+            triggersNearby = false;
         }
-        return flag;
+        return triggersNearby;
     }
     /// <summary>
     /// Repeats the trigger pass for as long as ReArrayFcn reports a change, so chains that set off
