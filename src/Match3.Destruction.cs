@@ -198,7 +198,7 @@ public partial class Match3 : MonoBehaviour {
     /// returns false and does nothing.
     /// </summary>
     private bool DestroyAll(Int2 pos) {
-        bool flag = false;
+        bool hitBySpecial = false;
         if (this.IsValidIndex(pos)) {
             this.GetCandy(pos).destroyThis = true;
             // A colour bomb keeps its own delay. Every other cell gets a random delay in [0, 2) s,
@@ -207,15 +207,15 @@ public partial class Match3 : MonoBehaviour {
                 this.GetCandy(pos).deathDelay = UnityEngine.Random.value * 2f;
             }
             if (this.DestroyedBySpecialCandy(pos)) {
-                flag = true;
+                hitBySpecial = true;
             }
             if (!this.isBot) {
                 // Invincible cells are still marked and counted, but get no trail.
                 if (!this.IsInvincible(pos)) {
                     Vector3 vector = this.IndexToWorld(this.colourBombPos);
                     vector.z = -0.1f;
-                    GameObject gameObject = Object.Instantiate(this.trailFX, vector, Quaternion.identity) as GameObject;
-                    PolyTrailMoveTo polyTrailMoveTo = gameObject.GetComponent<PolyTrailMoveTo>();
+                    GameObject trail = Object.Instantiate(this.trailFX, vector, Quaternion.identity) as GameObject;
+                    PolyTrailMoveTo polyTrailMoveTo = trail.GetComponent<PolyTrailMoveTo>();
                     if (polyTrailMoveTo) {
                         vector = this.IndexToWorld(pos);
                         vector.z = -0.1f;
@@ -226,11 +226,11 @@ public partial class Match3 : MonoBehaviour {
                         polyTrailMoveTo.SetTarget(vector, UnityEngine.Time.time + this.GetCandy(pos).deathDelay - (polyTrailMoveTo.duration + 0.1f));
                     }
                     // Kept 1.5 s past the pop so the trail can finish fading.
-                    Object.Destroy(gameObject, this.GetCandy(pos).deathDelay + 1.5f);
+                    Object.Destroy(trail, this.GetCandy(pos).deathDelay + 1.5f);
                 }
             }
         }
-        return flag;
+        return hitBySpecial;
     }
     /// <summary>
     /// Applies one hit to the candy at pos: it removes a plain candy or wears a blocker down by one
