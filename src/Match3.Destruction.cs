@@ -313,10 +313,9 @@ public partial class Match3 : MonoBehaviour {
                             vector.z -= 0.2f;
                             if (!this.isBot) {
                                 GameObject gameObject = Object.Instantiate(this.cookieFX, vector, Quaternion.identity) as GameObject;
-                                float deathDelay = this.GetCandy(pos).deathDelay;
                                 // The particles wait until the candy's own death time, so the
                                 // effect matches the staggered pop.
-                                gameObject.particleSystem.startDelay = deathDelay;
+                                gameObject.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
                                 gameObject.particleSystem.Play();
                             }
                             break;
@@ -332,8 +331,7 @@ public partial class Match3 : MonoBehaviour {
                             vector2.z -= 0.2f;
                             if (!this.isBot) {
                                 GameObject gameObject2 = Object.Instantiate(this.cookieFX2, vector2, Quaternion.identity) as GameObject;
-                                float deathDelay2 = this.GetCandy(pos).deathDelay;
-                                gameObject2.particleSystem.startDelay = deathDelay2;
+                                gameObject2.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
                                 gameObject2.particleSystem.Play();
                             }
                             break;
@@ -349,8 +347,7 @@ public partial class Match3 : MonoBehaviour {
                             vector3.z -= 0.2f;
                             if (!this.isBot) {
                                 GameObject gameObject3 = Object.Instantiate(this.cookieFX3, vector3, Quaternion.identity) as GameObject;
-                                float deathDelay3 = this.GetCandy(pos).deathDelay;
-                                gameObject3.particleSystem.startDelay = deathDelay3;
+                                gameObject3.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
                                 gameObject3.particleSystem.Play();
                             }
                             break;
@@ -366,8 +363,7 @@ public partial class Match3 : MonoBehaviour {
                             vector4.z -= 0.2f;
                             if (!this.isBot) {
                                 GameObject gameObject4 = Object.Instantiate(this.cookieFX2, vector4, Quaternion.identity) as GameObject;
-                                float deathDelay4 = this.GetCandy(pos).deathDelay;
-                                gameObject4.particleSystem.startDelay = deathDelay4;
+                                gameObject4.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
                                 gameObject4.particleSystem.Play();
                             }
                             break;
@@ -385,12 +381,10 @@ public partial class Match3 : MonoBehaviour {
                             vector5.z -= 0.2f;
                             if (!this.isBot) {
                                 GameObject gameObject5 = Object.Instantiate(this.cookieFX2, vector5, Quaternion.identity) as GameObject;
-                                float deathDelay5 = this.GetCandy(pos).deathDelay;
-                                gameObject5.particleSystem.startDelay = deathDelay5;
+                                gameObject5.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
                                 gameObject5.particleSystem.Play();
                                 GameObject gameObject6 = Object.Instantiate(this.cookieFX, vector5, Quaternion.identity) as GameObject;
-                                float deathDelay6 = this.GetCandy(pos).deathDelay;
-                                gameObject6.particleSystem.startDelay = deathDelay6;
+                                gameObject6.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
                                 gameObject6.particleSystem.Play();
                             }
                             break;
