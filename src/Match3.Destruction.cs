@@ -309,14 +309,14 @@ public partial class Match3 : MonoBehaviour {
                                 this.SFXnextDough = UnityEngine.Time.time + this.SFXdurationDough;
                                 FXSoundManager.Instance.PlaySound("pu_cookie", this.GetCandy(pos).deathDelay, 1);
                             }
-                            Vector3 vector = this.IndexToWorld(pos);
-                            vector.z -= 0.2f;
+                            Vector3 fxPos = this.IndexToWorld(pos);
+                            fxPos.z -= 0.2f;
                             if (!this.isBot) {
-                                GameObject gameObject = Object.Instantiate(this.cookieFX, vector, Quaternion.identity) as GameObject;
+                                GameObject fx = Object.Instantiate(this.cookieFX, fxPos, Quaternion.identity) as GameObject;
                                 // The particles wait until the candy's own death time, so the
                                 // effect matches the staggered pop.
-                                gameObject.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
-                                gameObject.particleSystem.Play();
+                                fx.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
+                                fx.particleSystem.Play();
                             }
                             break;
                         }
@@ -327,12 +327,12 @@ public partial class Match3 : MonoBehaviour {
                                 this.SFXnextDough = UnityEngine.Time.time + this.SFXdurationDough;
                                 FXSoundManager.Instance.PlaySound("pu_choco_layour", this.GetCandy(pos).deathDelay, 1);
                             }
-                            Vector3 vector2 = this.IndexToWorld(pos);
-                            vector2.z -= 0.2f;
+                            Vector3 fxPos = this.IndexToWorld(pos);
+                            fxPos.z -= 0.2f;
                             if (!this.isBot) {
-                                GameObject gameObject2 = Object.Instantiate(this.cookieFX2, vector2, Quaternion.identity) as GameObject;
-                                gameObject2.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
-                                gameObject2.particleSystem.Play();
+                                GameObject fx = Object.Instantiate(this.cookieFX2, fxPos, Quaternion.identity) as GameObject;
+                                fx.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
+                                fx.particleSystem.Play();
                             }
                             break;
                         }
@@ -343,12 +343,12 @@ public partial class Match3 : MonoBehaviour {
                                 this.SFXnextDough = UnityEngine.Time.time + this.SFXdurationDough;
                                 FXSoundManager.Instance.PlaySound("pu_choco_layour", this.GetCandy(pos).deathDelay, 1);
                             }
-                            Vector3 vector3 = this.IndexToWorld(pos);
-                            vector3.z -= 0.2f;
+                            Vector3 fxPos = this.IndexToWorld(pos);
+                            fxPos.z -= 0.2f;
                             if (!this.isBot) {
-                                GameObject gameObject3 = Object.Instantiate(this.cookieFX3, vector3, Quaternion.identity) as GameObject;
-                                gameObject3.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
-                                gameObject3.particleSystem.Play();
+                                GameObject fx = Object.Instantiate(this.cookieFX3, fxPos, Quaternion.identity) as GameObject;
+                                fx.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
+                                fx.particleSystem.Play();
                             }
                             break;
                         }
@@ -359,12 +359,12 @@ public partial class Match3 : MonoBehaviour {
                                 this.SFXnextDough = UnityEngine.Time.time + this.SFXdurationDough;
                                 FXSoundManager.Instance.PlaySound("pu_choco_layour", this.GetCandy(pos).deathDelay, 1);
                             }
-                            Vector3 vector4 = this.IndexToWorld(pos);
-                            vector4.z -= 0.2f;
+                            Vector3 fxPos = this.IndexToWorld(pos);
+                            fxPos.z -= 0.2f;
                             if (!this.isBot) {
-                                GameObject gameObject4 = Object.Instantiate(this.cookieFX2, vector4, Quaternion.identity) as GameObject;
-                                gameObject4.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
-                                gameObject4.particleSystem.Play();
+                                GameObject fx = Object.Instantiate(this.cookieFX2, fxPos, Quaternion.identity) as GameObject;
+                                fx.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
+                                fx.particleSystem.Play();
                             }
                             break;
                         }
@@ -377,15 +377,15 @@ public partial class Match3 : MonoBehaviour {
                                 this.SFXnextDough = UnityEngine.Time.time + this.SFXdurationDough;
                                 FXSoundManager.Instance.PlaySound("pu_cookie", this.GetCandy(pos).deathDelay, 1);
                             }
-                            Vector3 vector5 = this.IndexToWorld(pos);
-                            vector5.z -= 0.2f;
+                            Vector3 fxPos = this.IndexToWorld(pos);
+                            fxPos.z -= 0.2f;
                             if (!this.isBot) {
-                                GameObject gameObject5 = Object.Instantiate(this.cookieFX2, vector5, Quaternion.identity) as GameObject;
-                                gameObject5.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
-                                gameObject5.particleSystem.Play();
-                                GameObject gameObject6 = Object.Instantiate(this.cookieFX, vector5, Quaternion.identity) as GameObject;
-                                gameObject6.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
-                                gameObject6.particleSystem.Play();
+                                GameObject fx = Object.Instantiate(this.cookieFX2, fxPos, Quaternion.identity) as GameObject;
+                                fx.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
+                                fx.particleSystem.Play();
+                                GameObject cookieFx = Object.Instantiate(this.cookieFX, fxPos, Quaternion.identity) as GameObject;
+                                cookieFx.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
+                                cookieFx.particleSystem.Play();
                             }
                             break;
                         }
@@ -421,17 +421,17 @@ public partial class Match3 : MonoBehaviour {
                         }
                         case Match3.CandyModifier.Locked: {
                             if (!this.isBot) {
-                                Vector3 vector6 = this.IndexToWorld(pos);
-                                vector6.z -= 0.2f;
-                                GameObject gameObject7 = Object.Instantiate(this.iceFX, vector6, Quaternion.identity) as GameObject;
+                                Vector3 fxPos = this.IndexToWorld(pos);
+                                fxPos.z -= 0.2f;
+                                GameObject fx = Object.Instantiate(this.iceFX, fxPos, Quaternion.identity) as GameObject;
                                 // The lock FX plays 0.15 s after the candy's death time, and its
                                 // child's AutoDestruct is given the same delay.
-                                float num = this.GetCandy(pos).deathDelay + 0.15f;
-                                gameObject7.particleSystem.startDelay = num;
-                                gameObject7.particleSystem.Play();
-                                if (gameObject7.transform.childCount > 0) {
-                                    gameObject7.transform.GetChild(0).GetComponent<AutoDestruct>().duration = num;
-                                    gameObject7.transform.GetChild(0).GetComponent<AutoDestruct>().enabled = true;
+                                float fxDelay = this.GetCandy(pos).deathDelay + 0.15f;
+                                fx.particleSystem.startDelay = fxDelay;
+                                fx.particleSystem.Play();
+                                if (fx.transform.childCount > 0) {
+                                    fx.transform.GetChild(0).GetComponent<AutoDestruct>().duration = fxDelay;
+                                    fx.transform.GetChild(0).GetComponent<AutoDestruct>().enabled = true;
                                 }
                             }
                             // Unlocking leaves the candy in place as a plain candy.
