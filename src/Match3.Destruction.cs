@@ -473,90 +473,90 @@ public partial class Match3 : MonoBehaviour {
     /// vibrate. The ice appears in a fixed shuffled order, not row by row.
     /// </summary>
     private void IceBombBlast(Int2 pos) {
-        int num = 1;
+        int radius = 1;
         Int2 cell = new Int2(pos.x, pos.y);
-        int num2 = 0;
+        int cellNumber = 0;
         if (PlayerProfile.soundVolume > 0 && UnityEngine.Time.time > this.SFXnextSnowflake) {
             this.SFXnextSnowflake = UnityEngine.Time.time + 0.25f;
             FXSoundManager.Instance.PlaySound("pu_snowflake", 0.5f, -1);
         }
-        for (int i = pos.y - num; i < pos.y + num + 1; i++) {
-            for (int j = pos.x - num; j < pos.x + num + 1; j++) {
-                // num2 counts all nine cells of the block, the centre and invalid cells included,
+        for (int i = pos.y - radius; i < pos.y + radius + 1; i++) {
+            for (int j = pos.x - radius; j < pos.x + radius + 1; j++) {
+                // cellNumber counts all nine cells of the block, the centre and invalid cells included,
                 // so it stays in step with the fixed order table.
-                num2++;
+                cellNumber++;
                 cell.x = j;
                 cell.y = i;
                 if (j != pos.x || i != pos.y) {
                     if (this.IsValidIndex(cell)) {
-                        float num3 = 0f;
-                        switch (num2) {
+                        float appearDelay = 0f;
+                        switch (cellNumber) {
                             case 1: {
-                                num3 = 4f;
+                                appearDelay = 4f;
                                 break;
                             }
                             case 2: {
-                                num3 = 8f;
+                                appearDelay = 8f;
                                 break;
                             }
                             case 3: {
-                                num3 = 2f;
+                                appearDelay = 2f;
                                 break;
                             }
                             case 4: {
-                                num3 = 6f;
+                                appearDelay = 6f;
                                 break;
                             }
                             case 5: {
-                                num3 = 0f;
+                                appearDelay = 0f;
                                 break;
                             }
                             case 6: {
-                                num3 = 7f;
+                                appearDelay = 7f;
                                 break;
                             }
                             case 7: {
-                                num3 = 1f;
+                                appearDelay = 1f;
                                 break;
                             }
                             case 8: {
-                                num3 = 3f;
+                                appearDelay = 3f;
                                 break;
                             }
                             case 9: {
-                                num3 = 5f;
+                                appearDelay = 5f;
                                 break;
                             }
                         }
                         // The rank 0..8 from the table becomes a delay of 0.5 + rank*0.055 s.
                         // Example: rank 8 gives 0.94 s.
-                        num3 = 0.5f + num3 * 0.055f;
+                        appearDelay = 0.5f + appearDelay * 0.055f;
                         if (!this.IsIce(cell)) {
                             this.Freeze(cell);
-                            IceStaggerAppear componentInChildren = this.GetMask(cell).obj.gameObject.GetComponentInChildren<IceStaggerAppear>();
-                            if (componentInChildren) {
-                                componentInChildren.Invoke("Appear", num3);
+                            IceStaggerAppear iceAppear = this.GetMask(cell).obj.gameObject.GetComponentInChildren<IceStaggerAppear>();
+                            if (iceAppear) {
+                                iceAppear.Invoke("Appear", appearDelay);
                                 // The ice renderer stays hidden until Appear runs after the
                                 // staggered delay.
-                                componentInChildren.gameObject.renderer.enabled = false;
+                                iceAppear.gameObject.renderer.enabled = false;
                             }
                         } else {
-                            IceVibrate componentInChildren2 = this.GetMask(cell).obj.transform.GetComponentInChildren<IceVibrate>();
-                            if (componentInChildren2) {
-                                componentInChildren2.Play(2f, num3);
+                            IceVibrate iceVibrate = this.GetMask(cell).obj.transform.GetComponentInChildren<IceVibrate>();
+                            if (iceVibrate) {
+                                iceVibrate.Play(2f, appearDelay);
                             }
                         }
                     }
                     // This FX is spawned even for cells off the board, since it sits outside the
                     // IsValidIndex check. Its child is removed so that only the burst plays.
                     if (!this.isBot) {
-                        Vector3 vector = this.IndexToWorld(cell);
-                        vector.z -= 0.2f;
-                        GameObject gameObject = Object.Instantiate(this.iceFX, vector, Quaternion.identity) as GameObject;
-                        gameObject.particleSystem.startDelay = 0f;
-                        gameObject.particleSystem.Play();
-                        if (gameObject.transform.childCount > 0) {
-                            Object.Destroy(gameObject.transform.GetChild(0).gameObject);
+                        Vector3 fxPos = this.IndexToWorld(cell);
+                        fxPos.z -= 0.2f;
+                        GameObject fx = Object.Instantiate(this.iceFX, fxPos, Quaternion.identity) as GameObject;
+                        fx.particleSystem.startDelay = 0f;
+                        fx.particleSystem.Play();
+                        if (fx.transform.childCount > 0) {
+                            Object.Destroy(fx.transform.GetChild(0).gameObject);
                         }
                     }
                 }
