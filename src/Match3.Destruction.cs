@@ -598,22 +598,22 @@ public partial class Match3 : MonoBehaviour {
             this.GetCandy(pos).obj.transform.GetChild(0).gameObject.GetComponent<BurstFX>().Play();
         }
         cell = new Int2(pos.x, pos.y + 1);
-        bool flag = false;
+        bool exitPlaced = false;
         if (this.GetMask(pos).isExit) {
             this.SetNextMoveToAt(UnityEngine.Time.time + 1.15f);
             this.SetNextArrayCheck(UnityEngine.Time.time + 1.15f);
             // The loop walks down from y+1 until it places the exit or leaves the board. Boundary
             // cells are skipped, so the exit moves past them.
-            while (this.IsValidIndex(cell) && !flag) {
+            while (this.IsValidIndex(cell) && !exitPlaced) {
                 if (this.IsValidIndex(cell) && !this.IsBoundary(cell)) {
                     this.GetMask(cell).isExit = (this.GetMask(cell).isExit || this.GetMask(pos).isExit);
                     if (this.GetMask(cell).isExit) {
                         Int2 value2 = new Int2(cell.x, cell.y);
                         this.exitPoints.Add(value2);
-                        flag = true;
+                        exitPlaced = true;
                     }
                 }
-                if (!flag) {
+                if (!exitPlaced) {
                     cell.y++;
                 }
             }
