@@ -588,8 +588,7 @@ public partial class Match3 : MonoBehaviour {
                 this.GetMask(cell).canSpawnEggs = (this.GetMask(cell).canSpawnEggs || this.GetMask(pos).canSpawnEggs);
                 this.GetMask(cell).canSpawnBombs = (this.GetMask(cell).canSpawnBombs || this.GetMask(pos).canSpawnBombs);
                 if (this.GetMask(cell).isSpawnPoint) {
-                    Int2 value = new Int2(cell.x, cell.y);
-                    this.spawnPoints.Add(value);
+                    this.spawnPoints.Add(new Int2(cell.x, cell.y));
                 }
             }
         }
@@ -608,8 +607,7 @@ public partial class Match3 : MonoBehaviour {
                 if (this.IsValidIndex(cell) && !this.IsBoundary(cell)) {
                     this.GetMask(cell).isExit = (this.GetMask(cell).isExit || this.GetMask(pos).isExit);
                     if (this.GetMask(cell).isExit) {
-                        Int2 value2 = new Int2(cell.x, cell.y);
-                        this.exitPoints.Add(value2);
+                        this.exitPoints.Add(new Int2(cell.x, cell.y));
                         exitPlaced = true;
                     }
                 }
