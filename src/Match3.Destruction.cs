@@ -661,12 +661,7 @@ public partial class Match3 : MonoBehaviour {
     /// </summary>
     private void DestructionFX(Int2 pos) {
         if (!this.isBot && !this.dontDestroyThings) {
-            Vector3 position = this.GetCandy(pos).obj.transform.position;
-            float x = position.x;
-            Vector3 position2 = this.GetCandy(pos).obj.transform.position;
-            float y = position2.y;
-            Vector3 position3 = this.GetCandy(pos).obj.transform.position;
-            Vector3 vector = new Vector3(x, y, position3.z);
+            Vector3 vector = this.GetCandy(pos).obj.transform.position;
             GameObject gameObject = Object.Instantiate(this.candyDestroyer, vector, Quaternion.Euler(0f, 0f, 0f)) as GameObject;
             ShrinkAndDestroy shrinkAndDestroy = gameObject.GetComponent<ShrinkAndDestroy>();
             TranslateCandy translateCandy = gameObject.GetComponent<TranslateCandy>();
