@@ -662,9 +662,9 @@ public partial class Match3 : MonoBehaviour {
     private void DestructionFX(Int2 pos) {
         if (!this.isBot && !this.dontDestroyThings) {
             Vector3 vector = this.GetCandy(pos).obj.transform.position;
-            GameObject gameObject = Object.Instantiate(this.candyDestroyer, vector, Quaternion.Euler(0f, 0f, 0f)) as GameObject;
-            ShrinkAndDestroy shrinkAndDestroy = gameObject.GetComponent<ShrinkAndDestroy>();
-            TranslateCandy translateCandy = gameObject.GetComponent<TranslateCandy>();
+            GameObject destroyer = Object.Instantiate(this.candyDestroyer, vector, Quaternion.Euler(0f, 0f, 0f)) as GameObject;
+            ShrinkAndDestroy shrinkAndDestroy = destroyer.GetComponent<ShrinkAndDestroy>();
+            TranslateCandy translateCandy = destroyer.GetComponent<TranslateCandy>();
             translateCandy.CopyWaypoints(this.GetCandy(pos).obj.GetComponent<TranslateCandy>());
             if (translateCandy.waypoints.Count > 1) {
                 // A candy still moving adds 0.1 s per remaining waypoint. Example: 4 waypoints add
@@ -678,16 +678,16 @@ public partial class Match3 : MonoBehaviour {
                 // death, does not begin early.
                 for (int i = this.GetCandy(pos).obj.transform.childCount; i > 0; i--) {
                     if (this.GetCandy(pos).modifier != Match3.CandyModifier.Locked) {
-                        this.GetCandy(pos).obj.transform.GetChild(0).parent = gameObject.transform;
+                        this.GetCandy(pos).obj.transform.GetChild(0).parent = destroyer.transform;
                     } else {
                         this.SetNextMoveToAt(UnityEngine.Time.time + 0.5f);
                         if (this.GetCandy(pos).obj.transform.childCount > 0) {
                             if (this.GetCandy(pos).obj.transform.GetChild(0).childCount > 0) {
-                                IceVibrate component = this.GetCandy(pos).obj.transform.GetChild(0).GetChild(0).gameObject.GetComponent<IceVibrate>();
-                                if (component) {
-                                    component.Invoke("Play", this.GetCandy(pos).deathDelay - 0.35f);
+                                IceVibrate iceVibrate = this.GetCandy(pos).obj.transform.GetChild(0).GetChild(0).gameObject.GetComponent<IceVibrate>();
+                                if (iceVibrate) {
+                                    iceVibrate.Invoke("Play", this.GetCandy(pos).deathDelay - 0.35f);
                                 }
-                                this.GetCandy(pos).obj.transform.GetChild(0).GetChild(0).parent = gameObject.transform;
+                                this.GetCandy(pos).obj.transform.GetChild(0).GetChild(0).parent = destroyer.transform;
                                 if (this.GetCandy(pos).deathDelay < 0.35f) {
                                     this.GetCandy(pos).deathDelay = 0.35f;
                                 }
@@ -734,9 +734,9 @@ public partial class Match3 : MonoBehaviour {
                     case Match3.CandyModifier.Ingredient: {
                         vector.y -= 0.15f;
                         translateCandy.SetTargetPosition(vector);
-                        Transform child = gameObject.transform.GetChild(0);
-                        PolyTrailMoveTo component2 = child.GetComponent<PolyTrailMoveTo>();
-                        if (component2) {
+                        Transform child = destroyer.transform.GetChild(0);
+                        PolyTrailMoveTo trail = child.GetComponent<PolyTrailMoveTo>();
+                        if (trail) {
                             int index = 0;
                             switch (this.GetCandy(pos).type) {
                                 case Match3.CandyType.Red: {
@@ -757,7 +757,7 @@ public partial class Match3 : MonoBehaviour {
                             vector.z -= 0.1f;
                             // The trail to the ingredient goal starts 0.6 s before death, kept
                             // within [0.25, 10] s from now.
-                            component2.SetTarget(vector, UnityEngine.Time.time + Mathf.Clamp(this.GetCandy(pos).deathDelay - 0.6f, 0.25f, 10f));
+                            trail.SetTarget(vector, UnityEngine.Time.time + Mathf.Clamp(this.GetCandy(pos).deathDelay - 0.6f, 0.25f, 10f));
                             if (UnityEngine.Time.time > this.SFXnextIngredientDrop && PlayerProfile.soundVolume > 0) {
                                 this.SFXnextIngredientDrop = UnityEngine.Time.time + this.SFXdurationIngredientDrop;
                                 FXSoundManager.Instance.PlaySound("pu_ingredient_drop", 0.65f, 1);
@@ -769,10 +769,10 @@ public partial class Match3 : MonoBehaviour {
                         vector.y -= 0.15f;
                         translateCandy.SetTargetPosition(vector);
                         vector.z -= 0.2f;
-                        GameObject gameObject2 = Object.Instantiate(this.eggFX, vector, Quaternion.identity) as GameObject;
-                        gameObject2.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
-                        gameObject2.particleSystem.Play();
-                        Object.Destroy(gameObject2, this.GetCandy(pos).deathDelay + 1f);
+                        GameObject eggBurst = Object.Instantiate(this.eggFX, vector, Quaternion.identity) as GameObject;
+                        eggBurst.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
+                        eggBurst.particleSystem.Play();
+                        Object.Destroy(eggBurst, this.GetCandy(pos).deathDelay + 1f);
                         break;
                     }
                     case Match3.CandyModifier.Collectable: {
@@ -788,9 +788,9 @@ public partial class Match3 : MonoBehaviour {
                 }
             }
             if (this.GetCandy(pos).modifier == Match3.CandyModifier.Meringe3) {
-                Vector3 position4 = gameObject.transform.position;
-                position4.z = -0.1f;
-                gameObject.transform.position = position4;
+                Vector3 destroyerPos = destroyer.transform.position;
+                destroyerPos.z = -0.1f;
+                destroyer.transform.position = destroyerPos;
             }
             if (this.selectedCandyModel != null) {
                 Object.Destroy(this.selectedCandyModel);
