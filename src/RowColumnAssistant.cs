@@ -54,25 +54,25 @@ public class RowColumnAssistant : MonoBehaviour {
 			mouseUp = Time.time - error;
 		}
 		
-		Vector3 p1 = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-		Match3.Int2 p2 = mainState.WorldToIndex(p1);
+		Vector3 pointerPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+		Match3.Int2 cell = mainState.WorldToIndex(pointerPos);
 		// Keeps the unclamped index for the off-board test below.
-		Match3.Int2 p3 = new Match3.Int2(p2.x, p2.y);
-		p2.x = Mathf.Clamp(p2.x, 0, 8);
-		p2.y = Mathf.Clamp(p2.y, 0, 8);
+		Match3.Int2 pointerCell = new Match3.Int2(cell.x, cell.y);
+		cell.x = Mathf.Clamp(cell.x, 0, 8);
+		cell.y = Mathf.Clamp(cell.y, 0, 8);
 		// The column strip stays on the middle row; only its x follows the pointer.
-		p2.y = 4;
-		Vector3 wp = mainState.IndexToWorld(p2);
+		cell.y = 4;
+		Vector3 wp = mainState.IndexToWorld(cell);
 		wp.z = -0.35f;
 		col1.transform.parent.position = wp;
-		float r = p1.x - wp.x;
+		float offset = pointerPos.x - wp.x;
 		
 		// Controls fade effect.
 		if(Input.GetMouseButton(0))
 		{		
 			// More than one cell beyond the 0–8 board counts as outside, and the centre strip
 			// fades out from the moment the pointer left.
-			if(p3.x < -1 || p3.x > 9 || p3.y < -1 || p3.y > 9)
+			if(pointerCell.x < -1 || pointerCell.x > 9 || pointerCell.y < -1 || pointerCell.y > 9)
 			{
 				if(!isOutside){
 					isOutside = true;
@@ -103,19 +103,19 @@ public class RowColumnAssistant : MonoBehaviour {
 		}
 		
 		if(showCol){
-			if(p2.x < 8)
+			if(cell.x < 8)
 			{
 				// Side strips reach full alpha once the pointer is 1/7 unit off the column centre.
 				// A strip beyond the board's edge stays hidden.
-				alpha2 = Mathf.Clamp01(r * 7f) * alpha;
+				alpha2 = Mathf.Clamp01(offset * 7f) * alpha;
 			}
 			else 
 			{
 				alpha2 = 0;
 			}
-			if(p2.x > 0)
+			if(cell.x > 0)
 			{
-				alpha3 = Mathf.Clamp01(-r * 7f) * alpha;
+				alpha3 = Mathf.Clamp01(-offset * 7f) * alpha;
 			}
 			else 
 			{
@@ -141,19 +141,19 @@ public class RowColumnAssistant : MonoBehaviour {
 		{
 			// The row pass repeats the column logic with the axes swapped and the strip pinned to
 			// column 4.
-			p2 = mainState.WorldToIndex(p1);
-			p2.x = Mathf.Clamp(p2.x, 0, 8);
-			p2.y = Mathf.Clamp(p2.y, 0, 8);
-			p2.x = 4;
-			wp = mainState.IndexToWorld(p2);
+			cell = mainState.WorldToIndex(pointerPos);
+			cell.x = Mathf.Clamp(cell.x, 0, 8);
+			cell.y = Mathf.Clamp(cell.y, 0, 8);
+			cell.x = 4;
+			wp = mainState.IndexToWorld(cell);
 			wp.z = -0.35f;
 			row1.transform.parent.position = wp;
 			
-			r = p1.y - wp.y;
+			offset = pointerPos.y - wp.y;
 			
 			if(Input.GetMouseButton(0))
 			{		
-				if(p3.x < -1 || p3.x > 9 || p3.y < -1 || p3.y > 9)
+				if(pointerCell.x < -1 || pointerCell.x > 9 || pointerCell.y < -1 || pointerCell.y > 9)
 				{
 					if(!isOutside){
 						isOutside = true;
@@ -180,18 +180,18 @@ public class RowColumnAssistant : MonoBehaviour {
 				alpha = (1f + Mathf.Cos(currentTime * Mathf.PI))/2f;		
 			}
 			
-			if(p2.y < 8)
+			if(cell.y < 8)
 			{
-				alpha2 = Mathf.Clamp01(-r * 7f) * alpha;		
+				alpha2 = Mathf.Clamp01(-offset * 7f) * alpha;		
 			}
 			else 
 			{
 				alpha2 = 0;
 			}
 			
-			if(p2.y > 0)
+			if(cell.y > 0)
 			{
-				alpha3 = Mathf.Clamp01(r * 7f) * alpha;
+				alpha3 = Mathf.Clamp01(offset * 7f) * alpha;
 			}
 			else 
 			{
