@@ -11,12 +11,12 @@ public class AnimClips : MonoBehaviour {
     public TextAsset[] textAssets;
     public int currentClip;
 
-    private AnimationManager a;
+    private AnimationManager animationManager;
     private MapItem mapItem;
     private float defaultDuration;
 	// Use this for initialization
 	public void Start () {
-        a = gameObject.GetComponent<AnimationManager>();
+        animationManager = gameObject.GetComponent<AnimationManager>();
         mapItem = this.transform.parent.GetComponent<MapItem>();
         AnimationType animationType = new AnimationType(ref textAssets[1]);
         // The default duration counts frames at 30 fps. For example, a 45 frame clip in
@@ -67,21 +67,21 @@ public class AnimClips : MonoBehaviour {
 
     public void Play()
     {
-        if (a != null)
+        if (animationManager != null)
         {
-            a.Stop();
-            a.currentFrame = 0;
+            animationManager.Stop();
+            animationManager.currentFrame = 0;
             // Indexes inside textAssets use the text asset. Higher indexes are looked up by the
             // name of the animClips entry with the same index, not an offset index.
             if (textAssets.Length - 1 >= currentClip)
             {
-                a.SwitchAnimation(ref textAssets[currentClip]);
+                animationManager.SwitchAnimation(ref textAssets[currentClip]);
             }
             else
             {
-                a.SwitchAnimation(animClips[currentClip].name);
+                animationManager.SwitchAnimation(animClips[currentClip].name);
             }
-            a.Play();
+            animationManager.Play();
         }
     }
 }
