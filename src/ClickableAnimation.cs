@@ -46,7 +46,7 @@ public class ClickableAnimation : MonoBehaviour
         // target, with a fixed 20 margin when all children are tested.
         if (selected && (Input.GetMouseButton(0) || Input.GetMouseButtonUp(0)))
         {
-            bool val = false;
+            bool isOver = false;
 
             if (m_clickableLayer < 0)
             {
@@ -54,7 +54,7 @@ public class ClickableAnimation : MonoBehaviour
                 {
                     if (UI.IsMouseOverButton(transform.GetChild(i).renderer, 20, 1))
                     {
-                        val = true;
+                        isOver = true;
                     }
                 }
             }
@@ -62,13 +62,13 @@ public class ClickableAnimation : MonoBehaviour
             {
                 if (m_clickableLayer < transform.childCount && UI.IsMouseOverButton(transform.GetChild(m_clickableLayer).renderer, m_margin, 1))
                 {
-                    val = true;
+                    isOver = true;
                 }
             }
 
 
-            selected = val;
-            return val;
+            selected = isOver;
+            return isOver;
         }
 
         selected = false;
@@ -80,7 +80,7 @@ public class ClickableAnimation : MonoBehaviour
         // A release during a drag gives no click and clears the selection.
         if (selected && !MapManager.Instance.m_dragging)
         {
-            bool val = false;
+            bool isOver = false;
 
             if (m_clickableLayer < 0)
             {
@@ -88,7 +88,7 @@ public class ClickableAnimation : MonoBehaviour
                 {
                     if (UI.IsMouseOverButton(transform.GetChild(i).renderer, 20, 1))
                     {
-                        val = true;
+                        isOver = true;
                     }
                 }
             }
@@ -96,12 +96,12 @@ public class ClickableAnimation : MonoBehaviour
             {
                 if (m_clickableLayer < transform.childCount && UI.IsMouseOverButton(transform.GetChild(m_clickableLayer).renderer, m_margin, 1))
                 {
-                    val = true;
+                    isOver = true;
                 }
             }
 
-            selected = val;
-            return val;
+            selected = isOver;
+            return isOver;
         }
 
         selected = false;
