@@ -73,7 +73,7 @@ public class AnimationManager : MonoBehaviour
 	private bool 			wasUpdatedOnThisFrame;
 	public bool 			colorChanged;
 	private bool 			meshesMerged = false;
-	private float 			t;
+	private float 			animationTime;
 	private Vector3[] 		tmpVertices;
 	private bool 			meshArrayPopulated;
 	public bool				scaleOnAwake = false;
@@ -121,7 +121,7 @@ public class AnimationManager : MonoBehaviour
 		if (isPlaying == false)
 		{
 			startTime = Time.time;
-			t = startTime;
+			animationTime = startTime;
 			currentFrame = 0;
 			totalFrames = 0;
 			hasLooped = false;
@@ -307,7 +307,7 @@ public class AnimationManager : MonoBehaviour
 	{	
 		currentFrame = 0;
 		startTime 	= Time.time;
-		t = startTime;
+		animationTime = startTime;
 		
 		DestroyMeshes();
 		
@@ -369,7 +369,7 @@ public class AnimationManager : MonoBehaviour
 	{
 		currentFrame = 0;
 		startTime 	= Time.time;
-		t = startTime;
+		animationTime = startTime;
 		
 		DestroyMeshes();
 		
@@ -483,11 +483,11 @@ public class AnimationManager : MonoBehaviour
 		int newFrame 	= Mathf.Clamp(currentFrame, 0, anim.GetFrames());
 		int layerCount 	= anim.GetLayers();
 		int lastFrame 	= currentFrame;
-		t += Time.deltaTime;
+		animationTime += Time.deltaTime;
 		
 		// Elapsed time plus one extra frame of delta, times frameRate. At 30 fps with 0.5 s
 		// elapsed and a 0.033 s delta this is round(16.0) = 16.
-		currentFrame = Mathf.RoundToInt((t - startTime + Time.deltaTime) * frameRate);	
+		currentFrame = Mathf.RoundToInt((animationTime - startTime + Time.deltaTime) * frameRate);	
 		
 		//Move through the layers
 		bool populated = true;
@@ -536,7 +536,7 @@ public class AnimationManager : MonoBehaviour
 			if (isLooping)
 			{
 				startTime = Time.time;
-				t = startTime;
+				animationTime = startTime;
 				lastFrame = 0;
 				currentFrame = 0;
 			}
@@ -939,7 +939,7 @@ public class AnimationManager : MonoBehaviour
 	{
 		currentFrame 	= 0;
 		startTime 		= Time.time;
-		t = startTime;
+		animationTime = startTime;
 		LoadAnimation(newAnimation);
 		
 		UpdateFrame();
@@ -956,7 +956,7 @@ public class AnimationManager : MonoBehaviour
 	{
 		currentFrame 	= 0;
 		startTime 		= Time.time;		
-		t = startTime;
+		animationTime = startTime;
 		LoadAnimation(ref newAnimation);
 		
 		UpdateFrame();
