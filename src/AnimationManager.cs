@@ -852,18 +852,18 @@ public class AnimationManager : MonoBehaviour
 			if (packedImageInstance == null)
 			{
 				GameObject spawnedObject = Instantiate(packedImage, Vector3.zero, Quaternion.identity) as GameObject;
-				PackedImage temp = null;
+				PackedImage spawnedImage = null;
 				if (spawnedObject)
 				{
-					temp = spawnedObject.GetComponent<PackedImage>();
+					spawnedImage = spawnedObject.GetComponent<PackedImage>();
 				}
 				
-				if (temp)
+				if (spawnedImage)
 				{
-					packedImageInstance = temp;
+					packedImageInstance = spawnedImage;
 					// The spawned copy is renamed to the prefab name so other components can find
 					// it by name and share it.
-					temp.name = packedImage.name;
+					spawnedImage.name = packedImage.name;
 				}
 				else
 				{
@@ -877,16 +877,16 @@ public class AnimationManager : MonoBehaviour
 		if (packedImageInstance == null)
 		{
 			GameObject 	sceneObj 	= GameObject.FindWithTag("PackedImage");
-			PackedImage temp 		= null;
+			PackedImage sceneImage 		= null;
 			if (sceneObj != null)
 			{
-				temp = sceneObj.GetComponent<PackedImage>();
+				sceneImage = sceneObj.GetComponent<PackedImage>();
 			}
 
-			if (temp != null)
+			if (sceneImage != null)
 			{
 				Debug.LogWarning("No valid Packed Image prefab was specified! This is risky!\nUsing the 1st Packed Image instance found in the scene");
-				packedImageInstance = temp;	
+				packedImageInstance = sceneImage;	
 			}
 			else
 			{
