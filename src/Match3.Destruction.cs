@@ -212,18 +212,18 @@ public partial class Match3 : MonoBehaviour {
             if (!this.isBot) {
                 // Invincible cells are still marked and counted, but get no trail.
                 if (!this.IsInvincible(pos)) {
-                    Vector3 vector = this.IndexToWorld(this.colourBombPos);
-                    vector.z = -0.1f;
-                    GameObject trail = Object.Instantiate(this.trailFX, vector, Quaternion.identity) as GameObject;
+                    Vector3 trailPos = this.IndexToWorld(this.colourBombPos);
+                    trailPos.z = -0.1f;
+                    GameObject trail = Object.Instantiate(this.trailFX, trailPos, Quaternion.identity) as GameObject;
                     PolyTrailMoveTo polyTrailMoveTo = trail.GetComponent<PolyTrailMoveTo>();
                     if (polyTrailMoveTo) {
-                        vector = this.IndexToWorld(pos);
-                        vector.z = -0.1f;
+                        trailPos = this.IndexToWorld(pos);
+                        trailPos.z = -0.1f;
                         // The trail starts so that it lands just before the cell pops: start = now
                         // + deathDelay - (duration + 0.1). Example: delay 1.2 and duration 0.5
                         // give a start 0.6 s from now. A short delay can give a start time already
                         // in the past.
-                        polyTrailMoveTo.SetTarget(vector, UnityEngine.Time.time + this.GetCandy(pos).deathDelay - (polyTrailMoveTo.duration + 0.1f));
+                        polyTrailMoveTo.SetTarget(trailPos, UnityEngine.Time.time + this.GetCandy(pos).deathDelay - (polyTrailMoveTo.duration + 0.1f));
                     }
                     // Kept 1.5 s past the pop so the trail can finish fading.
                     Object.Destroy(trail, this.GetCandy(pos).deathDelay + 1.5f);
