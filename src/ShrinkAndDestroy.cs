@@ -16,7 +16,7 @@ public class ShrinkAndDestroy : MonoBehaviour
 		private bool hasLaunchedFX;
 	
 		Vector3[] vertices, newVertices;
-		private bool hasChild;
+		private bool hasGrandchild;
 		
 		private Vector3 meanPos = Vector3.zero;
 	
@@ -48,7 +48,7 @@ public class ShrinkAndDestroy : MonoBehaviour
 						
 						if(transform.GetChild(0).childCount > 0)
 						{
-								hasChild = true;	
+								hasGrandchild = true;	
 						}
 				}
 		}
@@ -80,7 +80,7 @@ public class ShrinkAndDestroy : MonoBehaviour
 												newVertices[i] = (vertices[i] - meanPos) * newScale + meanPos;
 										}
 										transform.GetChild(0).gameObject.GetComponent<MeshFilter>().mesh.vertices = newVertices;
-										if(hasChild && transform.GetChild(0).childCount > 0)
+										if(hasGrandchild && transform.GetChild(0).childCount > 0)
 										{
 												try{
 														transform.GetChild(0).GetChild(0).localScale = new Vector3(newScale, newScale, newScale);
