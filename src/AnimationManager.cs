@@ -73,7 +73,7 @@ public class AnimationManager : MonoBehaviour
 	private bool 			wasUpdatedOnThisFrame;
 	public bool 			colorChanged;
 	private bool 			meshesMerged = false;
-	private float 			t;
+	private float 			animationTime;
 	private Vector3[] 		tmpVertices;
 	private bool 			meshArrayPopulated;
 	public bool				scaleOnAwake = false;
@@ -121,7 +121,7 @@ public class AnimationManager : MonoBehaviour
 		if (isPlaying == false)
 		{
 			startTime = Time.time;
-			t = startTime;
+			animationTime = startTime;
 			currentFrame = 0;
 			totalFrames = 0;
 			hasLooped = false;
@@ -307,7 +307,7 @@ public class AnimationManager : MonoBehaviour
 	{	
 		currentFrame = 0;
 		startTime 	= Time.time;
-		t = startTime;
+		animationTime = startTime;
 		
 		DestroyMeshes();
 		
@@ -369,7 +369,7 @@ public class AnimationManager : MonoBehaviour
 	{
 		currentFrame = 0;
 		startTime 	= Time.time;
-		t = startTime;
+		animationTime = startTime;
 		
 		DestroyMeshes();
 		
@@ -483,11 +483,11 @@ public class AnimationManager : MonoBehaviour
 		int newFrame 	= Mathf.Clamp(currentFrame, 0, anim.GetFrames());
 		int layerCount 	= anim.GetLayers();
 		int lastFrame 	= currentFrame;
-		t += Time.deltaTime;
+		animationTime += Time.deltaTime;
 		
 		// Elapsed time plus one extra frame of delta, times frameRate. At 30 fps with 0.5 s
 		// elapsed and a 0.033 s delta this is round(16.0) = 16.
-		currentFrame = Mathf.RoundToInt((t - startTime + Time.deltaTime) * frameRate);	
+		currentFrame = Mathf.RoundToInt((animationTime - startTime + Time.deltaTime) * frameRate);	
 		
 		//Move through the layers
 		bool populated = true;
@@ -536,7 +536,7 @@ public class AnimationManager : MonoBehaviour
 			if (isLooping)
 			{
 				startTime = Time.time;
-				t = startTime;
+				animationTime = startTime;
 				lastFrame = 0;
 				currentFrame = 0;
 			}
@@ -852,18 +852,18 @@ public class AnimationManager : MonoBehaviour
 			if (packedImageInstance == null)
 			{
 				GameObject spawnedObject = Instantiate(packedImage, Vector3.zero, Quaternion.identity) as GameObject;
-				PackedImage temp = null;
+				PackedImage spawnedImage = null;
 				if (spawnedObject)
 				{
-					temp = spawnedObject.GetComponent<PackedImage>();
+					spawnedImage = spawnedObject.GetComponent<PackedImage>();
 				}
 				
-				if (temp)
+				if (spawnedImage)
 				{
-					packedImageInstance = temp;
+					packedImageInstance = spawnedImage;
 					// The spawned copy is renamed to the prefab name so other components can find
 					// it by name and share it.
-					temp.name = packedImage.name;
+					spawnedImage.name = packedImage.name;
 				}
 				else
 				{
@@ -877,16 +877,16 @@ public class AnimationManager : MonoBehaviour
 		if (packedImageInstance == null)
 		{
 			GameObject 	sceneObj 	= GameObject.FindWithTag("PackedImage");
-			PackedImage temp 		= null;
+			PackedImage sceneImage 		= null;
 			if (sceneObj != null)
 			{
-				temp = sceneObj.GetComponent<PackedImage>();
+				sceneImage = sceneObj.GetComponent<PackedImage>();
 			}
 
-			if (temp != null)
+			if (sceneImage != null)
 			{
 				Debug.LogWarning("No valid Packed Image prefab was specified! This is risky!\nUsing the 1st Packed Image instance found in the scene");
-				packedImageInstance = temp;	
+				packedImageInstance = sceneImage;	
 			}
 			else
 			{
@@ -939,7 +939,7 @@ public class AnimationManager : MonoBehaviour
 	{
 		currentFrame 	= 0;
 		startTime 		= Time.time;
-		t = startTime;
+		animationTime = startTime;
 		LoadAnimation(newAnimation);
 		
 		UpdateFrame();
@@ -956,7 +956,7 @@ public class AnimationManager : MonoBehaviour
 	{
 		currentFrame 	= 0;
 		startTime 		= Time.time;		
-		t = startTime;
+		animationTime = startTime;
 		LoadAnimation(ref newAnimation);
 		
 		UpdateFrame();

@@ -9,37 +9,37 @@ public partial class Match3 : MonoBehaviour {
     private void MarkNearbyCells(Int2 pos) {
         Int2 cell = new Int2(pos.x, pos.y);
         --cell.x;
-        bool flag = false;
+        bool sourceIced = false;
         // When the matched cell is under ice, Marshmallow neighbours are left unmarked; every
         // other neighbour is marked either way.
         if (this.IsIce(pos)) {
-            flag = true;
+            sourceIced = true;
         }
         if (this.IsValidIndex(cell)) {
             // The condition reads "not Marshmallow, or source not iced", so a neighbour is skipped
             // only when both hold.
-            if (this.GetCandy(cell).modifier != Match3.CandyModifier.Marshmallow || !flag) {
+            if (this.GetCandy(cell).modifier != Match3.CandyModifier.Marshmallow || !sourceIced) {
                 this.GetCandy(cell).matchNearby = true;
             }
         }
         ++cell.x;
         ++cell.y;
         if (this.IsValidIndex(cell)) {
-            if (this.GetCandy(cell).modifier != Match3.CandyModifier.Marshmallow || !flag) {
+            if (this.GetCandy(cell).modifier != Match3.CandyModifier.Marshmallow || !sourceIced) {
                 this.GetCandy(cell).matchNearby = true;
             }
         }
         ++cell.x;
         --cell.y;
         if (this.IsValidIndex(cell)) {
-            if (this.GetCandy(cell).modifier != Match3.CandyModifier.Marshmallow || !flag) {
+            if (this.GetCandy(cell).modifier != Match3.CandyModifier.Marshmallow || !sourceIced) {
                 this.GetCandy(cell).matchNearby = true;
             }
         }
         --cell.x;
         --cell.y;
         if (this.IsValidIndex(cell)) {
-            if (this.GetCandy(cell).modifier != Match3.CandyModifier.Marshmallow || !flag) {
+            if (this.GetCandy(cell).modifier != Match3.CandyModifier.Marshmallow || !sourceIced) {
                 this.GetCandy(cell).matchNearby = true;
             }
         }
@@ -49,23 +49,23 @@ public partial class Match3 : MonoBehaviour {
     /// MarkNearbyCells. It does nothing at all when the candy at pos is one whose destruction does
     /// not trigger neighbours.
     /// </summary>
-    private void MarkNearbyCells2(Int2 pos) {
+    private void BlastNearbyCells(Int2 pos) {
         Int2 cell = new Int2(pos.x, pos.y);
         --cell.x;
-        float num = 0f;
+        float blastDelay = 0f;
         if (this.DestructionTriggersNearbyCandies(pos)) {
             // Each ring of the chain fires 0.05 s after its source. Example: a source with
             // deathDelay 0.3 gives neighbours 0.35, and their neighbours 0.40.
-            num = this.GetCandy(pos).deathDelay + 0.05f;
+            blastDelay = this.GetCandy(pos).deathDelay + 0.05f;
             if (this.IsValidIndex(cell)) {
                 // blastNearby is set on every valid neighbour, even one that is not destroyed
                 // below.
                 this.GetCandy(cell).blastNearby = true;
-                // A neighbour already set to die at or after num is left alone. This stops
+                // A neighbour already set to die at or after blastDelay is left alone. This stops
                 // re-entry through DestroyCandy, which calls back into this method, so two
                 // adjacent blasters cannot recurse forever: each step needs a strictly larger
                 // delay.
-                if (this.GetCandy(cell).deathDelay < num && this.IsDestroyedByNearbyBlast(cell)) {
+                if (this.GetCandy(cell).deathDelay < blastDelay && this.IsDestroyedByNearbyBlast(cell)) {
                     // An iced neighbour only loses its ice to the blast; the candy under it stays
                     // and is not given the new delay.
                     if (this.IsIce(cell)) {
@@ -74,7 +74,7 @@ public partial class Match3 : MonoBehaviour {
                         this.GetCandy(cell).destroyThis = true;
                         // The delay is set before DestroyCandy so that the FX and any further
                         // chain from this neighbour start from the later time.
-                        this.GetCandy(cell).deathDelay = num;
+                        this.GetCandy(cell).deathDelay = blastDelay;
                         this.DestroyCandy(cell);
                     }
                 }
@@ -83,12 +83,12 @@ public partial class Match3 : MonoBehaviour {
             ++cell.y;
             if (this.IsValidIndex(cell)) {
                 this.GetCandy(cell).blastNearby = true;
-                if (this.GetCandy(cell).deathDelay < num && this.IsDestroyedByNearbyBlast(cell)) {
+                if (this.GetCandy(cell).deathDelay < blastDelay && this.IsDestroyedByNearbyBlast(cell)) {
                     if (this.IsIce(cell)) {
                         this.UnFreeze(cell);
                     } else {
                         this.GetCandy(cell).destroyThis = true;
-                        this.GetCandy(cell).deathDelay = num;
+                        this.GetCandy(cell).deathDelay = blastDelay;
                         this.DestroyCandy(cell);
                     }
                 }
@@ -97,12 +97,12 @@ public partial class Match3 : MonoBehaviour {
             --cell.y;
             if (this.IsValidIndex(cell)) {
                 this.GetCandy(cell).blastNearby = true;
-                if (this.GetCandy(cell).deathDelay < num && this.IsDestroyedByNearbyBlast(cell)) {
+                if (this.GetCandy(cell).deathDelay < blastDelay && this.IsDestroyedByNearbyBlast(cell)) {
                     if (this.IsIce(cell)) {
                         this.UnFreeze(cell);
                     } else {
                         this.GetCandy(cell).destroyThis = true;
-                        this.GetCandy(cell).deathDelay = num;
+                        this.GetCandy(cell).deathDelay = blastDelay;
                         this.DestroyCandy(cell);
                     }
                 }
@@ -111,12 +111,12 @@ public partial class Match3 : MonoBehaviour {
             --cell.y;
             if (this.IsValidIndex(cell)) {
                 this.GetCandy(cell).blastNearby = true;
-                if (this.GetCandy(cell).deathDelay < num && this.IsDestroyedByNearbyBlast(cell)) {
+                if (this.GetCandy(cell).deathDelay < blastDelay && this.IsDestroyedByNearbyBlast(cell)) {
                     if (this.IsIce(cell)) {
                         this.UnFreeze(cell);
                     } else {
                         this.GetCandy(cell).destroyThis = true;
-                        this.GetCandy(cell).deathDelay = num;
+                        this.GetCandy(cell).deathDelay = blastDelay;
                         this.DestroyCandy(cell);
                     }
                 }
@@ -129,58 +129,58 @@ public partial class Match3 : MonoBehaviour {
     /// listed, returns true.
     /// </summary>
     private bool DestructionTriggersNearbyCandies(Int2 pos) {
-        bool flag = true;
+        bool triggersNearby = true;
         switch (this.GetCandy(pos).modifier) {
             case Match3.CandyModifier.PawPrint: {
-                flag = false;
+                triggersNearby = false;
                 break;
             }
             case Match3.CandyModifier.Meringe: {
-                flag = false;
+                triggersNearby = false;
                 break;
             }
             case Match3.CandyModifier.Meringe2: {
-                flag = false;
+                triggersNearby = false;
                 break;
             }
             case Match3.CandyModifier.Meringe3: {
-                flag = false;
+                triggersNearby = false;
                 break;
             }
             case Match3.CandyModifier.SugarCube: {
-                flag = false;
+                triggersNearby = false;
                 break;
             }
             case Match3.CandyModifier.MetalWall: {
-                flag = false;
+                triggersNearby = false;
                 break;
             }
             case Match3.CandyModifier.Liquorice: {
-                flag = false;
+                triggersNearby = false;
                 break;
             }
             case Match3.CandyModifier.Marshmallow: {
-                flag = false;
+                triggersNearby = false;
                 break;
             }
             case Match3.CandyModifier.BoardBomb: {
-                flag = false;
+                triggersNearby = false;
                 break;
             }
             case Match3.CandyModifier.Locked: {
-                flag = false;
+                triggersNearby = false;
                 break;
             }
             case Match3.CandyModifier.IceBomb: {
-                flag = false;
+                triggersNearby = false;
                 break;
             }
         }
         // Ice overrides the modifier: a frozen candy never blasts neighbours, whatever it is.
         if (this.IsIce(pos)) {
-            flag = false;
+            triggersNearby = false;
         }
-        return flag;
+        return triggersNearby;
     }
     /// <summary>
     /// Repeats the trigger pass for as long as ReArrayFcn reports a change, so chains that set off
@@ -198,7 +198,7 @@ public partial class Match3 : MonoBehaviour {
     /// returns false and does nothing.
     /// </summary>
     private bool DestroyAll(Int2 pos) {
-        bool flag = false;
+        bool hitBySpecial = false;
         if (this.IsValidIndex(pos)) {
             this.GetCandy(pos).destroyThis = true;
             // A colour bomb keeps its own delay. Every other cell gets a random delay in [0, 2) s,
@@ -207,30 +207,30 @@ public partial class Match3 : MonoBehaviour {
                 this.GetCandy(pos).deathDelay = UnityEngine.Random.value * 2f;
             }
             if (this.DestroyedBySpecialCandy(pos)) {
-                flag = true;
+                hitBySpecial = true;
             }
             if (!this.isBot) {
                 // Invincible cells are still marked and counted, but get no trail.
                 if (!this.IsInvincible(pos)) {
-                    Vector3 vector = this.IndexToWorld(this.colourBombPos);
-                    vector.z = -0.1f;
-                    GameObject gameObject = Object.Instantiate(this.trailFX, vector, Quaternion.identity) as GameObject;
-                    PolyTrailMoveTo polyTrailMoveTo = gameObject.GetComponent<PolyTrailMoveTo>();
+                    Vector3 trailPos = this.IndexToWorld(this.colourBombPos);
+                    trailPos.z = -0.1f;
+                    GameObject trail = Object.Instantiate(this.trailFX, trailPos, Quaternion.identity) as GameObject;
+                    PolyTrailMoveTo polyTrailMoveTo = trail.GetComponent<PolyTrailMoveTo>();
                     if (polyTrailMoveTo) {
-                        vector = this.IndexToWorld(pos);
-                        vector.z = -0.1f;
+                        trailPos = this.IndexToWorld(pos);
+                        trailPos.z = -0.1f;
                         // The trail starts so that it lands just before the cell pops: start = now
                         // + deathDelay - (duration + 0.1). Example: delay 1.2 and duration 0.5
                         // give a start 0.6 s from now. A short delay can give a start time already
                         // in the past.
-                        polyTrailMoveTo.SetTarget(vector, UnityEngine.Time.time + this.GetCandy(pos).deathDelay - (polyTrailMoveTo.duration + 0.1f));
+                        polyTrailMoveTo.SetTarget(trailPos, UnityEngine.Time.time + this.GetCandy(pos).deathDelay - (polyTrailMoveTo.duration + 0.1f));
                     }
                     // Kept 1.5 s past the pop so the trail can finish fading.
-                    Object.Destroy(gameObject, this.GetCandy(pos).deathDelay + 1.5f);
+                    Object.Destroy(trail, this.GetCandy(pos).deathDelay + 1.5f);
                 }
             }
         }
-        return flag;
+        return hitBySpecial;
     }
     /// <summary>
     /// Applies one hit to the candy at pos: it removes a plain candy or wears a blocker down by one
@@ -285,7 +285,7 @@ public partial class Match3 : MonoBehaviour {
                     // Neighbours are blasted unless this cell dies only from a nearby match. A
                     // special hit still blasts them even then.
                     if (!this.IsDestroyedByNearbyMatch(pos) || this.GetCandy(pos).destroySpecial) {
-                        this.MarkNearbyCells2(pos);
+                        this.BlastNearbyCells(pos);
                     }
                     if (this.GetCandy(pos).modifier == Match3.CandyModifier.PawPrint) {
                         this.wasChocolateCleared = true;
@@ -309,15 +309,14 @@ public partial class Match3 : MonoBehaviour {
                                 this.SFXnextDough = UnityEngine.Time.time + this.SFXdurationDough;
                                 FXSoundManager.Instance.PlaySound("pu_cookie", this.GetCandy(pos).deathDelay, 1);
                             }
-                            Vector3 vector = this.IndexToWorld(pos);
-                            vector.z -= 0.2f;
+                            Vector3 fxPos = this.IndexToWorld(pos);
+                            fxPos.z -= 0.2f;
                             if (!this.isBot) {
-                                GameObject gameObject = Object.Instantiate(this.cookieFX, vector, Quaternion.identity) as GameObject;
-                                float deathDelay = this.GetCandy(pos).deathDelay;
+                                GameObject fx = Object.Instantiate(this.cookieFX, fxPos, Quaternion.identity) as GameObject;
                                 // The particles wait until the candy's own death time, so the
                                 // effect matches the staggered pop.
-                                gameObject.particleSystem.startDelay = deathDelay;
-                                gameObject.particleSystem.Play();
+                                fx.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
+                                fx.particleSystem.Play();
                             }
                             break;
                         }
@@ -328,13 +327,12 @@ public partial class Match3 : MonoBehaviour {
                                 this.SFXnextDough = UnityEngine.Time.time + this.SFXdurationDough;
                                 FXSoundManager.Instance.PlaySound("pu_choco_layour", this.GetCandy(pos).deathDelay, 1);
                             }
-                            Vector3 vector2 = this.IndexToWorld(pos);
-                            vector2.z -= 0.2f;
+                            Vector3 fxPos = this.IndexToWorld(pos);
+                            fxPos.z -= 0.2f;
                             if (!this.isBot) {
-                                GameObject gameObject2 = Object.Instantiate(this.cookieFX2, vector2, Quaternion.identity) as GameObject;
-                                float deathDelay2 = this.GetCandy(pos).deathDelay;
-                                gameObject2.particleSystem.startDelay = deathDelay2;
-                                gameObject2.particleSystem.Play();
+                                GameObject fx = Object.Instantiate(this.cookieFX2, fxPos, Quaternion.identity) as GameObject;
+                                fx.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
+                                fx.particleSystem.Play();
                             }
                             break;
                         }
@@ -345,13 +343,12 @@ public partial class Match3 : MonoBehaviour {
                                 this.SFXnextDough = UnityEngine.Time.time + this.SFXdurationDough;
                                 FXSoundManager.Instance.PlaySound("pu_choco_layour", this.GetCandy(pos).deathDelay, 1);
                             }
-                            Vector3 vector3 = this.IndexToWorld(pos);
-                            vector3.z -= 0.2f;
+                            Vector3 fxPos = this.IndexToWorld(pos);
+                            fxPos.z -= 0.2f;
                             if (!this.isBot) {
-                                GameObject gameObject3 = Object.Instantiate(this.cookieFX3, vector3, Quaternion.identity) as GameObject;
-                                float deathDelay3 = this.GetCandy(pos).deathDelay;
-                                gameObject3.particleSystem.startDelay = deathDelay3;
-                                gameObject3.particleSystem.Play();
+                                GameObject fx = Object.Instantiate(this.cookieFX3, fxPos, Quaternion.identity) as GameObject;
+                                fx.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
+                                fx.particleSystem.Play();
                             }
                             break;
                         }
@@ -362,13 +359,12 @@ public partial class Match3 : MonoBehaviour {
                                 this.SFXnextDough = UnityEngine.Time.time + this.SFXdurationDough;
                                 FXSoundManager.Instance.PlaySound("pu_choco_layour", this.GetCandy(pos).deathDelay, 1);
                             }
-                            Vector3 vector4 = this.IndexToWorld(pos);
-                            vector4.z -= 0.2f;
+                            Vector3 fxPos = this.IndexToWorld(pos);
+                            fxPos.z -= 0.2f;
                             if (!this.isBot) {
-                                GameObject gameObject4 = Object.Instantiate(this.cookieFX2, vector4, Quaternion.identity) as GameObject;
-                                float deathDelay4 = this.GetCandy(pos).deathDelay;
-                                gameObject4.particleSystem.startDelay = deathDelay4;
-                                gameObject4.particleSystem.Play();
+                                GameObject fx = Object.Instantiate(this.cookieFX2, fxPos, Quaternion.identity) as GameObject;
+                                fx.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
+                                fx.particleSystem.Play();
                             }
                             break;
                         }
@@ -381,17 +377,15 @@ public partial class Match3 : MonoBehaviour {
                                 this.SFXnextDough = UnityEngine.Time.time + this.SFXdurationDough;
                                 FXSoundManager.Instance.PlaySound("pu_cookie", this.GetCandy(pos).deathDelay, 1);
                             }
-                            Vector3 vector5 = this.IndexToWorld(pos);
-                            vector5.z -= 0.2f;
+                            Vector3 fxPos = this.IndexToWorld(pos);
+                            fxPos.z -= 0.2f;
                             if (!this.isBot) {
-                                GameObject gameObject5 = Object.Instantiate(this.cookieFX2, vector5, Quaternion.identity) as GameObject;
-                                float deathDelay5 = this.GetCandy(pos).deathDelay;
-                                gameObject5.particleSystem.startDelay = deathDelay5;
-                                gameObject5.particleSystem.Play();
-                                GameObject gameObject6 = Object.Instantiate(this.cookieFX, vector5, Quaternion.identity) as GameObject;
-                                float deathDelay6 = this.GetCandy(pos).deathDelay;
-                                gameObject6.particleSystem.startDelay = deathDelay6;
-                                gameObject6.particleSystem.Play();
+                                GameObject fx = Object.Instantiate(this.cookieFX2, fxPos, Quaternion.identity) as GameObject;
+                                fx.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
+                                fx.particleSystem.Play();
+                                GameObject cookieFx = Object.Instantiate(this.cookieFX, fxPos, Quaternion.identity) as GameObject;
+                                cookieFx.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
+                                cookieFx.particleSystem.Play();
                             }
                             break;
                         }
@@ -427,17 +421,17 @@ public partial class Match3 : MonoBehaviour {
                         }
                         case Match3.CandyModifier.Locked: {
                             if (!this.isBot) {
-                                Vector3 vector6 = this.IndexToWorld(pos);
-                                vector6.z -= 0.2f;
-                                GameObject gameObject7 = Object.Instantiate(this.iceFX, vector6, Quaternion.identity) as GameObject;
+                                Vector3 fxPos = this.IndexToWorld(pos);
+                                fxPos.z -= 0.2f;
+                                GameObject fx = Object.Instantiate(this.iceFX, fxPos, Quaternion.identity) as GameObject;
                                 // The lock FX plays 0.15 s after the candy's death time, and its
                                 // child's AutoDestruct is given the same delay.
-                                float num = this.GetCandy(pos).deathDelay + 0.15f;
-                                gameObject7.particleSystem.startDelay = num;
-                                gameObject7.particleSystem.Play();
-                                if (gameObject7.transform.childCount > 0) {
-                                    gameObject7.transform.GetChild(0).GetComponent<AutoDestruct>().duration = num;
-                                    gameObject7.transform.GetChild(0).GetComponent<AutoDestruct>().enabled = true;
+                                float fxDelay = this.GetCandy(pos).deathDelay + 0.15f;
+                                fx.particleSystem.startDelay = fxDelay;
+                                fx.particleSystem.Play();
+                                if (fx.transform.childCount > 0) {
+                                    fx.transform.GetChild(0).GetComponent<AutoDestruct>().duration = fxDelay;
+                                    fx.transform.GetChild(0).GetComponent<AutoDestruct>().enabled = true;
                                 }
                             }
                             // Unlocking leaves the candy in place as a plain candy.
@@ -479,90 +473,90 @@ public partial class Match3 : MonoBehaviour {
     /// vibrate. The ice appears in a fixed shuffled order, not row by row.
     /// </summary>
     private void IceBombBlast(Int2 pos) {
-        int num = 1;
+        int radius = 1;
         Int2 cell = new Int2(pos.x, pos.y);
-        int num2 = 0;
+        int cellNumber = 0;
         if (PlayerProfile.soundVolume > 0 && UnityEngine.Time.time > this.SFXnextSnowflake) {
             this.SFXnextSnowflake = UnityEngine.Time.time + 0.25f;
             FXSoundManager.Instance.PlaySound("pu_snowflake", 0.5f, -1);
         }
-        for (int i = pos.y - num; i < pos.y + num + 1; i++) {
-            for (int j = pos.x - num; j < pos.x + num + 1; j++) {
-                // num2 counts all nine cells of the block, the centre and invalid cells included,
+        for (int i = pos.y - radius; i < pos.y + radius + 1; i++) {
+            for (int j = pos.x - radius; j < pos.x + radius + 1; j++) {
+                // cellNumber counts all nine cells of the block, the centre and invalid cells included,
                 // so it stays in step with the fixed order table.
-                num2++;
+                cellNumber++;
                 cell.x = j;
                 cell.y = i;
                 if (j != pos.x || i != pos.y) {
                     if (this.IsValidIndex(cell)) {
-                        float num3 = 0f;
-                        switch (num2) {
+                        float appearDelay = 0f;
+                        switch (cellNumber) {
                             case 1: {
-                                num3 = 4f;
+                                appearDelay = 4f;
                                 break;
                             }
                             case 2: {
-                                num3 = 8f;
+                                appearDelay = 8f;
                                 break;
                             }
                             case 3: {
-                                num3 = 2f;
+                                appearDelay = 2f;
                                 break;
                             }
                             case 4: {
-                                num3 = 6f;
+                                appearDelay = 6f;
                                 break;
                             }
                             case 5: {
-                                num3 = 0f;
+                                appearDelay = 0f;
                                 break;
                             }
                             case 6: {
-                                num3 = 7f;
+                                appearDelay = 7f;
                                 break;
                             }
                             case 7: {
-                                num3 = 1f;
+                                appearDelay = 1f;
                                 break;
                             }
                             case 8: {
-                                num3 = 3f;
+                                appearDelay = 3f;
                                 break;
                             }
                             case 9: {
-                                num3 = 5f;
+                                appearDelay = 5f;
                                 break;
                             }
                         }
                         // The rank 0..8 from the table becomes a delay of 0.5 + rank*0.055 s.
                         // Example: rank 8 gives 0.94 s.
-                        num3 = 0.5f + num3 * 0.055f;
+                        appearDelay = 0.5f + appearDelay * 0.055f;
                         if (!this.IsIce(cell)) {
                             this.Freeze(cell);
-                            IceStaggerAppear componentInChildren = this.GetMask(cell).obj.gameObject.GetComponentInChildren<IceStaggerAppear>();
-                            if (componentInChildren) {
-                                componentInChildren.Invoke("Appear", num3);
+                            IceStaggerAppear iceAppear = this.GetMask(cell).obj.gameObject.GetComponentInChildren<IceStaggerAppear>();
+                            if (iceAppear) {
+                                iceAppear.Invoke("Appear", appearDelay);
                                 // The ice renderer stays hidden until Appear runs after the
                                 // staggered delay.
-                                componentInChildren.gameObject.renderer.enabled = false;
+                                iceAppear.gameObject.renderer.enabled = false;
                             }
                         } else {
-                            IceVibrate componentInChildren2 = this.GetMask(cell).obj.transform.GetComponentInChildren<IceVibrate>();
-                            if (componentInChildren2) {
-                                componentInChildren2.Play(2f, num3);
+                            IceVibrate iceVibrate = this.GetMask(cell).obj.transform.GetComponentInChildren<IceVibrate>();
+                            if (iceVibrate) {
+                                iceVibrate.Play(2f, appearDelay);
                             }
                         }
                     }
                     // This FX is spawned even for cells off the board, since it sits outside the
                     // IsValidIndex check. Its child is removed so that only the burst plays.
                     if (!this.isBot) {
-                        Vector3 vector = this.IndexToWorld(cell);
-                        vector.z -= 0.2f;
-                        GameObject gameObject = Object.Instantiate(this.iceFX, vector, Quaternion.identity) as GameObject;
-                        gameObject.particleSystem.startDelay = 0f;
-                        gameObject.particleSystem.Play();
-                        if (gameObject.transform.childCount > 0) {
-                            Object.Destroy(gameObject.transform.GetChild(0).gameObject);
+                        Vector3 fxPos = this.IndexToWorld(cell);
+                        fxPos.z -= 0.2f;
+                        GameObject fx = Object.Instantiate(this.iceFX, fxPos, Quaternion.identity) as GameObject;
+                        fx.particleSystem.startDelay = 0f;
+                        fx.particleSystem.Play();
+                        if (fx.transform.childCount > 0) {
+                            Object.Destroy(fx.transform.GetChild(0).gameObject);
                         }
                     }
                 }
@@ -594,8 +588,7 @@ public partial class Match3 : MonoBehaviour {
                 this.GetMask(cell).canSpawnEggs = (this.GetMask(cell).canSpawnEggs || this.GetMask(pos).canSpawnEggs);
                 this.GetMask(cell).canSpawnBombs = (this.GetMask(cell).canSpawnBombs || this.GetMask(pos).canSpawnBombs);
                 if (this.GetMask(cell).isSpawnPoint) {
-                    Int2 value = new Int2(cell.x, cell.y);
-                    this.spawnPoints.Add(value);
+                    this.spawnPoints.Add(new Int2(cell.x, cell.y));
                 }
             }
         }
@@ -604,22 +597,21 @@ public partial class Match3 : MonoBehaviour {
             this.GetCandy(pos).obj.transform.GetChild(0).gameObject.GetComponent<BurstFX>().Play();
         }
         cell = new Int2(pos.x, pos.y + 1);
-        bool flag = false;
+        bool exitPlaced = false;
         if (this.GetMask(pos).isExit) {
             this.SetNextMoveToAt(UnityEngine.Time.time + 1.15f);
             this.SetNextArrayCheck(UnityEngine.Time.time + 1.15f);
             // The loop walks down from y+1 until it places the exit or leaves the board. Boundary
             // cells are skipped, so the exit moves past them.
-            while (this.IsValidIndex(cell) && !flag) {
+            while (this.IsValidIndex(cell) && !exitPlaced) {
                 if (this.IsValidIndex(cell) && !this.IsBoundary(cell)) {
                     this.GetMask(cell).isExit = (this.GetMask(cell).isExit || this.GetMask(pos).isExit);
                     if (this.GetMask(cell).isExit) {
-                        Int2 value2 = new Int2(cell.x, cell.y);
-                        this.exitPoints.Add(value2);
-                        flag = true;
+                        this.exitPoints.Add(new Int2(cell.x, cell.y));
+                        exitPlaced = true;
                     }
                 }
-                if (!flag) {
+                if (!exitPlaced) {
                     cell.y++;
                 }
             }
@@ -669,15 +661,10 @@ public partial class Match3 : MonoBehaviour {
     /// </summary>
     private void DestructionFX(Int2 pos) {
         if (!this.isBot && !this.dontDestroyThings) {
-            Vector3 position = this.GetCandy(pos).obj.transform.position;
-            float x = position.x;
-            Vector3 position2 = this.GetCandy(pos).obj.transform.position;
-            float y = position2.y;
-            Vector3 position3 = this.GetCandy(pos).obj.transform.position;
-            Vector3 vector = new Vector3(x, y, position3.z);
-            GameObject gameObject = Object.Instantiate(this.candyDestroyer, vector, Quaternion.Euler(0f, 0f, 0f)) as GameObject;
-            ShrinkAndDestroy shrinkAndDestroy = gameObject.GetComponent<ShrinkAndDestroy>();
-            TranslateCandy translateCandy = gameObject.GetComponent<TranslateCandy>();
+            Vector3 vector = this.GetCandy(pos).obj.transform.position;
+            GameObject destroyer = Object.Instantiate(this.candyDestroyer, vector, Quaternion.Euler(0f, 0f, 0f)) as GameObject;
+            ShrinkAndDestroy shrinkAndDestroy = destroyer.GetComponent<ShrinkAndDestroy>();
+            TranslateCandy translateCandy = destroyer.GetComponent<TranslateCandy>();
             translateCandy.CopyWaypoints(this.GetCandy(pos).obj.GetComponent<TranslateCandy>());
             if (translateCandy.waypoints.Count > 1) {
                 // A candy still moving adds 0.1 s per remaining waypoint. Example: 4 waypoints add
@@ -691,16 +678,16 @@ public partial class Match3 : MonoBehaviour {
                 // death, does not begin early.
                 for (int i = this.GetCandy(pos).obj.transform.childCount; i > 0; i--) {
                     if (this.GetCandy(pos).modifier != Match3.CandyModifier.Locked) {
-                        this.GetCandy(pos).obj.transform.GetChild(0).parent = gameObject.transform;
+                        this.GetCandy(pos).obj.transform.GetChild(0).parent = destroyer.transform;
                     } else {
                         this.SetNextMoveToAt(UnityEngine.Time.time + 0.5f);
                         if (this.GetCandy(pos).obj.transform.childCount > 0) {
                             if (this.GetCandy(pos).obj.transform.GetChild(0).childCount > 0) {
-                                IceVibrate component = this.GetCandy(pos).obj.transform.GetChild(0).GetChild(0).gameObject.GetComponent<IceVibrate>();
-                                if (component) {
-                                    component.Invoke("Play", this.GetCandy(pos).deathDelay - 0.35f);
+                                IceVibrate iceVibrate = this.GetCandy(pos).obj.transform.GetChild(0).GetChild(0).gameObject.GetComponent<IceVibrate>();
+                                if (iceVibrate) {
+                                    iceVibrate.Invoke("Play", this.GetCandy(pos).deathDelay - 0.35f);
                                 }
-                                this.GetCandy(pos).obj.transform.GetChild(0).GetChild(0).parent = gameObject.transform;
+                                this.GetCandy(pos).obj.transform.GetChild(0).GetChild(0).parent = destroyer.transform;
                                 if (this.GetCandy(pos).deathDelay < 0.35f) {
                                     this.GetCandy(pos).deathDelay = 0.35f;
                                 }
@@ -747,9 +734,9 @@ public partial class Match3 : MonoBehaviour {
                     case Match3.CandyModifier.Ingredient: {
                         vector.y -= 0.15f;
                         translateCandy.SetTargetPosition(vector);
-                        Transform child = gameObject.transform.GetChild(0);
-                        PolyTrailMoveTo component2 = child.GetComponent<PolyTrailMoveTo>();
-                        if (component2) {
+                        Transform child = destroyer.transform.GetChild(0);
+                        PolyTrailMoveTo trail = child.GetComponent<PolyTrailMoveTo>();
+                        if (trail) {
                             int index = 0;
                             switch (this.GetCandy(pos).type) {
                                 case Match3.CandyType.Red: {
@@ -770,7 +757,7 @@ public partial class Match3 : MonoBehaviour {
                             vector.z -= 0.1f;
                             // The trail to the ingredient goal starts 0.6 s before death, kept
                             // within [0.25, 10] s from now.
-                            component2.SetTarget(vector, UnityEngine.Time.time + Mathf.Clamp(this.GetCandy(pos).deathDelay - 0.6f, 0.25f, 10f));
+                            trail.SetTarget(vector, UnityEngine.Time.time + Mathf.Clamp(this.GetCandy(pos).deathDelay - 0.6f, 0.25f, 10f));
                             if (UnityEngine.Time.time > this.SFXnextIngredientDrop && PlayerProfile.soundVolume > 0) {
                                 this.SFXnextIngredientDrop = UnityEngine.Time.time + this.SFXdurationIngredientDrop;
                                 FXSoundManager.Instance.PlaySound("pu_ingredient_drop", 0.65f, 1);
@@ -782,10 +769,10 @@ public partial class Match3 : MonoBehaviour {
                         vector.y -= 0.15f;
                         translateCandy.SetTargetPosition(vector);
                         vector.z -= 0.2f;
-                        GameObject gameObject2 = Object.Instantiate(this.eggFX, vector, Quaternion.identity) as GameObject;
-                        gameObject2.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
-                        gameObject2.particleSystem.Play();
-                        Object.Destroy(gameObject2, this.GetCandy(pos).deathDelay + 1f);
+                        GameObject eggBurst = Object.Instantiate(this.eggFX, vector, Quaternion.identity) as GameObject;
+                        eggBurst.particleSystem.startDelay = this.GetCandy(pos).deathDelay;
+                        eggBurst.particleSystem.Play();
+                        Object.Destroy(eggBurst, this.GetCandy(pos).deathDelay + 1f);
                         break;
                     }
                     case Match3.CandyModifier.Collectable: {
@@ -801,9 +788,9 @@ public partial class Match3 : MonoBehaviour {
                 }
             }
             if (this.GetCandy(pos).modifier == Match3.CandyModifier.Meringe3) {
-                Vector3 position4 = gameObject.transform.position;
-                position4.z = -0.1f;
-                gameObject.transform.position = position4;
+                Vector3 destroyerPos = destroyer.transform.position;
+                destroyerPos.z = -0.1f;
+                destroyer.transform.position = destroyerPos;
             }
             if (this.selectedCandyModel != null) {
                 Object.Destroy(this.selectedCandyModel);
