@@ -3,8 +3,6 @@ using System;
 
 public partial class MapButtons : MonoBehaviour {
 
-	#region Currency Language Test
-
 	private void EnableSearching2(bool result) {
 		if (result) {
 			searching2TextSwap = false;
@@ -525,8 +523,6 @@ public partial class MapButtons : MonoBehaviour {
 			allFound.GetComponent<BouncePopAnimationLossy>().AnimateHide();
 		}
 	}
-
-	#endregion
 
 	#region Facebook Prompt
 
