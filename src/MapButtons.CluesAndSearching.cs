@@ -384,7 +384,7 @@ public partial class MapButtons : MonoBehaviour {
 			// Character Animations; Map Assets
 			if (animationIndex < allFound_animations.Length) {
 				// progress 31 gives floor(30 / 15) = 2, which loads "Character_4" below.
-				int nextMapIndex = Mathf.FloorToInt((float)(PlayerProfile.progress - 1)/15f);
+				int nextMapIndex = Mathf.FloorToInt((PlayerProfile.progress - 1)/15f);
 				Debug.Log("nextMapIndex: " + nextMapIndex);
 				streamingMap.SetMap(nextMapIndex, true, true);
 				AnimationManager characterAnimation = allFound_animations[0].transform.GetChild(0).GetComponent<AnimationManager>();
@@ -772,7 +772,7 @@ public partial class MapButtons : MonoBehaviour {
 	/// is not even.
 	/// </summary>
 	private bool IsEven(int i) {
-		return (float)Mathf.RoundToInt((float)(i / 2f)) * 2 - i == 0;
+		return (float)Mathf.RoundToInt(i / 2f) * 2 - i == 0;
 	}
 
 	private void EnableThoughtBubble(bool result) {

@@ -80,7 +80,7 @@ public class MapStreaming : MonoBehaviour
             return;
 
         // check if child node already has childen, if so, skip
-        Transform node = MapManager.Instance.m_items[index].transform as Transform;
+        Transform node = MapManager.Instance.m_items[index].transform;
         // Child count marks a loaded section; LoadPrefab puts the prefab's children under this
         // node.
         int childCount = node.childCount;
@@ -107,7 +107,7 @@ public class MapStreaming : MonoBehaviour
         if (index == MapManager.Instance.m_snoopyMap)
             return;
 
-        Transform node = MapManager.Instance.m_items[index].transform as Transform;
+        Transform node = MapManager.Instance.m_items[index].transform;
         int childCount = node.childCount;
         if (childCount > 0)
         {

@@ -144,7 +144,7 @@ public class StreamingMap : MonoBehaviour
 		
 		if (maxIndex == 0)
 		{
-			maxIndex = (int) ((PlayerProfile.MAX_LEVEL) / 15);
+			maxIndex = PlayerProfile.MAX_LEVEL / 15;
 		}
 	
 		uiScale = UI.GetScale() * UI.GetUIScale();
