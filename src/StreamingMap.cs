@@ -1613,9 +1613,7 @@ public class StreamingMap : MonoBehaviour
 	{
 		optimizationState = index;
 		
-		int localIndex = index;
-		
-		switch (localIndex)
+		switch (index)
 		{
 			case 0:
 				if (IsSnoopyOnMap(1) || IsSnoopyOnMap(2))
