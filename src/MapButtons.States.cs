@@ -652,17 +652,17 @@ public partial class MapButtons : MonoBehaviour {
         
         if(PlayerProfile.monetizationModel == 0 && needsTimer && firstEnteredMap == false && PlayerProfile.progress < PlayerProfile.MAX_LEVEL && PlayerProfile.blockerProgress > -1 && PlayerProfile.blockerProgress < 3){
             if(PlayerProfile.progress < PlayerProfile.MAX_LEVEL){
-                // Despite its name this is the time remaining until nextClue, and it becomes
-                // negative once that time has passed.
-                TimeSpan elapsedTime = PlayerProfile.nextClue.Subtract(DateTime.Now);
+                // The time remaining until nextClue; it becomes negative once that time has
+                // passed.
+                TimeSpan remainingTime = PlayerProfile.nextClue.Subtract(DateTime.Now);
                 
                 string title = string.Empty;
                 
-                mapBlocker_TimerText.text = Localization.Get(elapsedTime, 3);
+                mapBlocker_TimerText.text = Localization.Get(remainingTime, 3);
                 mapBlocker_TimerText.transform.GetChild(0).GetComponent<TextMesh>().text = title;
                 
                 
-                mapBlocker2_TimerText.text = Localization.Get(elapsedTime, 3);
+                mapBlocker2_TimerText.text = Localization.Get(remainingTime, 3);
                 mapBlocker2_TimerText.transform.GetChild(0).GetComponent<TextMesh>().text = title;
                 
                 // Every blocker level unlocks in 24 hours (1440 minutes). The bar fill is 1 minus
@@ -675,18 +675,18 @@ public partial class MapButtons : MonoBehaviour {
                 default:TIMETOUNLOCK = 24 * 60;break;
                 }
                 
-                mapBlocker_TimeBar.fac = Mathf.Clamp01(1f - ((float)elapsedTime.TotalMinutes / TIMETOUNLOCK));
+                mapBlocker_TimeBar.fac = Mathf.Clamp01(1f - ((float)remainingTime.TotalMinutes / TIMETOUNLOCK));
                 mapBlocker_TimeBar.UpdateBar();
                 
-                mapBlocker2_TimeBar.fac = Mathf.Clamp01(1f - ((float)elapsedTime.TotalMinutes / TIMETOUNLOCK));
+                mapBlocker2_TimeBar.fac = Mathf.Clamp01(1f - ((float)remainingTime.TotalMinutes / TIMETOUNLOCK));
                 mapBlocker2_TimeBar.UpdateBar();
                 
                 
                 
-                nextClue_TimerText.text = Localization.Get(elapsedTime, 3);
+                nextClue_TimerText.text = Localization.Get(remainingTime, 3);
                 nextClue_TimerText.transform.GetChild(0).GetComponent<TextMesh>().text = title;
                 
-                nextClue_TimeBar.fac = Mathf.Clamp01(1f - ((float)elapsedTime.TotalMinutes / TIMETOUNLOCK));
+                nextClue_TimeBar.fac = Mathf.Clamp01(1f - ((float)remainingTime.TotalMinutes / TIMETOUNLOCK));
                 nextClue_TimeBar.UpdateBar();
             }
             
@@ -716,15 +716,15 @@ public partial class MapButtons : MonoBehaviour {
 			
 			drawingFullText = false;
 			
-			TimeSpan elapsedTime = PlayerProfile.nextLife.Subtract(DateTime.Now);
+			TimeSpan remainingTime = PlayerProfile.nextLife.Subtract(DateTime.Now);
 		
 			string title = string.Empty;
 			
-			default_NextLifeText.text = Localization.Get (elapsedTime, 2);
+			default_NextLifeText.text = Localization.Get (remainingTime, 2);
 			
 			// When the life timer has run out, one life is granted and the lives display
 			// refreshed. The next-life timer after that is decided by LifeGained.
-			if(elapsedTime.TotalSeconds < 0d) {
+			if(remainingTime.TotalSeconds < 0d) {
 				PlayerProfile.LifeGained();
 				RefreshDefault();
 			}
