@@ -520,12 +520,12 @@ public partial class MapButtons : MonoBehaviour {
 			// within 0.75 seconds. On a 1920 pixel screen that is more than 192 pixels. The
 			// stronger axis picks the direction.
 			Vector3 diff = Input.mousePosition - mouseDownOn;
-			float l = diff.magnitude;
+			float distance = diff.magnitude;
 
             float swipeLength = 0.1f;
             
             
-            if(l > Mathf.Max(Screen.width, Screen.height)*swipeLength&& Time.time - mouseDownAt < 0.75f){
+            if(distance > Mathf.Max(Screen.width, Screen.height)*swipeLength&& Time.time - mouseDownAt < 0.75f){
 
                 
 				if(Mathf.Abs(diff.x) > Mathf.Abs(diff.y)){
