@@ -293,7 +293,7 @@ public partial class MapButtons : MonoBehaviour
 		
 		if (Input.GetMouseButtonUp(0))
 		{
-			bool stopSound = false;
+			bool playActionSound = false;
 
 			if (CheckMouseUp(exitGame_yes)) {
 				SetState(GameState.None);
@@ -304,9 +304,8 @@ public partial class MapButtons : MonoBehaviour
 				SetState (GameState.TitleScreen);
 			}
 
-			// stopSound is always false here and is passed as playActionSound, so a release sound
-			// plays.
-			ReleaseButton(stopSound);
+			// playActionSound is always false here, so a release sound plays.
+			ReleaseButton(playActionSound);
 		}
 	}
 
