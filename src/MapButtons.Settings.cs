@@ -634,11 +634,11 @@ public partial class MapButtons : MonoBehaviour
 
 		if(Input.GetMouseButtonUp(0) == true)
 		{
-			bool result = false;
+			bool playActionSound = false;
 
 			if(CheckMouseUp(settings_Close, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				SetState(GameState.TitleScreen);
 			}
@@ -657,7 +657,7 @@ public partial class MapButtons : MonoBehaviour
 			}
 			else if(CheckMouseUp(settings_Facebook, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				// This flag flips on every press, whether or not the connect or disconnect later
 				// succeeds.
@@ -687,13 +687,13 @@ public partial class MapButtons : MonoBehaviour
 			}
 			else if(CheckMouseUp(settings_SupportCode, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				SetState(GameState.SupportCode);
 			}
 			else if(CheckMouseUp(settings_Legal, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				SetState(GameState.Legal);
 			}
@@ -714,9 +714,9 @@ public partial class MapButtons : MonoBehaviour
 				SetState(GameState.Languages);
 			}
 			
-			// ReleaseButton runs on every mouse-up. result is true only for the buttons that leave
-			// this panel or open another through SetState.
-			ReleaseButton(result);
+			// ReleaseButton runs on every mouse-up. playActionSound is true only for the buttons
+			// that leave this panel or open another through SetState.
+			ReleaseButton(playActionSound);
 		}
 	}
 
@@ -874,29 +874,29 @@ public partial class MapButtons : MonoBehaviour
 		
 		if(Input.GetMouseButtonUp(0) == true)
 		{
-			bool result = false;
+			bool playActionSound = false;
 			
 			if(CheckMouseUp(legal_Close, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				SetState(GameState.Settings);
 			}
 			else if(CheckMouseUp(legal_PrivacyPolicy, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				// The URL opens 0.25 s later, leaving time for the button release to show.
 				Invoke("OpenPrivacyPolicy", 0.25f);
 			}
 			else if(CheckMouseUp(legal_TermsOfUse, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				Invoke("OpenTermsOfUse", 0.25f);
 			}
 			
-			ReleaseButton(result);
+			ReleaseButton(playActionSound);
 		}
 	}
 
@@ -978,17 +978,17 @@ public partial class MapButtons : MonoBehaviour
 		
 		if(Input.GetMouseButtonUp(0) == true)
 		{
-			bool result = false;
+			bool playActionSound = false;
 			
 			if(CheckMouseUp(language_Close, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				SetState(GameState.Settings);
 			}
 			else if(CheckMouseUp(language_US, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				// Choosing the language already in use changes nothing. Otherwise the choice is
 				// stored and the list is refreshed.
@@ -1000,7 +1000,7 @@ public partial class MapButtons : MonoBehaviour
 			}
 			else if(CheckMouseUp(language_FR, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				if(Localization.prefix != "fr")
 				{
@@ -1010,7 +1010,7 @@ public partial class MapButtons : MonoBehaviour
 			}
 			else if(CheckMouseUp(language_IT, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				if(Localization.prefix != "it")
 				{
@@ -1020,7 +1020,7 @@ public partial class MapButtons : MonoBehaviour
 			}
 			else if(CheckMouseUp(language_DE, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				if(Localization.prefix != "de")
 				{
@@ -1030,7 +1030,7 @@ public partial class MapButtons : MonoBehaviour
 			}
 			else if(CheckMouseUp(language_ES, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				if(Localization.prefix != "es")
 				{
@@ -1040,7 +1040,7 @@ public partial class MapButtons : MonoBehaviour
 			}
 			else if(CheckMouseUp(language_PT, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				if(Localization.prefix != "pt")
 				{
@@ -1049,7 +1049,7 @@ public partial class MapButtons : MonoBehaviour
 				}
 			}
 			
-			ReleaseButton(result);
+			ReleaseButton(playActionSound);
 		}
 	}
 }
