@@ -775,7 +775,7 @@ public partial class MapButtons : MonoBehaviour
 		// EnableBuySpecial.
 		bool hasSpike = GameManager.Instance.HasPurchasedItem("Sidekick Spike") || PlayerProfile.itemSpike == 1;
 		bool hasWoodstock = GameManager.Instance.HasPurchasedItem("Dr. Woodstock") || PlayerProfile.itemWoodstock == 1;
-		bool isString = false;
+		bool reloadMap = false;
 
 		if(hasSpike == true)
 		{
@@ -848,7 +848,7 @@ public partial class MapButtons : MonoBehaviour
 		
 		RefreshDefault();
 		
-		if(isString)
+		if(reloadMap)
 		{
 			GameManager.Instance.ShowAlertView(string.Empty, message, new Action(ReloadMap));
 		}
