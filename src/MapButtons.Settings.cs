@@ -499,40 +499,40 @@ public partial class MapButtons : MonoBehaviour
 	
 			GameManager.Instance.GetHelpRequestsData(out data1, out clue1, out data2, out clue2, out data3, out clue3);
 	
-			int[] rint = {};
+			int[] offsets = {};
 	
-			// The int overload of Random.Range excludes the maximum, so rounded is 0 to 3. Each
-			// rint is a permutation of 0,1,2, so the three friends always get different offsets
-			// within their group.
-			int rounded = UnityEngine.Random.Range(0, 4);
+			// The int overload of Random.Range excludes the maximum, so pick is 0 to 3. Each
+			// offsets list is a permutation of 0,1,2, so the three friends always get different
+			// offsets within their group.
+			int pick = UnityEngine.Random.Range(0, 4);
 	
-			switch(rounded)
+			switch(pick)
 			{
 			case 0:
-				rint = new int[]{0,1,2};
+				offsets = new int[]{0,1,2};
 				break;
 			case 1:
-				rint = new int[]{1,0,2};
+				offsets = new int[]{1,0,2};
 				break;
 			case 2:
-				rint = new int[]{1,2,0};
+				offsets = new int[]{1,2,0};
 				break;
 			case 3:
-				rint = new int[]{2,0,1};
+				offsets = new int[]{2,0,1};
 				break;
 			default:
-				rint = new int[]{2,1,0};
+				offsets = new int[]{2,1,0};
 				break;
 			}
 	
 			// The clue string must parse as an integer, or Convert.ToInt32 throws. The division is
 			// integer division, so RoundToInt gets a whole number. Each group of 3 children is
-			// picked by (clue-30)/15 and offset within the group by rint. For example, "60" gives
-			// (60-30)/15 = 2, so index 2*3 + rint[0], which is 6 to 8. An empty clue gives index
+			// picked by (clue-30)/15 and offset within the group by offsets. For example, "60" gives
+			// (60-30)/15 = 2, so index 2*3 + offsets[0], which is 6 to 8. An empty clue gives index
 			// 0.
-			int randomClue1 = clue1 != string.Empty ? (Mathf.RoundToInt((Convert.ToInt32(clue1)-30)/15) * 3 + rint[0]) : (0);
-			int randomClue2 = clue2 != string.Empty ? (Mathf.RoundToInt((Convert.ToInt32(clue2)-30)/15) * 3 + rint[1]) : (0);
-			int randomClue3 = clue3 != string.Empty ? (Mathf.RoundToInt((Convert.ToInt32(clue3)-30)/15) * 3 + rint[2]) : (0);
+			int randomClue1 = clue1 != string.Empty ? (Mathf.RoundToInt((Convert.ToInt32(clue1)-30)/15) * 3 + offsets[0]) : (0);
+			int randomClue2 = clue2 != string.Empty ? (Mathf.RoundToInt((Convert.ToInt32(clue2)-30)/15) * 3 + offsets[1]) : (0);
+			int randomClue3 = clue3 != string.Empty ? (Mathf.RoundToInt((Convert.ToInt32(clue3)-30)/15) * 3 + offsets[2]) : (0);
 	
 			// A missing friend hides the whole row, when the row object is assigned.
 			if(data1 != null)
