@@ -291,11 +291,11 @@ public partial class MapButtons : MonoBehaviour
     private void GetConnectionInfo(Server.ConnectionStatus connectionStatus, Server.TransactionStatus transactionStatus, string connectionInfo)
     {
         isCodeSubmitted = false;
-        string connectionInfo2 = Localization.Get("no_connection");
+        string failureMessage = Localization.Get("no_connection");
         switch(connectionStatus)
         {
             case Server.ConnectionStatus.Success:
-                connectionInfo2 = " ";
+                failureMessage = " ";
                 break;
         }
         // Only these two statuses and a NotFound transaction write a failure message. Any other
@@ -303,7 +303,7 @@ public partial class MapButtons : MonoBehaviour
         if (connectionStatus == Server.ConnectionStatus.AlreadyExists || connectionStatus == Server.ConnectionStatus.CurruptedData)
         {
             supportCode_Message1.text = "<color=#ff0000ff>" + Localization.Get("code_failed") + "</color>";
-            supportCode_Message2.text = "<color=#ff0000ff>" + connectionInfo2 + "</color>";
+            supportCode_Message2.text = "<color=#ff0000ff>" + failureMessage + "</color>";
         }
         else if (transactionStatus == Server.TransactionStatus.NotFound)
         {
