@@ -108,17 +108,17 @@ public class MapData : MonoBehaviour
 			GameObject star0 = Instantiate(starPrefabs[0], Vector3.zero, Quaternion.Euler(90, 0, 0)) as GameObject;
 			GameObject star1 = Instantiate(starPrefabs[1], Vector3.zero, Quaternion.Euler(90, 0, 0)) as GameObject;
 			GameObject star2 = Instantiate(starPrefabs[2], Vector3.zero, Quaternion.Euler(90, 0, 0)) as GameObject;
-			GameObject eye = Instantiate(starPrefabs[3], Vector3.zero, Quaternion.Euler(90, 0, 0)) as GameObject;
-			GameObject face = Instantiate(starPrefabs[3], Vector3.zero, Quaternion.Euler(90, 0, 0)) as GameObject;
+			GameObject face0 = Instantiate(starPrefabs[3], Vector3.zero, Quaternion.Euler(90, 0, 0)) as GameObject;
+			GameObject face1 = Instantiate(starPrefabs[3], Vector3.zero, Quaternion.Euler(90, 0, 0)) as GameObject;
 			
 			Transform tr0 = star0.transform;
 			Transform tr1 = star1.transform;
 			Transform tr2 = star2.transform;
-			Transform tr3 = eye.transform;
-			Transform tr4 = face.transform;
+			Transform tr3 = face0.transform;
+			Transform tr4 = face1.transform;
 			
 			Transform parent = starsObj.GetChild(i);
-			Transform parent1 = facesObj.GetChild(i);
+			Transform faceParent = facesObj.GetChild(i);
 			
 			ScreenScale screenScale = parent.GetComponent<ScreenScale>();
 
@@ -127,8 +127,8 @@ public class MapData : MonoBehaviour
 			tr0.parent = parent;
 			tr1.parent = parent;
 			tr2.parent = parent;
-			tr3.parent = parent1;
-			tr4.parent = parent1;
+			tr3.parent = faceParent;
+			tr4.parent = faceParent;
 			
 			tr0.localPosition = new Vector3(-32f*scale*UIScale, -0.01f, -30f*scale*UIScale);
 			tr1.localPosition = new Vector3(00f*scale*UIScale, -0.01f, -37f*scale*UIScale);
@@ -146,14 +146,14 @@ public class MapData : MonoBehaviour
 			UI.VertexScale(tr1, Vector3.one * scale);
 			UI.VertexScale(tr2, Vector3.one * scale);
 
-			Vector3 f = Vector3.one;
-			f.x = -1;
+			Vector3 mirrored = Vector3.one;
+			mirrored.x = -1;
 			// Negative X mirrors the faces. Each frame is 1% larger than the previous one, so
 			// level 0 is 1.30 and level 14 is 1.44.
-			UI.VertexScale(tr3, f * scale * (1.3f + i*0.01f));
-			UI.VertexScale(tr4, f * scale * (1.3f + i*0.01f));
-			UI.VertexScale(tr3.GetChild(0), f * scale);
-			UI.VertexScale(tr4.GetChild(0), f * scale);
+			UI.VertexScale(tr3, mirrored * scale * (1.3f + i*0.01f));
+			UI.VertexScale(tr4, mirrored * scale * (1.3f + i*0.01f));
+			UI.VertexScale(tr3.GetChild(0), mirrored * scale);
+			UI.VertexScale(tr4.GetChild(0), mirrored * scale);
 		}
 
 		starsCreated = true;
