@@ -606,7 +606,7 @@ public class StreamingMap : MonoBehaviour
 			{
 				foundMap = true;
 				
-				Transform tmp;
+				Transform anchor;
 				
 				// index is the level's position within its 15-level map, from 0 to 14. It picks
 				// the facing direction and reduces the scale by up to 25% towards the last level.
@@ -616,7 +616,7 @@ public class StreamingMap : MonoBehaviour
 				
 				if (PlayerProfile.progress == PlayerProfile.blockerLevel && PlayerProfile.blockerProgress > -1)
 				{	
-					tmp = mapData[i].numberObj.GetChild(index);
+					anchor = mapData[i].numberObj.GetChild(index);
 					snoopyMirrorX = GetSnoopyMirrorX(index);
 					
 					if (mapData[i].mirrorX)
@@ -626,7 +626,7 @@ public class StreamingMap : MonoBehaviour
 				}
 				else
 				{
-					tmp = mapData[i].redButton.transform;
+					anchor = mapData[i].redButton.transform;
 					
 					snoopyMirrorX = GetSnoopyMirrorX(index);
 					if (mapData[i].mirrorX)
@@ -642,8 +642,8 @@ public class StreamingMap : MonoBehaviour
 					facingDirection = -1.0f;
 				}
 				
-				ScreenScale ss = tmp.GetComponent<ScreenScale>();
-				float forcedScale = ss.scale * ss.corr * (1.0f - (index * 1.0f / 15.0f) * 0.25f);				
+				ScreenScale screenScale = anchor.GetComponent<ScreenScale>();
+				float forcedScale = screenScale.scale * screenScale.corr * (1.0f - (index * 1.0f / 15.0f) * 0.25f);				
 				
 				snoopy.forcedScale = forcedScale;
 				snoopy.mirrorX = snoopyMirrorX;
@@ -652,7 +652,7 @@ public class StreamingMap : MonoBehaviour
 				// The character is briefly parented to the level button so localPosition places it
 				// relative to that button. It is then re-parented to the map so it moves with the
 				// map.
-				snoopy.transform.parent = tmp;
+				snoopy.transform.parent = anchor;
 				
 				snoopy.transform.localPosition = new Vector3(0, -0.5f, 0);
 				
@@ -668,7 +668,7 @@ public class StreamingMap : MonoBehaviour
 					woodstock.mirrorX = snoopyMirrorX;
 					
 					woodstock.enabled = true;
-					woodstock.transform.parent = tmp; // Parent to the button
+					woodstock.transform.parent = anchor; // Parent to the button
 					woodstock.transform.localPosition = new Vector3(facingDirection * 75.0f * UI.GetScale() * UI.GetUIScale() * forcedScale, -0.11f, 0.0f);
 					woodstock.transform.localScale = Vector3.one;
 					
@@ -677,23 +677,23 @@ public class StreamingMap : MonoBehaviour
 					woodstock.Play();
 				}
 				
-				// This mapIndex is the 1-based number of the map that the spike tables are keyed
-				// by, not the field of the same name. For example, firstLevel 16 gives 2.
-				int mapIndex = Mathf.FloorToInt( mapData[ i ].firstLevel * 1.0f / 15.0f ) + 1;
+				// mapNumber is the 1-based number of the map that the spike tables are keyed by, not
+				// the mapIndex field. For example, firstLevel 16 gives 2.
+				int mapNumber = Mathf.FloorToInt( mapData[ i ].firstLevel * 1.0f / 15.0f ) + 1;
 				
-				if ( IsSpikeDefinedForMap( mapIndex ) )
+				if ( IsSpikeDefinedForMap( mapNumber ) )
 				{
-					spike.forcedScale = GetSpikeScale( mapIndex );
-					spike.mirrorX = GetSpikeMirrorX( mapIndex );
+					spike.forcedScale = GetSpikeScale( mapNumber );
+					spike.mirrorX = GetSpikeMirrorX( mapNumber );
 					
 					spike.enabled = true;
 					spike.transform.parent = maps[ i ]; // Parent to the map
-					spike.transform.localPosition = GetSpikePosition( mapIndex );
+					spike.transform.localPosition = GetSpikePosition( mapNumber );
 					spike.transform.localScale = Vector3.one;
 				}
 				else
 				{
-					Debug.LogWarning( "StreamingMap: Spike Position, Scale and MirrorX are not defined for Map " + mapIndex );
+					Debug.LogWarning( "StreamingMap: Spike Position, Scale and MirrorX are not defined for Map " + mapNumber );
 				}
 				
 				break;
