@@ -1383,8 +1383,8 @@ public class StreamingMap : MonoBehaviour
 	/// </summary>
 	void ReplaceMapGroup(int mapGroup, int protect)
 	{
-		int replaceableIndexValueIndex = -1;
-		int replaceableIndexValueValue = -1;
+		int evictSlot = -1;
+		int evictDistance = -1;
 		
 		for (int i = 0; i < mapGroups.Length; i++)
 		{
@@ -1392,21 +1392,21 @@ public class StreamingMap : MonoBehaviour
 			{
 				// The distance in group numbers decides which group to evict. The strict > means
 				// that on a tie, the first slot found is kept as the candidate.
-				int val = Mathf.Abs(mapGroups[i] - mapGroup);
-				if (val > replaceableIndexValueValue)
+				int distance = Mathf.Abs(mapGroups[i] - mapGroup);
+				if (distance > evictDistance)
 				{
-					replaceableIndexValueValue = val;
-					replaceableIndexValueIndex = i;
+					evictDistance = distance;
+					evictSlot = i;
 				}
 			}
 		}
 		
-		if (replaceableIndexValueIndex > -1)
+		if (evictSlot > -1)
 		{
-			mapGroups[replaceableIndexValueIndex] = mapGroup;
-			textures[replaceableIndexValueIndex] = Resources.Load("MapGroup_" + mapGroup) as Texture;
+			mapGroups[evictSlot] = mapGroup;
+			textures[evictSlot] = Resources.Load("MapGroup_" + mapGroup) as Texture;
 			
-			packedImages[replaceableIndexValueIndex].LoadBin("PackedImage_" + mapGroup);
+			packedImages[evictSlot].LoadBin("PackedImage_" + mapGroup);
 		}
 		else
 		{
