@@ -244,26 +244,26 @@ public class MapStreaming : MonoBehaviour
             return;
 
         // read each line in this file
-        foreach (string i in lines)
+        foreach (string line in lines)
         {
             // split into an array
-            string[] arr = i.Split("="[0]);
+            string[] parts = line.Split("="[0]);
 
             // check if valid
-            if (arr.Length > 1)
+            if (parts.Length > 1)
             {
                 // get key (left side of =)
-                string key = arr[0].Substring(0, arr[0].Length - 1);
+                string key = parts[0].Substring(0, parts[0].Length - 1);
 
                 // get val (right side of =)
-                string val = arr[1].Substring(1, arr[1].Length - 1);
+                string val = parts[1].Substring(1, parts[1].Length - 1);
                 // A value containing '=' is split further; the extra pieces are rejoined so the
                 // value stays whole.
-                if (arr.Length > 2)
+                if (parts.Length > 2)
                 {
-                    for (int idx = 2; idx < arr.Length; idx++)
+                    for (int idx = 2; idx < parts.Length; idx++)
                     {
-                        val += "=" + arr[idx];
+                        val += "=" + parts[idx];
                     }
                 }
 
