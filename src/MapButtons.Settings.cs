@@ -499,40 +499,40 @@ public partial class MapButtons : MonoBehaviour
 	
 			GameManager.Instance.GetHelpRequestsData(out data1, out clue1, out data2, out clue2, out data3, out clue3);
 	
-			int[] rint = {};
+			int[] offsets = {};
 	
-			// The int overload of Random.Range excludes the maximum, so rounded is 0 to 3. Each
-			// rint is a permutation of 0,1,2, so the three friends always get different offsets
-			// within their group.
-			int rounded = UnityEngine.Random.Range(0, 4);
+			// The int overload of Random.Range excludes the maximum, so pick is 0 to 3. Each
+			// offsets list is a permutation of 0,1,2, so the three friends always get different
+			// offsets within their group.
+			int pick = UnityEngine.Random.Range(0, 4);
 	
-			switch(rounded)
+			switch(pick)
 			{
 			case 0:
-				rint = new int[]{0,1,2};
+				offsets = new int[]{0,1,2};
 				break;
 			case 1:
-				rint = new int[]{1,0,2};
+				offsets = new int[]{1,0,2};
 				break;
 			case 2:
-				rint = new int[]{1,2,0};
+				offsets = new int[]{1,2,0};
 				break;
 			case 3:
-				rint = new int[]{2,0,1};
+				offsets = new int[]{2,0,1};
 				break;
 			default:
-				rint = new int[]{2,1,0};
+				offsets = new int[]{2,1,0};
 				break;
 			}
 	
 			// The clue string must parse as an integer, or Convert.ToInt32 throws. The division is
 			// integer division, so RoundToInt gets a whole number. Each group of 3 children is
-			// picked by (clue-30)/15 and offset within the group by rint. For example, "60" gives
-			// (60-30)/15 = 2, so index 2*3 + rint[0], which is 6 to 8. An empty clue gives index
+			// picked by (clue-30)/15 and offset within the group by offsets. For example, "60" gives
+			// (60-30)/15 = 2, so index 2*3 + offsets[0], which is 6 to 8. An empty clue gives index
 			// 0.
-			int randomClue1 = clue1 != string.Empty ? (Mathf.RoundToInt((Convert.ToInt32(clue1)-30)/15) * 3 + rint[0]) : (0);
-			int randomClue2 = clue2 != string.Empty ? (Mathf.RoundToInt((Convert.ToInt32(clue2)-30)/15) * 3 + rint[1]) : (0);
-			int randomClue3 = clue3 != string.Empty ? (Mathf.RoundToInt((Convert.ToInt32(clue3)-30)/15) * 3 + rint[2]) : (0);
+			int randomClue1 = clue1 != string.Empty ? (Mathf.RoundToInt((Convert.ToInt32(clue1)-30)/15) * 3 + offsets[0]) : (0);
+			int randomClue2 = clue2 != string.Empty ? (Mathf.RoundToInt((Convert.ToInt32(clue2)-30)/15) * 3 + offsets[1]) : (0);
+			int randomClue3 = clue3 != string.Empty ? (Mathf.RoundToInt((Convert.ToInt32(clue3)-30)/15) * 3 + offsets[2]) : (0);
 	
 			// A missing friend hides the whole row, when the row object is assigned.
 			if(data1 != null)
@@ -634,11 +634,11 @@ public partial class MapButtons : MonoBehaviour
 
 		if(Input.GetMouseButtonUp(0) == true)
 		{
-			bool result = false;
+			bool playActionSound = false;
 
 			if(CheckMouseUp(settings_Close, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				SetState(GameState.TitleScreen);
 			}
@@ -657,7 +657,7 @@ public partial class MapButtons : MonoBehaviour
 			}
 			else if(CheckMouseUp(settings_Facebook, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				// This flag flips on every press, whether or not the connect or disconnect later
 				// succeeds.
@@ -687,13 +687,13 @@ public partial class MapButtons : MonoBehaviour
 			}
 			else if(CheckMouseUp(settings_SupportCode, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				SetState(GameState.SupportCode);
 			}
 			else if(CheckMouseUp(settings_Legal, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				SetState(GameState.Legal);
 			}
@@ -714,9 +714,9 @@ public partial class MapButtons : MonoBehaviour
 				SetState(GameState.Languages);
 			}
 			
-			// ReleaseButton runs on every mouse-up. result is true only for the buttons that leave
-			// this panel or open another through SetState.
-			ReleaseButton(result);
+			// ReleaseButton runs on every mouse-up. playActionSound is true only for the buttons
+			// that leave this panel or open another through SetState.
+			ReleaseButton(playActionSound);
 		}
 	}
 
@@ -775,7 +775,7 @@ public partial class MapButtons : MonoBehaviour
 		// EnableBuySpecial.
 		bool hasSpike = GameManager.Instance.HasPurchasedItem("Sidekick Spike") || PlayerProfile.itemSpike == 1;
 		bool hasWoodstock = GameManager.Instance.HasPurchasedItem("Dr. Woodstock") || PlayerProfile.itemWoodstock == 1;
-		bool isString = false;
+		bool reloadMap = false;
 
 		if(hasSpike == true)
 		{
@@ -848,7 +848,7 @@ public partial class MapButtons : MonoBehaviour
 		
 		RefreshDefault();
 		
-		if(isString)
+		if(reloadMap)
 		{
 			GameManager.Instance.ShowAlertView(string.Empty, message, new Action(ReloadMap));
 		}
@@ -874,29 +874,29 @@ public partial class MapButtons : MonoBehaviour
 		
 		if(Input.GetMouseButtonUp(0) == true)
 		{
-			bool result = false;
+			bool playActionSound = false;
 			
 			if(CheckMouseUp(legal_Close, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				SetState(GameState.Settings);
 			}
 			else if(CheckMouseUp(legal_PrivacyPolicy, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				// The URL opens 0.25 s later, leaving time for the button release to show.
 				Invoke("OpenPrivacyPolicy", 0.25f);
 			}
 			else if(CheckMouseUp(legal_TermsOfUse, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				Invoke("OpenTermsOfUse", 0.25f);
 			}
 			
-			ReleaseButton(result);
+			ReleaseButton(playActionSound);
 		}
 	}
 
@@ -978,17 +978,17 @@ public partial class MapButtons : MonoBehaviour
 		
 		if(Input.GetMouseButtonUp(0) == true)
 		{
-			bool result = false;
+			bool playActionSound = false;
 			
 			if(CheckMouseUp(language_Close, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				SetState(GameState.Settings);
 			}
 			else if(CheckMouseUp(language_US, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				// Choosing the language already in use changes nothing. Otherwise the choice is
 				// stored and the list is refreshed.
@@ -1000,7 +1000,7 @@ public partial class MapButtons : MonoBehaviour
 			}
 			else if(CheckMouseUp(language_FR, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				if(Localization.prefix != "fr")
 				{
@@ -1010,7 +1010,7 @@ public partial class MapButtons : MonoBehaviour
 			}
 			else if(CheckMouseUp(language_IT, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				if(Localization.prefix != "it")
 				{
@@ -1020,7 +1020,7 @@ public partial class MapButtons : MonoBehaviour
 			}
 			else if(CheckMouseUp(language_DE, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				if(Localization.prefix != "de")
 				{
@@ -1030,7 +1030,7 @@ public partial class MapButtons : MonoBehaviour
 			}
 			else if(CheckMouseUp(language_ES, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				if(Localization.prefix != "es")
 				{
@@ -1040,7 +1040,7 @@ public partial class MapButtons : MonoBehaviour
 			}
 			else if(CheckMouseUp(language_PT, 0, true) == true)
 			{
-				result = true;
+				playActionSound = true;
 				
 				if(Localization.prefix != "pt")
 				{
@@ -1049,7 +1049,7 @@ public partial class MapButtons : MonoBehaviour
 				}
 			}
 			
-			ReleaseButton(result);
+			ReleaseButton(playActionSound);
 		}
 	}
 }
