@@ -12,29 +12,29 @@ public class PopupManager
 #if UNITY_ANDROID
         AndroidJavaClass ajc = new AndroidJavaClass("com.fennefen.androidnative.Bridge");
 
-        object[] obj = new object[5];
-        obj[0] = title;
-        obj[1] = message;
-        obj[2] = okText;
+        object[] args = new object[5];
+        args[0] = title;
+        args[1] = message;
+        args[2] = okText;
 
         // The answer comes back by object name, so only a MonoBehaviour's method can be called back.
         if (okCallback != null && okCallback.Target is MonoBehaviour)
         {
             var target = okCallback.Target as MonoBehaviour;
-            obj[3] = target.gameObject.name;
-            obj[4] = okCallback.Method.Name;
+            args[3] = target.gameObject.name;
+            args[4] = okCallback.Method.Name;
         }
         else
         {
-            obj[3] = string.Empty;
-            obj[4] = string.Empty;
+            args[3] = string.Empty;
+            args[4] = string.Empty;
         }
 
 		AndroidJavaClass UnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 		AndroidJavaObject currentActivity = UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 		
 		currentActivity.Call("runOnUiThread",  new AndroidJavaRunnable(() => {
-			ajc.CallStatic("ShowAlertView", obj);
+			ajc.CallStatic("ShowAlertView", args);
 		}));
 #endif
 	}
@@ -45,41 +45,41 @@ public class PopupManager
 #if UNITY_ANDROID
         AndroidJavaClass ajc = new AndroidJavaClass("com.fennefen.androidnative.Bridge");
 
-        object[] obj = new object[7];
-        obj[0] = title;
-        obj[1] = message;
-        obj[2] = okText;
-        obj[3] = cancelText;
+        object[] args = new object[7];
+        args[0] = title;
+        args[1] = message;
+        args[2] = okText;
+        args[3] = cancelText;
 
         if (okCallback != null && okCallback.Target is MonoBehaviour)
         {
             var target = okCallback.Target as MonoBehaviour;
-            obj[4] = target.gameObject.name;
-            obj[5] = okCallback.Method.Name;
+            args[4] = target.gameObject.name;
+            args[5] = okCallback.Method.Name;
 
             if (cancelCallback != null)
-                obj[6] = cancelCallback.Method.Name;
+                args[6] = cancelCallback.Method.Name;
             else
-                obj[6] = string.Empty;
+                args[6] = string.Empty;
         }
         else if (cancelCallback != null && cancelCallback.Target is MonoBehaviour)
         {
-            obj[4] = (cancelCallback.Target as MonoBehaviour).gameObject.name;
-            obj[5] = string.Empty;
-            obj[6] = cancelCallback.Method.Name;
+            args[4] = (cancelCallback.Target as MonoBehaviour).gameObject.name;
+            args[5] = string.Empty;
+            args[6] = cancelCallback.Method.Name;
         }
         else
         {
-            obj[4] = string.Empty;
-            obj[5] = string.Empty;
-            obj[6] = string.Empty;
+            args[4] = string.Empty;
+            args[5] = string.Empty;
+            args[6] = string.Empty;
         }
 
         AndroidJavaClass UnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject currentActivity = UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 		
         currentActivity.Call("runOnUiThread",  new AndroidJavaRunnable(() => {
-            ajc.CallStatic("ShowYesNoPopup", obj);
+            ajc.CallStatic("ShowYesNoPopup", args);
         }));
 #endif
     }
@@ -146,14 +146,14 @@ public class PopupManager
     {
 #if UNITY_ANDROID
         AndroidJavaClass ajc = new AndroidJavaClass("com.fennefen.androidnative.Bridge");
-        object[] arr = new object[1];
-        arr[0] = message;
+        object[] args = new object[1];
+        args[0] = message;
 		
         AndroidJavaClass UnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject currentActivity = UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 		
         currentActivity.Call("runOnUiThread",  new AndroidJavaRunnable(() => {
-            ajc.CallStatic("ShowToast", arr);
+            ajc.CallStatic("ShowToast", args);
         }));
 #endif
     }
@@ -161,13 +161,13 @@ public class PopupManager
     public static void TestSendMessage(string objName, string methodName, string paramText)
     {
 #if UNITY_ANDROID
-        object[] obj = new object[3];
-        obj[0] = objName;
-        obj[1] = methodName;
-        obj[2] = paramText;
+        object[] args = new object[3];
+        args[0] = objName;
+        args[1] = methodName;
+        args[2] = paramText;
 
         AndroidJavaClass ajc = new AndroidJavaClass("com.fennefen.androidnative.Bridge");
-        ajc.CallStatic("TestUnityMessage", obj);
+        ajc.CallStatic("TestUnityMessage", args);
 #endif
     }
 
