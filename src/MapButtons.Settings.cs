@@ -495,8 +495,6 @@ public partial class MapButtons : MonoBehaviour
 			SocialUserData data2 = null;
 			SocialUserData data3 = null;
 	
-			Vector3 uix = new Vector3(1.25f, 1.25f, 1.25f);
-	
 			GameManager.Instance.GetHelpRequestsData(out data1, out clue1, out data2, out clue2, out data3, out clue3);
 	
 			int[] offsets = {};

@@ -821,9 +821,6 @@ public partial class MapButtons : MonoBehaviour {
 			}
 		}
 		
-        Vector2 buttonSize = new Vector2(25f, 50f);
-		Vector3 premiumOffset = new Vector3(0f, 50, 0);
-        
 		if (Input.GetMouseButtonDown(0) && Time.time > nextClick) {
 
 			CheckMouseDown(default_Pause, 0);			
